@@ -1,0 +1,27 @@
+using System;
+using System.Xml.Serialization;
+using App = IndustryModel.Data.App;
+using IndustryModel.Data;
+using IndustryModel.Data.App;
+using IndustryModel.Tool;
+
+namespace IndustryModel.Data
+{
+	/// <summary>
+	/// Data holder for an achievement; fields start empty rather than null.
+	/// </summary>
+	[Serializable]
+	public class Achievement
+	{
+		public string ID;
+		public string Image;
+		public string LangKey;
+
+		public Achievement()
+		{
+			ID = "";
+			Image = "";
+			LangKey = "";
+		}
+	}
+}
