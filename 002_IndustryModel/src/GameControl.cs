@@ -11,8 +11,6 @@ using IndustryModel.Setup;
 
 
 
-using IndustryModel.Cs.Extensions;
-using IndustryModel.Implementation;
 
 
 namespace IndustryModel {

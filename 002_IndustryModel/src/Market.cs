@@ -7,7 +7,6 @@ using IndustryModel.Tool;
 using IndustryModel.Setup;
 using IndustryModel.Data;
 
-using IndustryModel.Cs.Extensions;
 
 
 

@@ -1,8 +1,6 @@
 using System;
 using System.Xml.Serialization;
-using App = IndustryModel.Data.App;
 using IndustryModel.Data;
-using IndustryModel.Data.App;
 using IndustryModel.Tool;
 
 namespace IndustryModel.Data

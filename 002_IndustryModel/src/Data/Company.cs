@@ -2263,7 +2263,7 @@ namespace IndustryModel.Data
         public virtual void ConfirmBuyUnit(SingleUnit newunit, SingleUnit adder)
         {
             float price = newunit.EffectivePrice(this);
-            ModifyAccountBalance(adder is Building ? ReportGroup.machineconstruction : ReportGroup.machinepurchase, -price);
+            ModifyAccountBalance(adder is Building ? ReportGroup.buildingbuy : ReportGroup.machinebuy, -price);
             // A state below 1 marks a used unit, which is taken off the used market so it cannot
             // be bought twice.
             if (newunit.state < 1)
@@ -2289,7 +2289,7 @@ namespace IndustryModel.Data
             DateTime tfinished = ctime.AddDays(t);
             adder.AddState(new UnitState("delivery", tfinished, "UnitArrived", false, adder is Building ? "construction" : "delivery"),t);
             float price = newunit.EffectivePrice(this);
-            ModifyAccountBalance(adder is Building ? ReportGroup.machineconstruction : ReportGroup.machinepurchase, -price);
+            ModifyAccountBalance(adder is Building ? ReportGroup.buildingbuy : ReportGroup.machinebuy, -price);
             adder.OnHandleAction += HandleUnitAction;
             if (newunit.state < 1)
             {//used machine, remove

@@ -129,7 +129,7 @@ namespace IndustryModel.Data
 				}
 				// Logistics capacity and region production both feed one shared min/max, so the
 				// tighter of the two sets the low end.
-				float sum = comp.GetSum(Resource.logistics, onlyCenter: true, includeTransport: false, includeExtraSupply: false, withMultiplier: true);
+				float sum = comp.GetSum(Resource.logistics);
 				if (sum < num)
 				{
 					num = sum;

@@ -643,7 +643,7 @@ namespace IndustryModel.Data
 			
 			// Units are updated before PR, and the targets and game-over checks run last so they
 			// see this step's state.
-			UnitUpdate(delta);
+			UnitUpdate(delta, MaintenanceCoverage);
 			HandlePR(timeFact);
 
 			CheckTargets();

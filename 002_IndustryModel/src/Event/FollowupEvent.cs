@@ -1,5 +1,4 @@
 using IndustryModel.Data;
-using IndustryModel.Data.App;
 using IndustryModel.Tool;
 using IndustryModel.Setup;
 

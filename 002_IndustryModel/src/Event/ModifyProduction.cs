@@ -1,6 +1,5 @@
 using System.Xml.Serialization;
 using IndustryModel.Data;
-using IndustryModel.Data.App;
 using IndustryModel.Tool;
 using IndustryModel.Setup;
 

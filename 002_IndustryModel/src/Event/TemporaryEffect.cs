@@ -1,7 +1,6 @@
 using System;
 using System.Xml.Serialization;
 using IndustryModel.Data;
-using IndustryModel.Data.App;
 using IndustryModel.Tool;
 using IndustryModel.Setup;
 

@@ -1,6 +1,5 @@
 using System;
 
-using IndustryModel.Cs.Extensions;
 
 namespace MersenneTwister {
     /// <summary>

@@ -48,7 +48,7 @@ namespace IndustryModel.Scenario
         public override int Calculate(Company c, DateTime ctime, ScoreCalcType sctype)
         {
             // ! return the actual score, not the diff score
-            float reali = c.AccountBalance - value;
+            float reali = (float)(c.AccountBalance - value);
             if (reali < 0) return 0;
             return (int) Math.Round(reali / step * score);
         }

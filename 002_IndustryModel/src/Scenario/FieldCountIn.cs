@@ -64,7 +64,7 @@ namespace IndustryModel.Scenario
 
         public override string GetDetails(Company c, DateTime ctime)
         {
-            if (State == TargetState.Pending)
+            if (State == TargetState.Open)
             {
                 MainCompany mc;
                 if (c is MainCompany) mc = c as MainCompany; else mc = c.parent;

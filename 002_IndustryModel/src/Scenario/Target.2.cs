@@ -135,7 +135,7 @@ namespace IndustryModel.Scenario
         public override string CapDate => "Elapsed Date";
 
         public override string GetDetails(Company c, DateTime ctime) {
-            if (State == TargetState.Undone) {
+            if (State == TargetState.Open) {
                 var span = (by - ctime).TotalDays;
                 // Deadlines more than about 20 years away show no detail text, so scenarios that
                 // never end show no countdown.
@@ -146,7 +146,7 @@ namespace IndustryModel.Scenario
             return "";
         }
         public override float GetDetailsValue(Company c, DateTime ctime) {
-            if (State == TargetState.Undone) {
+            if (State == TargetState.Open) {
                 // Days still left, which goes negative once by has passed but the state has not
                 // been updated yet.
                 return (float)(by - ctime).TotalDays;

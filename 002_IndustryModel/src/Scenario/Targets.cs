@@ -583,7 +583,7 @@ namespace IndustryModel.Scenario
 		{
 			// Only the surplus above value counts: storage 13,500, value 10,000, step 1,000, score
 			// 2 gives round(3.5×2)=7.
-			float val = c.CommodityStorage - value;
+			float val = (float)(c.CommodityStorage - value);
 			if (val < 0) return 0;
 			// A step of 0 gives a float infinity or NaN before the int cast.
 			return (int)Math.Round((val / step) * score);
@@ -631,7 +631,7 @@ namespace IndustryModel.Scenario
 		{
 			// Flat score: the whole amount is given once storage reaches value, and nothing below
 			// it.
-			float val = c.CommodityStorage - value;
+			float val = (float)(c.CommodityStorage - value);
 			if (val < 0) return 0;
 			return score;
 		}

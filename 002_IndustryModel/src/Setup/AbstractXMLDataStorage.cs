@@ -1,7 +1,6 @@
 using System.Xml;
 using IndustryModel.Event;
 using IndustryModel.Tool;
-using IndustryModel.Company;
 
 namespace IndustryModel.Setup
 {

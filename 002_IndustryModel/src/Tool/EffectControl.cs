@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using IndustryModel.Data;
 using IndustryModel.Unit;
 using IndustryModel.Event;
-using IndustryModel.Company;
 using System.Xml.Serialization;
 
 namespace IndustryModel.Tool

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using IndustryModel.Company;
 using IndustryModel.Unit;
 using IndustryModel.Event;
 using IndustryModel.Data;

@@ -11,7 +11,6 @@ using IndustryModel.Event;
 
 using IndustryModel.Unit;
 
-using IndustryModel.Company;
 
 
 namespace IndustryModel.Tool

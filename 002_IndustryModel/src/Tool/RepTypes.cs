@@ -17,7 +17,7 @@ namespace IndustryModel.Tool
         credits, people, maint, safety, detonation,
         collection, transport, refinery, storage, logistics, opinion,
         opinionPub, opinionGov, opinionMarket,
-        constructionTime, buyCost
+        constructionTime, buyCost, none
     }
 
     /// <summary>
