@@ -17,8 +17,8 @@ public class AccountsEntry : AccountsEntryBase {
 	
 	public override void UpdateAccount (){
 		// Net result: sales minus costs. Zero counts as a loss and shows as 0 on the cost side.
-		if(account==ReportGroup.OverallGain){
-			float val = (comp.GetYearlySum(ReportGroup.TotalSales, Window.Year)-comp.GetYearlySum(ReportGroup.TotalCost, Window.Year));
+		if(account==ReportGroup.overallResult){
+			float val = (comp.GetYearlySum(ReportGroup.overallIncome, Window.Year)-comp.GetYearlySum(ReportGroup.overallExpense, Window.Year));
 			ispos = val>0;
 			posValue.gameObject.SetActive(ispos);
 			negValue.gameObject.SetActive(!ispos);

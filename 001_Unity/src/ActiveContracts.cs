@@ -138,7 +138,7 @@ public class ActiveContracts : ContractScreen {
 		{
 		// Before the contract starts the cancel-before penalty applies; once it is active the
 		// cancel-active penalty applies.
-		case ContractView.ActionType.Cancel:
+		case ContractView.ActionType.Do:
 			//Open Confirmation Dialog
 			double penalty = ccontract.IsActive(TimeController.inst.CurrentTime) ? 
                 ccontract.PenaltyCancelActive : 

@@ -102,7 +102,7 @@ public class BuildingTooltip : MonoBehaviour
 		{
 			spMainResource.spriteName = "res_" + mpv.type;
 		}
-		hasEfficiency = ((data.CommodityID == "oil") && (data as Building) is Building && (data as Building).MainProductionResource == Resource.Oil);
+		hasEfficiency = ((data.CommodityID == "oil") && (data as Building) is Building && (data as Building).MainProductionResource == Resource.collection);
 		lblProgress.alpha = 0f;
 		UpdateUnitData();
 	}

@@ -43,9 +43,9 @@ public class CompanyListEntry : MonoBehaviour {
 		
 		System.DateTime t = TimeController.inst.CurrentTime;
 		
-		float sum1 = cc.GetYearlySum(IndustryModel.Tool.ReportGroup.ProductionCost, t.Year);
+		float sum1 = cc.GetYearlySum(IndustryModel.Tool.ReportGroup.overallExpenseProduction, t.Year);
 		
-		float amnt = cc.GetYearlySum(IndustryModel.Tool.ReportGroup.QuantitySales, t.Year);
+		float amnt = cc.GetYearlySum(IndustryModel.Tool.ReportGroup.commodityProduction, t.Year);
 		
 		// No sales this year gives "---" rather than dividing by zero.
 		if(amnt>0){

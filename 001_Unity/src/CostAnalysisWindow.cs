@@ -167,13 +167,13 @@ public class CostAnalysisWindow : CompanyWindow
         }
         if (ModeYearly)
         {
-            TotalCost = cc.GetYearlySum(ReportGroup.CostOfGoodsSold, Year);
-            TotalProduction = cc.GetYearlySum(ReportGroup.GenerationUnit, Year);
+            TotalCost = cc.GetYearlySum(ReportGroup.overallUsual, Year);
+            TotalProduction = cc.GetYearlySum(ReportGroup.commodityProduction, Year);
         }
         else
         {
-            TotalCost = Report.GetGroupSum(FinancialReport.GetSummaryReportGroup(ReportGroup.CostOfGoodsSold));
-            TotalProduction = Report.GetGroupSum(FinancialReport.GetSummaryReportGroup(ReportGroup.GenerationUnit));
+            TotalCost = Report.GetGroupSum(FinancialReport.GetSummaryReportGroup(ReportGroup.overallUsual));
+            TotalProduction = Report.GetGroupSum(FinancialReport.GetSummaryReportGroup(ReportGroup.commodityProduction));
         }
         // Cost per unit is shown only when there was production, so a division by zero cannot
         // happen. For example, a cost of 500 over 200 units shows 2.5000.

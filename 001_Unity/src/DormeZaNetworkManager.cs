@@ -6,9 +6,7 @@ using System.Collections.Generic;
 
 using IndustryModel;
 using IndustryModel.Data;
-using IndustryModel.Actions;
 using IndustryModel.Setup;
-using IndustryModel.Helper;
 using IndustryModel.Event;
 using IndustryModel.Tool;
 

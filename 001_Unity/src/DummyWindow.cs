@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using IndustryModel.Simulation;
 
 public class DummyWindow : BaseWindow {
     public UIButton[] bts;

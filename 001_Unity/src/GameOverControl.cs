@@ -75,7 +75,7 @@ public class GameOverControl : MonoBehaviour
 		Game g = GameControl.inst.game;
 		//Stats and score calculation on handle gameover
 
-		int score = g.scenario.CalculateScore (cc.parent, g.tc.CurrentTime, (won) ? ScoreCalcType.Won : ScoreCalcType.Lost);
+		int score = g.scenario.CalculateScore (cc.parent, g.tc.CurrentTime, (won) ? ScoreCalcType.gameoverwon : ScoreCalcType.gameoverlost);
 
 		// Only a higher score replaces the stored one. The first score for a scenario is always
 		// stored.
@@ -103,7 +103,7 @@ public class GameOverControl : MonoBehaviour
 			{
 				headline.LangKey = "gameover_success_custom";
 			}
-			else if (nfo.why == IndustryModel.Scenario.GameOverInfo.Type.lost_bankruptcy || nfo.why == IndustryModel.Scenario.GameOverInfo.Type.lost_bankruptcy_totalloss)
+			else if (nfo.why == IndustryModel.Scenario.GameOverInfo.Type.BankShutdown || nfo.why == IndustryModel.Scenario.GameOverInfo.Type.BankTimeout)
 			{
 				headline.LangKey = "gameover_bancrupt_custom";
 			}
@@ -118,7 +118,7 @@ public class GameOverControl : MonoBehaviour
 			{
 				headline.SetKeyParams ("gameover_success", param);
 			}
-			else if (nfo.why == IndustryModel.Scenario.GameOverInfo.Type.lost_bankruptcy || nfo.why == IndustryModel.Scenario.GameOverInfo.Type.lost_bankruptcy_totalloss)
+			else if (nfo.why == IndustryModel.Scenario.GameOverInfo.Type.BankShutdown || nfo.why == IndustryModel.Scenario.GameOverInfo.Type.BankTimeout)
 			{
 				headline.SetKeyParams ("gameover_bancrupt", param);
 			}

@@ -1,5 +1,4 @@
 using IndustryModel.Data;
-using IndustryModel.Logic;
 using IndustryModel.Setup;
 using System.Collections.Generic;
 using UnityEngine;

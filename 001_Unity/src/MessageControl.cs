@@ -1,9 +1,6 @@
-using BuildingOps;
 using IndustryModel;
 using IndustryModel.Data;
-using IndustryModel.Data.UI;
 using IndustryModel.Event;
-using IndustryModel.Logic;
 using IndustryModel.Tool;
 using System;
 using System.Collections;
@@ -12,7 +9,6 @@ using System.Linq;
 using System.Text;
 using DarkTonic.MasterAudio;
 using UnityEngine;
-using Achievements;
 
 /// <summary>
 /// Merges all message queues into a short feed ordered newest first, and routes high-priority
@@ -142,21 +138,21 @@ public class MessageControl : MonoBehaviour
     [ContextMenu("Debug")]
     void FillDebugData()
     {
-        globqueue.AddMessage(new DateTime(2000, 1, 5), 0, "win_headline_buybuilding", Message.Area.AREA_FIELD);
-        Message m = new Message(new DateTime(2000, 2, 3), 0, "dialog_confirmbuymachine", Message.Area.AREA_FIELD, 180);
+        globqueue.AddMessage(new DateTime(2000, 1, 5), 0, "win_headline_buybuilding", Message.Area.building);
+        Message m = new Message(new DateTime(2000, 2, 3), 0, "dialog_confirmbuymachine", Message.Area.building, 180);
         m.data = new string[] { "Maschinderl", "123.123.123" };
         allq[0].AddMessage(m.date, m, true);
-        allq[1].AddMessage(new DateTime(2000, 3, 20), 0, "caption_deliverytime", Message.Area.AREA_FIELD);
-        allq[2].AddMessage(new DateTime(2000, 3, 21), 0, "win_headline_buybuilding", Message.Area.AREA_FIELD);
+        allq[1].AddMessage(new DateTime(2000, 3, 20), 0, "caption_deliverytime", Message.Area.building);
+        allq[2].AddMessage(new DateTime(2000, 3, 21), 0, "win_headline_buybuilding", Message.Area.building);
 
 
-        allq[3].AddMessage(new DateTime(2000, 1, 5), 0, "win_headline_buybuilding", Message.Area.AREA_FIELD);
-        m = new Message(new DateTime(2000, 2, 3), 0, "dialog_confirmbuymachine", Message.Area.AREA_FIELD, 180);
+        allq[3].AddMessage(new DateTime(2000, 1, 5), 0, "win_headline_buybuilding", Message.Area.building);
+        m = new Message(new DateTime(2000, 2, 3), 0, "dialog_confirmbuymachine", Message.Area.building, 180);
         m.data = new string[] { "Drodumdal", "123.123.123" };
         allq[3].AddMessage(m.date, m, true);
-        allq[2].AddMessage(new DateTime(2000, 3, 20), 0, "caption_deliverytime", Message.Area.AREA_FIELD);
-        allq[1].AddMessage(new DateTime(2000, 3, 21), 0, "win_headline_buybuilding", Message.Area.AREA_FIELD);
-        allq[0].AddMessage(new DateTime(2000, 1, 5), 0, "win_headline_buybuilding", Message.Area.AREA_FIELD);
+        allq[2].AddMessage(new DateTime(2000, 3, 20), 0, "caption_deliverytime", Message.Area.building);
+        allq[1].AddMessage(new DateTime(2000, 3, 21), 0, "win_headline_buybuilding", Message.Area.building);
+        allq[0].AddMessage(new DateTime(2000, 1, 5), 0, "win_headline_buybuilding", Message.Area.building);
     }
 
     /// <summary>
@@ -307,7 +303,7 @@ public class MessageControl : MonoBehaviour
             else if (!m.read)
             {
                 // These side effects run only once, because the message is marked read afterwards.
-                if (m.area == Message.Area.AREA_FIELD && m.detail == "drilldone")
+                if (m.area == Message.Area.building && m.detail == "drilldone")
                 {
                     TutorialControl.Event("msg_drilldone");
                     //Only update if the drill completed on the site I am watching.
@@ -316,7 +312,7 @@ public class MessageControl : MonoBehaviour
                         SceneManager._i.cscene.bp.UpdateHeatmapTexture(false);
                     }
                 }
-                if (m.area == Message.Area.AREA_FIELD && m.detail == "unitcomplete")
+                if (m.area == Message.Area.building && m.detail == "unitcomplete")
                 {
                     TutorialControl.Event("msg_unitcomplete_" + (((object[])m.detaildata)[0] as string));
                     if (allq[cqueueid].company is MainCompany)
@@ -324,7 +320,7 @@ public class MessageControl : MonoBehaviour
                         MCP.i.stats.CheckHQAchievement(allq[cqueueid].company as MainCompany);
                     }
                 }
-                if (m.area == Message.Area.AREA_FIELD && m.detail == "removeobstacle" && allq[cqueueid].company == SceneManager._i.cscene.cc)
+                if (m.area == Message.Area.building && m.detail == "removeobstacle" && allq[cqueueid].company == SceneManager._i.cscene.cc)
                 {
                     SceneManager._i.cscene.bp.RemoveObstacle(((object[])m.detaildata)[0] as string);                    
                 }
@@ -398,18 +394,18 @@ public class MessageControl : MonoBehaviour
     /// </summary>
     public static bool IsHighPriorityMessage(Message m)
     {
-        return m.area == Message.Area.SATELLITE ||
-        (m.area == Message.Area.FIELD_CONTRACT && m.priority > 1) ||
-        m.area == Message.Area.SAFETY || m.priority > 3 ||
-        m.area == Message.Area.ACHIEVEMENT ||
-        m.area == Message.Area.GAMEEV ||
-        ((m.area == Message.Area.AREA_SITE || m.area == Message.Area.AREA_FIELD) && m.priority > 3 && PersistentDataController.general.apBreakdownAcc) ||
-        (m.area == Message.Area.TEMP && m.priority > 3 && PersistentDataController.general.apStorage);
+        return m.area == Message.Area.bank ||
+        (m.area == Message.Area.contract && m.priority > 1) ||
+        m.area == Message.Area.safety || m.priority > 3 ||
+        m.area == Message.Area.achievement ||
+        m.area == Message.Area.gevent ||
+        ((m.area == Message.Area.machine || m.area == Message.Area.building) && m.priority > 3 && PersistentDataController.general.apBreakdownAcc) ||
+        (m.area == Message.Area.storage && m.priority > 3 && PersistentDataController.general.apStorage);
     }
 
     void ShowHighPriorityMessage(Message m)
     {
-        if (m.area == Message.Area.SATELLITE)
+        if (m.area == Message.Area.bank)
         {
             string bg = m.priority == 4 ? "red" : "green";
             string chara = "girl_09";
@@ -428,7 +424,7 @@ public class MessageControl : MonoBehaviour
                 TimeController.inst.Paused = true;
             }
         }        
-        if (m.area == Message.Area.FIELD_CONTRACT && m.priority > 1)
+        if (m.area == Message.Area.contract && m.priority > 1)
         {
             string bg = "white";
             if (m.priority == 4) bg = "red";
@@ -439,7 +435,7 @@ public class MessageControl : MonoBehaviour
 
             DisplayHighPriorityMessage(m.langkey, m.data as object[], chara, bg, sndDlgContract);
         }
-        if (m.area == Message.Area.SAFETY)
+        if (m.area == Message.Area.safety)
         {
             DisplayHighPriorityMessage(m.langkey, m.data as object[], "boy_03", "red", sndDlgSafety);
 
@@ -448,19 +444,19 @@ public class MessageControl : MonoBehaviour
                 TimeController.inst.Paused = true;
             }
         }
-        if (m.area == Message.Area.GAMEEV)
+        if (m.area == Message.Area.gevent)
         {
             ExecuteGlobalEvent(m);
         }
         // Breakdown popups pause time only when the apBreakdownAcc setting is on, which is the
         // same condition used in IsHighPriorityMessage.
-        if ((m.area == Message.Area.AREA_SITE || m.area == Message.Area.AREA_FIELD) && m.priority > 3 && PersistentDataController.general.apBreakdownAcc)
+        if ((m.area == Message.Area.machine || m.area == Message.Area.building) && m.priority > 3 && PersistentDataController.general.apBreakdownAcc)
         {
             TimeController.inst.Paused = true;
             DisplayHighPriorityMessage(m.langkey, m.data as object[], "boy_06", "red", sndDlgSafety);
             PlaySound(sndDlgSafety);
         }
-        if (m.area == Message.Area.TEMP && m.priority > 3 && PersistentDataController.general.apStorage)
+        if (m.area == Message.Area.storage && m.priority > 3 && PersistentDataController.general.apStorage)
         {
             TimeController.inst.Paused = true;
             DisplayHighPriorityMessage(m.langkey, m.data as object[], "boy_08", "white");
@@ -468,7 +464,7 @@ public class MessageControl : MonoBehaviour
         
         // A priority-5 field message pauses time for any langkey, but it shows a popup only for
         // the depletion key.
-        if (m.area == Message.Area.FIELD && m.priority == 5)
+        if (m.area == Message.Area.general && m.priority == 5)
         {
             TimeController.inst.Paused = true;
             if (m.langkey == "msg_oilfielddepleted")
@@ -476,12 +472,12 @@ public class MessageControl : MonoBehaviour
                 DisplayHighPriorityMessage(m.langkey, m.stringdata, "boy_06", "red");
             }
         }
-        if (m.area == Message.Area.FIELD && m.priority == 4)
+        if (m.area == Message.Area.general && m.priority == 4)
         {
             TimeController.inst.Paused = true;
             DisplayHighPriorityMessage(m.langkey, m.stringdata, "boy_12", "red");
         }                
-        if (m.area == Message.Area.ACHIEVEMENT)
+        if (m.area == Message.Area.achievement)
         {
             ShowHPMessage(delegate ()
             {
@@ -604,7 +600,7 @@ public class MessageControl : MonoBehaviour
         string bigmessage = string.Empty;
         if (!eventerror)
         {
-            if (currentEvent.be.affectedArea == BaseEvent.AreaType.FIELD)
+            if (currentEvent.be.affectedArea == BaseEvent.AreaType.field)
             {
                 if (currentEvent.actualCompany != null && !(currentEvent.actualCompany is MainCompany))
                 {
@@ -622,7 +618,7 @@ public class MessageControl : MonoBehaviour
                     bigmessage = Loca.Get(currentEvent.be.description, new string[] { string.Empty, string.Empty });
                 }
             }
-            else if (currentEvent.be.affectedArea == BaseEvent.AreaType.REGIONAL)
+            else if (currentEvent.be.affectedArea == BaseEvent.AreaType.region)
             {
                 if (currentEvent.actualArea.Count > 0)
                 {
@@ -719,13 +715,13 @@ public class MessageControl : MonoBehaviour
             return effecttext; //only non-visible effects!
         }
 
-        if (currentEvent.be.affectedArea == BaseEvent.AreaType.FIELD)
+        if (currentEvent.be.affectedArea == BaseEvent.AreaType.field)
         {
             string acname = currentEvent.actualCompany.name;
             string region = Loca.Get("region_" + (currentEvent.actualCompany.site as Site).Region);
             effecttext = Loca.Get("event_effects_field", acname, region, sb.ToString().TrimEnd());
         }
-        else if (currentEvent.be.affectedArea == BaseEvent.AreaType.REGIONAL)
+        else if (currentEvent.be.affectedArea == BaseEvent.AreaType.region)
         {
             string keystr = currentEvent.actualArea.Count == 1 ? "event_effects_singleregion" : "event_effects_multiregion";
             string regions = string.Empty;
@@ -803,7 +799,7 @@ public class MessageControl : MonoBehaviour
         }
         else
         {
-            if (m.area == Message.Area.FIELD_CONTRACT && m.priority == 1 && !string.IsNullOrEmpty(sndNewContract))
+            if (m.area == Message.Area.contract && m.priority == 1 && !string.IsNullOrEmpty(sndNewContract))
             {
                 MasterAudio.PlaySound(sndNewContract);
             }

@@ -42,11 +42,11 @@ public class MessageEntry : MonoBehaviour
 	{
 		// Unit and company messages open the unit overview for the unit whose UniqueID matches;
 		// only the current company's units are searched, so other companies' messages only log.
-		if (m.area == Message.Area.UNIT || m.area == Message.Area.COMPANY)
+		if (m.area == Message.Area.machine || m.area == Message.Area.building)
 		{
 			foreach (var u in GameControl.inst.game.CurrentCompany.units)
 			{
-				if (u.UniqueID == m.uniqueid)
+				if (u.UniqueID == m.senderid)
 				{
 					WindowMCP.inst.unitOverview.ShowUnit(u);
 					return;
@@ -56,13 +56,13 @@ public class MessageEntry : MonoBehaviour
 		}
 		// Only the storage-full market message is routed; other market messages do nothing on
 		// click.
-		if (m.area == Message.Area.MARKET && m.langkey == "msg_storagefull")
+		if (m.area == Message.Area.storage && m.langkey == "msg_storagefull")
 		{
 			WindowMCP.inst.ShowWindow("market");
 			return;
 		}
 		// Check if this is a contract
-		if (m.area == Message.Area.COMMERCIAL)
+		if (m.area == Message.Area.contract)
 		{
 			WindowMCP.inst.ShowWindow("opencontracts");
 			return;

@@ -66,7 +66,7 @@ public class MiscController : MonoBehaviour {
 	/// </summary>
 	public void HandleGlobalMessage( Message m ) {
 		NewspaperControl paper;
-		if (m.area==Message.Area.globalserious) paper = paperSerious; else
+		if (m.area==Message.Area.news) paper = paperSerious; else
 			return;
 		
 		// Null entries become empty strings so the localized format call always receives one

@@ -77,7 +77,7 @@ public class OEStatsController : StatsController
 	void SendAchievementMessage(string achid)
 	{
 		DateTime t = TimeController.inst.CurrentTime;
-		Message achievem = new Message (t, 1, "msg_achievementunlocked", Message.Area.newsfeed, 180);
+		Message achievem = new Message (t, 1, "msg_achievementunlocked", Message.Area.achievement, 180);
 		achievem.data = new object[]{"ach_" + achid + "_name"};
 		achievem.detail = achid;
 		GlobQueue.AddMessage (t, achievem);
@@ -134,8 +134,8 @@ public class OEStatsController : StatsController
 	public void CheckFieldAchievement(Message m, Company c)
 	{
 
-		float sum_maintenance = c.GetMaintSum( Resource.Maintenance, true, true, true );
-		float sum_safety = c.GetSum( Resource.Safety, false, true, false, true);
+		float sum_maintenance = c.GetMaintSum( Resource.maint, true, true, true );
+		float sum_safety = c.GetSum( Resource.safety, false, true, false, true);
 
 		if (c.MaintenanceCoverage >= 1.0f && sum_maintenance < 0)
 		{
@@ -155,7 +155,7 @@ public class OEStatsController : StatsController
 			}
 		}
 
-		if(m.area == Message.Area.accident)
+		if(m.area == Message.Area.machine)
 		{
 			if(m.detail == "breakdown")
 			{
@@ -167,7 +167,7 @@ public class OEStatsController : StatsController
 			}
 		}
 
-		if (m.area == Message.Area.tendering && m.detail == "completed")
+		if (m.area == Message.Area.contract && m.detail == "completed")
 		{
 			SetAchievementUnlocked("contract_1");
 			int contracts_sum = GetStatInt( "contracts_fulfilled");

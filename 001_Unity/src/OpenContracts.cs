@@ -157,7 +157,7 @@ public class OpenContracts : ContractScreen {
 	/// <param name="tp">The type of  performed action.</param>
 	void HandleOnAction(ContractView sender, ContractView.ActionType tp) {
 		WindowMCP.inst.contractview.OnAction -= HandleOnAction;
-		if (tp == ContractView.ActionType.Sell) {
+		if (tp == ContractView.ActionType.Do) {
 			// A contract whose start already lies in the past can no longer be accepted.
 			if (ccontract.Start < TimeController.inst.CurrentTime) {
 				AddContractFailed();

@@ -33,7 +33,7 @@ public class OtherOverview : CompanyWindow {
 		float load;
 		// Maintenance load comes from GetMaintSum; all other resources use GetSum, both negated
 		// into a positive load.
-		if (r == Resource.Maintenance)
+		if (r == Resource.maint)
 			load = -cc.GetMaintSum(r, true, true, false);
 		else
 			load = -cc.GetSum(r, false, true, true, true);
@@ -57,11 +57,11 @@ public class OtherOverview : CompanyWindow {
 		base.UpdateData();
 		
 		if (pdcPeople != null)
-			SetDisplay(Resource.Personnel, pdcPeople, cc.PeopleCost);
-		SetDisplay(Resource.Maintenance, pdcMaint);
-		SetDisplay(Resource.Safety, pdcSafety);
+			SetDisplay(Resource.people, pdcPeople, cc.PeopleCost);
+		SetDisplay(Resource.maint, pdcMaint);
+		SetDisplay(Resource.safety, pdcSafety);
 		if (pdcPR != null) {
-			SetDisplay(Resource.PR, pdcPR);
+			SetDisplay(Resource.opinion, pdcPR);
 			// PR load is the sum of the three opinion requirements, replacing the load set by
 			// SetDisplay, so the maximum is recomputed.
 			pdcPR.Load = cc.OpinionGovReq + cc.OpinionMarketReq + cc.OpinionPublicReq; 

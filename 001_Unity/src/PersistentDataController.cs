@@ -44,7 +44,7 @@ public class PersistentDataController {
 	/// Each -1 argument means take the stored video setting; which selects the quality level, 0
 	/// lowest, 2 and above highest.
 	/// </summary>
-	public static void ApplyQualityLevel( int which, int framerate=-1, int aa=-1, int vsync=-1, int dof=-1 ) {
+	public static void ApplyQualityLevel( int which = -1, int framerate=-1, int aa=-1, int vsync=-1, int dof=-1 ) {
 		if (which==-1) which = video.quality;
 		Application.targetFrameRate = (framerate==-1) ? video.targetframerate : framerate;
 		QualitySettings.SetQualityLevel(which);

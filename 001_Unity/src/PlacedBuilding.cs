@@ -459,7 +459,7 @@ public class PlacedBuilding : MonoBehaviour, IVisibleUnit
 	{
 		if (unit != null)
 		{
-			if (unit.CommodityID != "hq" && unit.MainProductionResource == Resource.Oil && unit is Building )
+			if (unit.CommodityID != "hq" && unit.MainProductionResource == Resource.collection && unit is Building )
 			{
 				(unit as Building).Efficiency = cs.GetEfficiencyAtPosition(pos.x, pos.z);
 			}

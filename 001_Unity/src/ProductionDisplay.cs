@@ -133,11 +133,11 @@ public class ProductionDisplay : MonoBehaviour
 	protected virtual void UpdateAnalysis()
 	{
 		// No resource means no hint; the label is hidden by UpdateIcon anyway.
-		if (res == Resource.None)
+		if (res == Resource.none)
 			return;
 		switch (res)
 		{
-			case Resource.WareHouseStorage:
+			case Resource.storage:
 				// Storage warns at 80% fill, e.g. load 40000 of cap 50000, and is critical when
 				// full.
 				if (load >= cap)
@@ -154,7 +154,7 @@ public class ProductionDisplay : MonoBehaviour
 				}
 				break;
 
-			case Resource.Logistics:
+			case Resource.logistics:
 				// Logistics warns from 75% usage on, e.g. 37500 of 50000.
 				if (load >= cap * 0.75f)
 				{
@@ -245,7 +245,7 @@ public class ProductionDisplay : MonoBehaviour
 
 	protected virtual void UpdateIcon()
 	{
-		if (res == Resource.None)
+		if (res == Resource.none)
 		{
 			if (spResIcon != null)
 				spResIcon.gameObject.SetActive(false);

@@ -57,17 +57,17 @@ public class ProductionOverview : CompanyWindow {
 		base.Start();
 		r2p = new Dictionary<Resource, ProductionDisplay>();
 		// Storage is always registered, so pdStorage must be assigned.
-		r2p.Add(Resource.Commodity, pdStorage);
+		r2p.Add(Resource.storage, pdStorage);
 		if (pdDetonation != null)
-			r2p.Add(Resource.Detonation, pdDetonation);
+			r2p.Add(Resource.detonation, pdDetonation);
 		if (pdCollection != null)
-			r2p.Add(Resource.Collection, pdCollection);
+			r2p.Add(Resource.collection, pdCollection);
 		if (pdTransport != null)
-			r2p.Add(Resource.Transport, pdTransport);
+			r2p.Add(Resource.transport, pdTransport);
 		if (pdRefinery != null)
-			r2p.Add(Resource.Refinery, pdRefinery);
+			r2p.Add(Resource.refinery, pdRefinery);
 		if (pdLogistics != null)
-			r2p.Add(Resource.Logistics, pdLogistics);
+			r2p.Add(Resource.logistics, pdLogistics);
 	}
 
 	/// <summary>
@@ -87,8 +87,8 @@ public class ProductionOverview : CompanyWindow {
 		base.SetCompany (newcomp);
 		// Collection is only present when pdCollection was assigned; otherwise this indexer
 		// throws.
-		if (r2p[Resource.Collection] is ProductionPumpDisplay) {
-			(r2p[Resource.Collection] as ProductionPumpDisplay).SetCompany(cc);
+		if (r2p[Resource.collection] is ProductionPumpDisplay) {
+			(r2p[Resource.collection] as ProductionPumpDisplay).SetCompany(cc);
 		}
 	}
 	

@@ -39,7 +39,7 @@ public class ProductionPumpDisplay : ProductionDisplay
 		{
 			// A unit counts as a pump when its first production value is Pump; every unit needs at
 			// least one.
-			if (u.ProductionValues[0].type == IndustryModel.Tool.Resource.Pump)
+			if (u.ProductionValues[0].type == IndustryModel.Tool.Resource.collection)
 			{
 				// Assign the pump
 				pumps[pumpsused++].cpump = u;

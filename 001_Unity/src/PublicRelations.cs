@@ -178,7 +178,7 @@ public class PublicRelations : CompanyWindow {
 		}
 		
 		// Points available for distribution; this also bounds each input.
-		prpoints = Mathf.RoundToInt(cc.GetSum(Resource.PR, true, true, false, true));
+		prpoints = Mathf.RoundToInt(cc.GetSum(Resource.opinion, true, true, false, true));
 		
         lblTotalPoints.text = GlobalTools.nf(prpoints);
 		actPub.niValue.SetMaxValue(prpoints);

@@ -298,7 +298,7 @@ public class RegionWindow : BaseWindow
 
     // The cost is taken before the server answers so a second buy click sees the lowered balance;
     // the reject branch below pays it back, so both paths must keep the same amount.
-    g.HQ.ModifyAccountBalance(ReportGroup.Upkeep, -cost); //substract immediately to prevent acquiring two sites at once
+    g.HQ.ModifyAccountBalance(ReportGroup.specialcost, -cost); //substract immediately to prevent acquiring two sites at once
     DormeZaNetworkManager.MyPlayer.BuySite(creg.id, csiteid[creg.id], (bool confirmed) =>
     {
       if (confirmed)
@@ -318,7 +318,7 @@ public class RegionWindow : BaseWindow
       else
       {
         //reject - Server was unable to assign the site to me - maybe already bought by other player
-        g.HQ.ModifyAccountBalance(ReportGroup.Upkeep, cost); //costs reimbursed
+        g.HQ.ModifyAccountBalance(ReportGroup.specialcost, cost); //costs reimbursed
         Dialog.Show("dialog_errorexecuting");
       }
       ShowRegion(creg.id);

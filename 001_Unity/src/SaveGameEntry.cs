@@ -1,5 +1,4 @@
 using UnityEngine;
-using IndustryModel.Setup.Concrete;
 using IndustryModel.Data;
 using IndustryModel.Tool;
 using IndustryModel.Setup;

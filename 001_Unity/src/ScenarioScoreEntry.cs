@@ -44,17 +44,17 @@ public class ScenarioScoreEntry : MonoBehaviour
     /// </summary>
     public int UpdateScore(DateTime ct)
     {
-        ScoreCalcType sct = ScoreCalcType.current;
+        ScoreCalcType sct = ScoreCalcType.ingame;
 
         if (GameOverControl.inst != null && GameOverControl.inst.gameover)
         {
             if (GameOverControl.inst.won)
             {
-                sct = ScoreCalcType.won;
+                sct = ScoreCalcType.gameoverwon;
             }
             else
             {
-                sct = ScoreCalcType.lost;
+                sct = ScoreCalcType.gameoverlost;
             }
         }
 

@@ -2,6 +2,7 @@ using System;
 using System.Xml.Serialization;
 using UnityEngine;
 using IndustryModel;
+using Scenario = IndustryModel.Scenario;
 using IndustryModel.Data;
 
 /// <summary>
@@ -85,13 +86,13 @@ public class ScenarioTargetEntry : MonoBehaviour {
 		}
 
 		switch (which.State) {
-			case Scenario.TargetState.running:
+			case Scenario.TargetState.Open:
 				SetMainState("targetstate_" + which.State, cOpen);
 				break;
-			case Scenario.TargetState.passed:
+			case Scenario.TargetState.Done:
 				SetMainState("targetstate_" + which.State, cDone);
 				break;
-			case Scenario.TargetState.failed:
+			case Scenario.TargetState.Failed:
 				SetMainState("targetstate_" + which.State, cFailed);
 				break;
 		}

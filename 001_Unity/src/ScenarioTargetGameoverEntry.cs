@@ -1,6 +1,7 @@
 using System.Xml.Serialization;
 using UnityEngine;
 using IndustryModel;
+using Scenario = IndustryModel.Scenario;
 
 /// <summary>
 /// End-of-game row that colors background and caption text by the objective's state.
@@ -35,13 +36,13 @@ public class ScenarioTargetGameoverEntry : MonoBehaviour {
 		lblCaption.SetKeyParams(which.langkey, which.langdata);
 		// Any state other than these three leaves the existing colors unchanged.
 		switch (which.State) {
-			case Scenario.TargetState.running:
+			case Scenario.TargetState.Open:
 				SetCol(cOpen, fgOpen);
 				break;
-			case Scenario.TargetState.passed:
+			case Scenario.TargetState.Done:
 				SetCol(cDone, fgDone);
 				break;
-			case Scenario.TargetState.failed:
+			case Scenario.TargetState.Failed:
 				SetCol(cFailed, fgFailed);
 				break;
 		}

@@ -1,5 +1,4 @@
 using UnityEngine;
-using KGFMapSystem;
 /// <summary>
 /// Moves a pivot transform across the ground plane and rotates it about the up axis, while the
 /// child cam transform slides along its local z to zoom.

@@ -117,9 +117,9 @@ public class TradeAccountCurves: MonoBehaviour {
         // calc timeframe
         for(int i=1; i<=12; i++) {
             if(data.ContainsKey(i)) {
-                float income = data[i].GetGroupSum(FinancialReport.ALLINCOME);
-                float expense = data[i].GetGroupSum(FinancialReport.ALLEXPENSE);
-                values.Add(new float[]{income, expense, income - expense});
+                float monthIncome = data[i].GetGroupSum(FinancialReport.ALLINCOME);
+                float monthExpense = data[i].GetGroupSum(FinancialReport.ALLEXPENSE);
+                values.Add(new float[]{monthIncome, monthExpense, monthIncome - monthExpense});
                 // values holds one entry per month from 1 upward, so values[i-1] is the month just
                 // added.
                 foreach(var f in values[i-1]) {

@@ -52,7 +52,7 @@ public class Translate : MonoBehaviour
         param[which] = val;
         OnLocalize();
     }
-    public void UpdateParams(string[] newparams)
+    public void UpdateParams(params string[] newparams)
     {
         this.param = newparams;
         this.OnLocalize();

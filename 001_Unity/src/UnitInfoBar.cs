@@ -94,7 +94,7 @@ public class UnitInfoBar : MonoBehaviour {
 			// -0.2.
 			rmod = IndustryModel.GameControl.CurrentScenario.worldmap[(cc.site as IndustryModel.Data.Site).Region].PricePerc / 100f - 1f;
 		}
-		AddStandardCalcEntries(ude, cc, IndustryModel.Tool.Resource.money, data.BasePrice,
+		AddStandardCalcEntries(ude, cc, IndustryModel.Tool.Resource.buyCost, data.BasePrice,
 			data.EffectivePrice(cc), "baseprice", rmod);
 		ude.UpdateTooltip(IndustryModel.Loca.Get("tooltip_unit_buyprice"));
 	}
@@ -116,7 +116,7 @@ public class UnitInfoBar : MonoBehaviour {
 		if (!(cc is IndustryModel.Data.MainCompany)) {
 			rmod = IndustryModel.GameControl.CurrentScenario.worldmap[(cc.site as IndustryModel.Data.Site).Region].ConstructionPerc / 100f - 1f;
 		}
-		AddStandardCalcEntries(ude, cc, IndustryModel.Tool.Resource.time, data.BaseTime,
+		AddStandardCalcEntries(ude, cc, IndustryModel.Tool.Resource.constructionTime, data.BaseTime,
 			data.EffectiveDeliveryTime(cc), "baseduration", rmod);
 		ude.UpdateTooltip(IndustryModel.Loca.Get("tooltip_unit_buyprice"));
 	}
@@ -130,7 +130,7 @@ public class UnitInfoBar : MonoBehaviour {
 		// Maint and safety are stored as negative costs; flipping the sign here lets the tooltip
 		// show positive amounts, e.g. -40 becomes 40.
 		float rv = data.Maint[IndustryModel.Tool.Resource.maint] * -1f;
-		AddStandardCalcEntries(ude, cc, IndustryModel.Tool.Resource.time, rv,
+		AddStandardCalcEntries(ude, cc, IndustryModel.Tool.Resource.constructionTime, rv,
 			rv + (rv * rmod), "basemaint", rmod, false);
 		ude.UpdateTooltip(IndustryModel.Loca.Get("tooltip_unit_maint"));
 	}
@@ -142,7 +142,7 @@ public class UnitInfoBar : MonoBehaviour {
 			rmod = IndustryModel.GameControl.CurrentScenario.worldmap[(cc.site as IndustryModel.Data.Site).Region].SafetyPerc / 100f - 1f;
 		}
 		float rv = data.Property[IndustryModel.Tool.Resource.safety] * -1f;
-		AddStandardCalcEntries(ude, cc, IndustryModel.Tool.Resource.time, rv,
+		AddStandardCalcEntries(ude, cc, IndustryModel.Tool.Resource.constructionTime, rv,
 			rv + (rv * rmod), "basesafety", rmod, false);
 		ude.UpdateTooltip(IndustryModel.Loca.Get("tooltip_unit_safety"));
 	}
@@ -172,10 +172,10 @@ public class UnitInfoBar : MonoBehaviour {
 		// is formatted by resource type and is not scaled by the company multiplier.
 		if (data.CommodityID != "hq") {
 			thenum = GlobalTools.nf(val * cc.parent.GetMultiplier(rv.type, true, cc), "N0");
-		} else if (rv.type == IndustryModel.Tool.Resource.security) {
+		} else if (rv.type == IndustryModel.Tool.Resource.safety) {
 			thenum = GlobalTools.nf(val, "+#;0;-#");
-		} else if (rv.type == IndustryModel.Tool.Resource.money ||
-		           rv.type == IndustryModel.Tool.Resource.time) {
+		} else if (rv.type == IndustryModel.Tool.Resource.buyCost ||
+		           rv.type == IndustryModel.Tool.Resource.constructionTime) {
 			thenum = GlobalTools.nf(val / 100f, "-#%");
 		} else {
 			string form = "{0:P0}";
@@ -229,7 +229,7 @@ public class UnitInfoBar : MonoBehaviour {
 			OffEntry(maint);
 		}
 		
-		if (data is IndustryModel.Unit.Building && (data as IndustryModel.Unit.Building).MainProductionResource == Resource.agriculture) {
+		if (data is IndustryModel.Unit.Building && (data as IndustryModel.Unit.Building).MainProductionResource == Resource.collection) {
 			SetEntry(efficiency, GlobalTools.nf((data as IndustryModel.Unit.Building).Efficiency, "P0"));
 		} else {
 			OffEntry(efficiency);

@@ -62,10 +62,10 @@ public class UnitListEntry : UnitListEntryBase {
 		
 		if (su.CommodityID != "hq") {
 			lblCapacity.text = GlobalTools.nf(Capacity, "N0");
-		} else if (MainRes == IndustryModel.Tool.Resource.security) {
+		} else if (MainRes == IndustryModel.Tool.Resource.safety) {
 			lblCapacity.text = GlobalTools.nf(Capacity, "+#;0;-#");
-		} else if (MainRes == IndustryModel.Tool.Resource.money ||
-		           MainRes == IndustryModel.Tool.Resource.time) {
+		} else if (MainRes == IndustryModel.Tool.Resource.buyCost ||
+		           MainRes == IndustryModel.Tool.Resource.constructionTime) {
 			lblCapacity.text = GlobalTools.nf(Capacity / 100f, "-#%;0;-#");
 		} else {
 			string form = "{0:P0}";

@@ -62,7 +62,7 @@ public class UnitOverview: UnitScreen {
     private void HandleOnAction(UnitView.ViewAction which, UnitView sender) {
         if(traderMode || DirectUnitView)
             return;
-        if(which == UnitView.ViewAction.Remove) {
+        if(which == UnitView.ViewAction.Main) {
             cunit = sender.Data;
             if(cunit is Building) {
                 // The dismantling price is negated for display, so a building's SellPrice is shown

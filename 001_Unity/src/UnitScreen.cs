@@ -79,7 +79,7 @@ public abstract class UnitScreen : CompanyWindow {
 		prodFilter = GlobalTools.ProductionValue;
 		// Index 0 is always Nothing and matches the "switch_area_all" label, so pFilt 0 means no
 		// production filter and pFilt lines up with the switch elements.
-		v.Add(Resource.Nothing);
+		v.Add(Resource.none);
 		for (int i = 0; i < prodFilter.Length; i++) {
 			if (ProductionlistentryValid(prodFilter[i])) {
 				v.Add(prodFilter[i]);
@@ -96,7 +96,7 @@ public abstract class UnitScreen : CompanyWindow {
 	}
 	
 	protected virtual bool ProductionlistentryValid(Resource r) {
-		if (r == Resource.Nothing || r == Resource.Cash) {
+		if (r == Resource.none || r == Resource.credits) {
 			return false;
 		}
 
@@ -118,7 +118,7 @@ public abstract class UnitScreen : CompanyWindow {
 			}
 		}
 
-		if (r == Resource.Machine || r == Resource.Vehicle || r == Resource.Workers) {
+		if (r == Resource.Machine || r == Resource.Vehicle || r == Resource.people) {
 			return cc is MainCompany;
 		}
 		

@@ -5,6 +5,7 @@ using IndustryModel.Unit;
 using IndustryModel.Tool;
 using IndustryModel.Data;
 using IndustryModel.Scenario;
+using IndustryModel;
 
 public class UnitTrader : UnitScreen {
 	/// <summary>

@@ -6,6 +6,7 @@ using IndustryModel.Data;
 using IndustryModel.Unit;
 using IndustryModel.Tool;
 using IndustryModel.Scenario;
+using IndustryModel;
 
 /// <summary>
 /// A compact buy screen: a fixed set of entries, new units only, and no "all" production filter.
@@ -194,14 +195,14 @@ public class UnitTraderBig : UnitScreen {
 		// When the default filter matches nothing, it switches to the first resource that a market
 		// unit mainly produces, with Cash used as the "not found" marker.
 		if (filteredUnits.Count == 0) {
-			Resource r = Resource.Cash;
+			Resource r = Resource.credits;
 			foreach (var unit in um.NewUnitMarket) {
-				if (unit.MainProductionResource != Resource.Cash && prodFilter.Contains(unit.MainProductionResource)) {
+				if (unit.MainProductionResource != Resource.credits && prodFilter.Contains(unit.MainProductionResource)) {
 					r = unit.MainProductionResource;
 					break;
 				}
 			}
-			if (r != Resource.Cash) {
+			if (r != Resource.credits) {
 				pFilt = System.Array.IndexOf(prodFilter, r);
 				msProductionType.SetCurrentValue(pFilt);
 				UpdateByFilters();

@@ -6,7 +6,6 @@ using IndustryModel.Data;
 using IndustryModel.Event;
 using IndustryModel.Tool;
 using IndustryModel.Unit;
-using IndustryModel.Company.Module;
 
 /// <summary>
 /// Panel for one production unit, either for sale or owned. Buttons raise OnAction; this class
@@ -92,10 +91,10 @@ public class UnitView : CompanyWindow {
     public override void OnBtHelp() {
 		Resource r=data.MainProductionResource;
 		string hlptopic=r.ToString();
-		// Buildings and oil share their help topic names with other pages, so those two resources
-		// are remapped.
-		if(r==Resource.blds) hlptopic="bldsafety";
-		if(r==Resource.oil) hlptopic="bldmaintenance";
+		// Safety and maintenance share their help topic names with other pages, so those two
+		// resources are remapped.
+		if(r==Resource.safety) hlptopic="bldsafety";
+		if(r==Resource.maint) hlptopic="bldmaintenance";
 		WindowMCP.inst.helpwin.ShowHelp(hlptopic);
 	}
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using IndustryModel;
-using IndustryModel.Company.Module;
 using IndustryModel.Data;
 using IndustryModel.Event;
 using IndustryModel.Tool;

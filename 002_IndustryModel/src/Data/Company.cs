@@ -1410,7 +1410,7 @@ namespace IndustryModel.Data
         }
         #endregion
         #region calc and whatif
-        public float CalculateWhatIfProduction(ResourceValue[] mods, bool includeInactive)
+        public float CalculateWhatIfProduction(ResourceValue[] mods, bool includeInactive = false)
         {
             Dictionary<Resource, float> current = new Dictionary<Resource, float>(4);
             foreach (Resource r in Comm.productionChain)

@@ -30,7 +30,9 @@ namespace IndustryModel.Data
 			PR,
 			Deco1,
 			Deco2,
-			Deco3
+			Deco3,
+			MACHINE_COUNT, WORKER_COST, TRUCK_COUNT, CASH_BUILDINGS, STORAGE_LEVEL, COMPUTER_BUILDINGS,
+			AIR_QUALITY, WATER_QUALITY, SOIL_QUALITY
 		}
 
 		public struct Obstacle

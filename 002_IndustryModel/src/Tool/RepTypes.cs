@@ -17,7 +17,8 @@ namespace IndustryModel.Tool
         credits, people, maint, safety, detonation,
         collection, transport, refinery, storage, logistics, opinion,
         opinionPub, opinionGov, opinionMarket,
-        constructionTime, buyCost, none
+        constructionTime, buyCost, none,
+        Building, Machine, Vehicle, MACHINE, WORKER, TRUCK, GOLD, COPPER, COMPUTER, ENERGY
     }
 
     /// <summary>
