@@ -552,7 +552,6 @@ namespace IndustryModel.Data
                 }
                 name = Loca.Get(this.name);
             }
-            SetPR(PRPublic, PRMarket, PRGov);
             this.loading = false;
         }
         public void CheckMapsite(Game g)
@@ -1095,6 +1094,7 @@ namespace IndustryModel.Data
             if (!game.IsTutorial)
             {
                 HandleSafety();
+                HandleBlackMarket();
             }
             HandleContracts();
             CheckTargets();
@@ -2181,7 +2181,7 @@ namespace IndustryModel.Data
                 case "breakdownend":
                     UnitActionMessage(sender, ctime, 3, "msg_unitrepaired", "breakdownend");
                     break;
-                case "repairend":
+                case "repair":
                     UnitActionMessage(sender, ctime, 3, "msg_unitrepaircomplete", "repaircomplete");
                     break;
                 case "destroy":

@@ -66,8 +66,9 @@ namespace IndustryModel.Data
 		{
 			DateTime currentTime = g.tc.CurrentTime;
 			comm = BaseGameData.inst.commodity[g.MainCommID];
+			cmprice = g.mc[comm.id].CurrentPrice;
 			// Ranges are derived from companies, so they are only recalculated when HQ has
-			// children; otherwise the defaults from the constructor stay.
+			// children; otherwise the amounts from the constructor stay.
 			if (g.HQ.children.Count > 0)
 			{
 				UpdateRanges(g.companies, g.mc[comm.id].CurrentPrice);
@@ -251,8 +252,7 @@ namespace IndustryModel.Data
 				priceRange.max = 1.05f;
 				break;
 			}
-			// cmprice is set only in UpdateRanges, so ranges must have been updated before the
-			// first generate or the price is 0.
+			// cmprice is the market price taken at the last initialisation or range update.
 			float num4 = priceRange.GetStepped() * cmprice;
 			float num5 = 0f;
 			// Low levels shift the amount down, high levels shift it up, and the outer levels

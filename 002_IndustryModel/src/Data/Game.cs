@@ -181,11 +181,10 @@ namespace IndustryModel.Data
                 HQ = CurrentCompany.parent;
             else if (CurrentCompany is MainCompany)
                 HQ = (MainCompany)CurrentCompany;
-            // CurrentCompany becomes the first child of HQ, or null when HQ has none.
+            // CurrentCompany becomes the first child of HQ. With none it stays the HQ, so that a
+            // later OnLoaded, which no longer looks for owners, still finds a current company.
             if (HQ.children.Count > 0)
                 CurrentCompany = HQ.children[0];
-            else
-                CurrentCompany = null;
         }
 
         public void OnLoaded()
@@ -265,8 +264,10 @@ namespace IndustryModel.Data
                 {
                     GlobalTools.LogInfo("Game: Adding MainCompany " + c.name + " as MC of user " + c.PlayerName);
                     // Only main companies are registered per player name; the other companies
-                    // validate their map site.
+                    // validate their map site. The PR split is fitted to the opinion points now
+                    // that all children are registered.
                     plhq.Add(c.PlayerName, c as MainCompany);
+                    c.SetPR(c.PRPublic, c.PRMarket, c.PRGov);
                 }
                 else
                 {

@@ -338,6 +338,7 @@ namespace IndustryModel.Data
 			c.name = initialName;
 			c.parent = this;
 			c.PlayerName = this.PlayerName;
+			c.AverageSalary = this.AverageSalary;
 			// OnLoaded runs before the company joins the game list and before the site records its
 			// owner.
 			c.OnLoaded(g);

@@ -1,9 +1,12 @@
 using System;
 using System.Linq;
+using System.Xml.Serialization;
 
 namespace IndustryModel.Data
 {
 	[Serializable]
+	[XmlInclude(typeof(Contract))]
+	[XmlInclude(typeof(Event.GameEvent))]
 	public class Message
 	{
 		public enum Area { machine, building, news, newsfun, manager, contract, report, pr, general, bank, safety, blackmarket, storage, gevent, achievement };

@@ -65,7 +65,7 @@ namespace IndustryModel.Event
         /// the copied value is kept.
         /// </summary>
         public virtual AbstractEffect Instantiate() {
-            var ret = new AbstractEffect();
+            var ret = (AbstractEffect)MemberwiseClone();
             CopyTo(ret);
             try {
                 ret.value = valueRange.GetStepped();

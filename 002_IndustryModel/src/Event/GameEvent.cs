@@ -312,9 +312,7 @@ namespace IndustryModel.Event
 
         private void ApplyToMainCompany(MainCompany c)
         {
-            // Works on the base event templates rather than the prepared instances in
-            // actualEffect.
-            foreach (AbstractEffect ae in be.effects)
+            foreach (AbstractEffect ae in actualEffect)
             {
                 if (ae is PermanentEffect)
                 {

@@ -108,8 +108,16 @@ namespace IndustryModel.Scenario
 		public Target[] Targets {
 			get { return CurrentScenario.target.ToArray(); }
 		}
+		// The game's own copies of the scenario's game-over targets, so that a target met in one
+		// game does not end the next game of the same scenario.
+		[XmlIgnore]
+		private Target[] gameovers;
 		public Target[] Gameovers {
-			get { return CurrentScenario.gameover.ToArray(); }
+			get {
+				if (gameovers == null)
+					gameovers = CurrentScenario.gameover.Select(t => (Target)t.Clone()).ToArray();
+				return gameovers;
+			}
 		}
 
 		// NEW TIMEOUT STUFF

@@ -246,7 +246,7 @@ namespace IndustryModel.Scenario
 		
 		public ResourceValueGT(): base()
 		{
-			res = Resource.credits;
+			res = Resource.none;
 			resource = "";
 		}
 		

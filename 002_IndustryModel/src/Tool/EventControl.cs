@@ -136,10 +136,9 @@ namespace IndustryModel.Tool
 				//Event did not meet criteria
 				return;
 			}
-			// Records the caption, while the filter in CreateRandomEvent checks the eventlist key,
-			// so both must match for the exclusion to work.
+			// Recorded by id, the eventlist key that the filter in CreateRandomEvent checks.
 			if (ge.be.unique) {
-				uniqueEventsDone.Add(ge.be.caption);
+				uniqueEventsDone.Add(ge.be.id);
 			}
 			// Non-field events go to the OnNewEvent subscriber when there is one; field events,
 			// and all events without a subscriber, are posted straight to the global message
