@@ -1,0 +1,188 @@
+// Stand-in for the Unity engine (UnityEngine): GameObject, its components, tags, layer and active state.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public sealed class GameObject : Object
+	{
+		internal readonly List<Component> m_Components = new List<Component>();
+		internal Transform m_Transform;
+		internal bool m_Active = true;
+		internal bool m_DontDestroy;
+		// A prefab asset (from Resources.Load, or a placeholder once used as a prefab): outside the scene.
+		internal bool m_IsAsset;
+		// A blank object made by the stand-in: asking it (or a clone of it) for a component adds one.
+		internal bool m_Placeholder;
+		internal GameObject m_PlaceholderSource;
+		string m_Tag = "Untagged";
+
+		public GameObject() : this("New Game Object") { }
+		public GameObject(string name) : this(name, null) { }
+		public GameObject(string name, params Type[] components)
+		{
+			this.name = name;
+			m_Transform = new Transform();
+			m_Transform.m_GameObject = this;
+			m_Components.Add(m_Transform);
+			Engine.Register(this);
+			if (components != null) foreach (Type t in components) AddComponent(t);
+		}
+
+		public GameObject gameObject { get { return this; } }
+		public Transform transform { get { return m_Transform; } }
+		public int layer { get; set; }
+		public string tag
+		{
+			get { return m_Tag; }
+			set { m_Tag = string.IsNullOrEmpty(value) ? "Untagged" : value; }
+		}
+		public bool activeSelf { get { return m_Active; } }
+		public bool activeInHierarchy
+		{
+			get
+			{
+				if (m_Destroyed) return false;
+				for (Transform t = m_Transform; t != null; t = t.m_Parent)
+				{
+					GameObject g = t.m_GameObject;
+					if (!g.m_Active) return false;
+					if (t.m_Parent == null && g.m_IsAsset) return false;
+				}
+				return true;
+			}
+		}
+		internal bool InScene { get { return !m_Destroyed && !m_Transform.root.m_GameObject.m_IsAsset; } }
+
+		public void SetActive(bool value)
+		{
+			if (m_Active == value) return;
+			m_Active = value;
+			Engine.RefreshTree(this);
+		}
+
+		// ---- Components
+		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
+		public Component AddComponent(Type type) { return Engine.AddComponent(this, type, true); }
+
+		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
+		public Component GetComponent(Type type)
+		{
+			foreach (Component c in m_Components) if (c && type.IsInstanceOfType(c)) return c;
+			return PlaceholderAdd(type);
+		}
+		public Component GetComponent(string type)
+		{
+			foreach (Component c in m_Components) if (c && (c.GetType().Name == type || c.GetType().FullName == type)) return c;
+			return null;
+		}
+		public T[] GetComponents<T>() { return Collect<T>(false, false, false).ToArray(); }
+		public Component[] GetComponents(Type type)
+		{
+			List<Component> r = new List<Component>();
+			foreach (Component c in m_Components) if (c && type.IsInstanceOfType(c)) r.Add(c);
+			return r.ToArray();
+		}
+		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
+		public T GetComponentInChildren<T>(bool includeInactive)
+		{
+			return (T)(object)GetComponentInChildren(typeof(T), includeInactive);
+		}
+		public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
+		public Component GetComponentInChildren(Type type, bool includeInactive)
+		{
+			foreach (Component c in Engine.Walk(this, includeInactive)) if (type.IsInstanceOfType(c)) return c;
+			return PlaceholderAdd(type);
+		}
+		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
+		public T[] GetComponentsInChildren<T>(bool includeInactive) { return Collect<T>(true, includeInactive, false).ToArray(); }
+		public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) { result.Clear(); result.AddRange(Collect<T>(true, includeInactive, false)); }
+		public T GetComponentInParent<T>()
+		{
+			List<T> r = Collect<T>(false, false, true);
+			return r.Count > 0 ? r[0] : default(T);
+		}
+		public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }
+		public T[] GetComponentsInParent<T>(bool includeInactive) { return Collect<T>(false, includeInactive, true).ToArray(); }
+
+		List<T> Collect<T>(bool children, bool includeInactive, bool parents)
+		{
+			List<T> r = new List<T>();
+			if (parents)
+			{
+				for (Transform t = m_Transform; t != null; t = t.m_Parent)
+					if (includeInactive || t.m_GameObject.activeInHierarchy)
+						foreach (Component c in t.m_GameObject.m_Components) if (c && c is T) r.Add((T)(object)c);
+			}
+			else if (children)
+			{
+				foreach (Component c in Engine.Walk(this, includeInactive)) if (c is T) r.Add((T)(object)c);
+			}
+			else foreach (Component c in m_Components) if (c && c is T) r.Add((T)(object)c);
+			return r;
+		}
+
+		// Placeholders (blank prefabs and inspector objects) get the component first asked of them;
+		// a clone of one records it on its source too, so later clones have it.
+		Component PlaceholderAdd(Type type)
+		{
+			if (!(m_Placeholder || m_PlaceholderSource != null) || m_Destroyed) return null;
+			if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type.GetConstructor(Type.EmptyTypes) == null) return null;
+			if (m_PlaceholderSource && m_PlaceholderSource.GetComponent(type) == null) m_PlaceholderSource.AddComponent(type);
+			return AddComponent(type);
+		}
+
+		// ---- Messages
+		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
+		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
+		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
+		public void SendMessage(string methodName, object value, SendMessageOptions options)
+		{
+			bool got = Messages.Send(this, methodName, value);
+			if (!got && options == SendMessageOptions.RequireReceiver)
+				Debug.LogError("SendMessage " + methodName + " has no receiver!");
+		}
+		public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
+		public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
+		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
+		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
+		{
+			bool got = false;
+			foreach (GameObject g in Engine.WalkObjects(this, false)) got |= Messages.Send(g, methodName, parameter);
+			if (!got && options == SendMessageOptions.RequireReceiver)
+				Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
+		}
+
+		// ---- Find (active scene objects only)
+		public static GameObject Find(string name)
+		{
+			if (name == null) return null;
+			string path = name.TrimStart('/');
+			int slash = path.IndexOf('/');
+			string first = slash < 0 ? path : path.Substring(0, slash);
+			foreach (GameObject g in Engine.Objects())
+			{
+				if (!g.activeInHierarchy) continue;
+				if (slash < 0) { if (g.name == path) return g; continue; }
+				if (g.transform.m_Parent != null && name.StartsWith("/")) continue;
+				if (g.name != first) continue;
+				Transform t = g.transform.Find(path.Substring(slash + 1));
+				if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
+			}
+			return null;
+		}
+		public static GameObject FindGameObjectWithTag(string tag)
+		{
+			foreach (GameObject g in Engine.Objects()) if (g.m_Tag == tag && g.activeInHierarchy) return g;
+			return null;
+		}
+		public static GameObject[] FindGameObjectsWithTag(string tag)
+		{
+			List<GameObject> r = new List<GameObject>();
+			foreach (GameObject g in Engine.Objects()) if (g.m_Tag == tag && g.activeInHierarchy) r.Add(g);
+			return r.ToArray();
+		}
+	}
+
+	public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
+}
