@@ -2,10 +2,9 @@ using System.Collections;
 using IndustryModel.Data;
 using UnityEngine;
 
-public class LogoGenerator : MonoBehaviour
+public class LogoGenerator : CompanyLogo
 {
 	public Camera cam;
-	public UISprite s1, s2, s3;
 
 	public Texture2D logotex;
 	RenderTexture rendertex;
@@ -29,12 +28,7 @@ public class LogoGenerator : MonoBehaviour
 
 	public void UpdateCompanyLogo (Logo l)
 	{
-		s1.spriteName = l.part1;
-		s2.spriteName = l.part2;
-		s3.spriteName = l.part3;
-		s1.color = CompanyData.cols [l.part1col];
-		s2.color = CompanyData.cols [l.part2col];
-		s3.color = CompanyData.cols [l.part3col];
+		SetLogo (l);
 
 		StartCoroutine (DoRender ());
 	}

@@ -349,6 +349,7 @@ public class MCP: MonoBehaviour
 				DormeZaNetworkManager.inst.StopClient();
 			}
 			Destroy(DormeZaNetworkManager.inst.gameObject);
+			NetworkTools.manager=null;
 			GlobalTools.LogInfo("MCP.LoadMainMenu destroyed stopped Networking and destroyed manager");
 		}
 		Application.LoadLevel("mainmenu");

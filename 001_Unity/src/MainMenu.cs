@@ -79,9 +79,7 @@ public class MainMenu : MonoBehaviour, IWindowMCP
 
 		if (backgroundImageList != null && backgroundImageList.Length > 0)
 		{
-			// Random.Range with ints excludes the upper bound, so the last list entry is never
-			// picked. A list with one entry still gives index 0.
-			bg.mainTexture = Resources.Load <Texture2D> (backgroundImageList[UnityEngine.Random.Range (0, backgroundImageList.Length - 1)]);
+			bg.mainTexture = Resources.Load <Texture2D> (backgroundImageList[UnityEngine.Random.Range (0, backgroundImageList.Length)]);
 		}
 
 		mms.InitScenarios ();

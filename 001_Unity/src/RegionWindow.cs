@@ -105,7 +105,7 @@ public class RegionWindow : BaseWindow
     }
   }
 
-  //to use with GamePlayer.ResultCallback
+  //also called by GamePlayer when the server confirms a player's start position
   public void ConfirmOwnSite(String region, int siteid, String plname = "")
   {
     Company c = GameControl.inst.SetStartingPosition(region, siteid, plname);

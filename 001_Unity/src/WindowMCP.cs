@@ -204,7 +204,7 @@ public class WindowMCP : MonoBehaviour, IWindowMCP {
 		if(which=="viewfield") {
 			// With a single field, go straight to it instead of showing the field list.
 			if(IndustryModel.GameControl.inst.game.HQ.children.Count==1) {
-				MCP.i.SetCurrentCompany(SceneManager._i.cscene.cc, true);
+				MCP.i.SetCurrentCompany(IndustryModel.GameControl.inst.game.HQ.children[0], true);
 			} else {
 				ShowWindow("fieldoverview");
 			}
