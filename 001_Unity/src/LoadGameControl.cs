@@ -10,7 +10,8 @@ using UnityEngine;
 /// <summary>
 /// Carries the game to start into the "mainui" scene, where MCP finds it by the tag "LGC". There
 /// DoLoad loads the game file (a leading [GDD] stands for the data folder) or takes the game
-/// prepared in memory, behind the loading screen, and raises OnFinalize; then the object goes.
+/// prepared in memory, and the current company's scene, behind the loading screen, and raises
+/// OnFinalize; then the object goes.
 /// </summary>
 public class LoadGameControl : MonoBehaviour
 {
@@ -57,6 +58,18 @@ public class LoadGameControl : MonoBehaviour
 				GameControl.inst.Load(new MemoryStream(rawGame), true, scenarioID);
 			else
 				GameControl.inst.Load(filename.Replace("[GDD]", GlobalTools.DataDir), true, scenarioID);
+		}
+		// The current company's scene, which SceneManager waits for: the HQ beside the UI, a field
+		// in place of the loaded scenes.
+		Company cc = GameControl.inst.game.CurrentCompany;
+		if(cc != null)
+		{
+			AsyncOperation op = cc is MainCompany ? Application.LoadLevelAdditiveAsync("oil_hq") : Application.LoadLevelAsync(cc.site.Scene);
+			while(!op.isDone)
+			{
+				Loading.Progress = op.progress;
+				yield return null;
+			}
 		}
 		Loading.Progress = 1f;
 		yield return new WaitForEndOfFrame();

@@ -45,10 +45,11 @@ public class Translate : MonoBehaviour
 
     private string clang = string.Empty;
     /// <summary>
-    /// The index must already exist in param, since the array is never grown here.
+    /// The array grows to hold the index.
     /// </summary>
     public void UpdateSingleParam(int which, string val)
     {
+        if (param.Length <= which) System.Array.Resize(ref param, which + 1);
         param[which] = val;
         OnLocalize();
     }

@@ -63,6 +63,17 @@ public class UICamera : MonoBehaviour
 		}
 	}
 
+	// Stand-in only (Engine.Reset): NGUI's statics back to their start.
+	internal static void ResetState()
+	{
+		list.Clear(); UIRoot.list.Clear(); UIKeyNavigation.list.Clear();
+		currentScheme = ControlScheme.Mouse; ignoreControllerInput = false; currentTouchID = -1;
+		onScreenResize = null; onMouseMove = null; GetAxis = Input.GetAxis;
+		s_Hovered = s_Selected = null; s_LastFrame = -1;
+		UIButton.current = null; UIToggle.current = null; UIProgressBar.current = null; UIInput.current = null;
+		UIInput.selection = null; UIEventTrigger.current = null; UITweener.current = null;
+	}
+
 	// A text input has the keyboard.
 	public static bool inputHasFocus { get { return UIInput.selection != null; } }
 

@@ -8,9 +8,11 @@ namespace UnityEngine
 	{
 		internal GameObject m_GameObject;
 		// Engine bookkeeping: waiting for the end of a construction batch; inspector fields still to fill;
-		// the component whose inspector field made this one (guards the fill against endless recursion).
+		// the component whose inspector field made this one (guards the fill against endless recursion);
+		// fields the scene builder left unset (Engine.LeaveUnset).
 		internal bool m_Pending, m_WantsFill;
 		internal Component m_FillOwner;
+		internal string[] m_Unset;
 
 		public GameObject gameObject { get { return m_GameObject; } }
 		public Transform transform { get { return m_GameObject != null ? m_GameObject.m_Transform : null; } }

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine): the engine loop. `Engine` is the stand-in's own control
 // surface (no Unity type). The player program and tests: set Application.dataPath and SceneBuilder,
 // load a scene with Application.LoadLevel (at once outside a frame), then Frame/RunFrames/RunSeconds;
+// LeaveUnset for inspector fields that a scene leaves empty (the fill skips them);
 // input through Input.PressKey/HoldKey/PressMouseButton/SetMousePosition/Scroll/SetAxis/TypeText
 // (felt in the next frame); PlayerPrefs.FilePath for the prefs file; Reset between tests (keeps
 // SceneBuilder, FrameTime, Application.dataPath and PlayerPrefs.FilePath; prefs are read again).
@@ -19,13 +20,18 @@ namespace UnityEngine
 		// Awake/OnEnable run for all new objects, and Start before their first Update.
 		public static Action<string> SceneBuilder;
 
+		// For the scene builder: these inspector fields of the component stay unset (the scene leaves them
+		// empty; the code sets them at run time), see Inspector in Serialization.cs.
+		public static void LeaveUnset(Component c, params string[] fields) { c.m_Unset = fields; }
+
 		// Set by Application.Quit (unless OnApplicationQuit cancelled it).
 		public static bool QuitRequested { get; internal set; }
 
 		public static void RunFrames(int frames) { for (int i = 0; i < frames; i++) Frame(); }
 		public static void RunSeconds(float seconds) { RunFrames(Mathf.Max(1, Mathf.CeilToInt(seconds / FrameTime - 1e-4f))); }
 
-		// Destroys all objects (no messages), clears the engine's statics, time back to 0.
+		// Destroys all objects (no messages), clears the engine's statics (and NGUI's and cInput's),
+		// time back to 0.
 		public static void Reset()
 		{
 			foreach (GameObject g in s_Objects)
@@ -52,6 +58,9 @@ namespace UnityEngine
 			Cursor.ResetState();
 			Random.InitState(0);
 			Networking.NetworkManager.ResetState();
+			// The other stand-ins' statics: NGUI's and cInput's.
+			UICamera.ResetState();
+			cInput.ResetState();
 		}
 
 		// ---- One frame: Start, FixedUpdate, Update, network messages, coroutines, async loads, LateUpdate,

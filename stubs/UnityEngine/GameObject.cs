@@ -95,7 +95,13 @@ namespace UnityEngine
 			return PlaceholderAdd(type);
 		}
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive) { return Collect<T>(true, includeInactive, false).ToArray(); }
+		public T[] GetComponentsInChildren<T>(bool includeInactive)
+		{
+			List<T> r = Collect<T>(true, includeInactive, false);
+			Component added = r.Count == 0 ? PlaceholderAdd(typeof(T)) : null;
+			if (added != null) r.Add((T)(object)added);
+			return r.ToArray();
+		}
 		public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) { result.Clear(); result.AddRange(Collect<T>(true, includeInactive, false)); }
 		public T GetComponentInParent<T>()
 		{
@@ -122,7 +128,8 @@ namespace UnityEngine
 			return r;
 		}
 
-		// Placeholders (blank prefabs and inspector objects) get the component first asked of them;
+		// Placeholders (blank prefabs and inspector objects) get the component first asked of them
+		// (GetComponent, GetComponentInChildren, or GetComponentsInChildren finding none);
 		// a clone of one records it on its source too, so later clones have it.
 		Component PlaceholderAdd(Type type)
 		{

@@ -178,18 +178,24 @@ namespace UnityEngine
 	// Inspector references a loaded scene would have set, filled when a component is added (for a
 	// scene's objects: after the scene builder returns; clones are copied, not filled). Rule, for each
 	// serialized field (public or [SerializeField], not [NonSerialized], not static; [HideInInspector]
-	// counts) declared in a game script (not in a stand-in) whose value is null:
-	//  - string: ""; array: empty; List<T>: empty; [Serializable] plain class: a new instance (its
-	//    strings, arrays and lists filled alike, two levels deep).
-	//  - Component type T: a shared instance if the loaded objects hold one: when T or a base of T is
-	//    named ...Window, ...Control, ...Controller or ...Manager, the first such component (active or
-	//    not); else, when T is a game type, the only one if exactly one exists. Otherwise a child
-	//    GameObject named after the field, with a T (its own fields filled alike, at most 4 levels,
-	//    never a type already on that chain). A component is never given itself; objects this fill
-	//    makes are not candidates for sharing.
+	// counts) declared in a game script (not in a stand-in) whose value is null, unless the scene
+	// builder left it unset (Engine.LeaveUnset: the scene leaves it empty, the code sets it at run time):
+	//  - string: ""; array: empty; List<T>: empty; [Serializable] plain class: a new instance;
+	//    [Serializable] struct: the value it has; their fields filled alike, two levels deep.
+	//  - Component type T: none for a field typed exactly Component, Behaviour or MonoBehaviour (any
+	//    component would do, the scene's own choice is unknown) or for a NetworkBehaviour (spawned by
+	//    the network, never a scene child). Else a shared instance if the loaded objects hold one:
+	//    when T or a base of T is named ...Window, ...Control, ...Controller or ...Manager, the first
+	//    such component (active or not); else, when T is a game type, the only component of exactly
+	//    that type, if there is just one. Otherwise a child GameObject named after the field, with a
+	//    T (its own fields filled alike, at most 4 levels, never a type already on that chain). A
+	//    component is never given itself; objects this fill makes are not candidates for sharing.
 	//  - GameObject: a child GameObject named after the field (used as a prefab by Instantiate, it
 	//    leaves the scene and becomes a prefab asset).
 	//  - other engine objects (Texture2D, Material, AudioClip ...): a blank one.
+	// A component with a GameObject field named `win` or `window` is a window: the objects made for
+	// its other fields are children of that window object (as a window's widgets are in a scene), so
+	// hiding the window hides them.
 	// Objects this fill makes are placeholders: asking one (or a clone of it) for a component it lacks
 	// adds that component (to the clone's placeholder too, so later clones have it).
 	internal static class Inspector
@@ -201,56 +207,81 @@ namespace UnityEngine
 		{
 			int depth = 0;
 			for (Component o = c.m_FillOwner; o != null; o = o.m_FillOwner) depth++;
-			foreach (FieldInfo f in Serialized.Fields(c.GetType()))
-			{
-				if (f.DeclaringType.Assembly == Serialized.StandIns) continue;
-				object v = f.GetValue(c);
-				if (v is Object ? (bool)(Object)v : v != null) continue;
-				object n = Make(f.FieldType, f.Name, c, depth, 0);
-				if (n != null) f.SetValue(c, n);
-			}
+			Transform under = c.transform;
+			FieldInfo[] fields = Serialized.Fields(c.GetType());
+			foreach (FieldInfo f in fields)
+				if (f.FieldType == typeof(GameObject) && (f.Name == "win" || f.Name == "window") && f.DeclaringType.Assembly != Serialized.StandIns)
+				{
+					FillField(c, f, c, under, depth);
+					GameObject w = f.GetValue(c) as GameObject;
+					if (w) under = w.transform;
+				}
+			foreach (FieldInfo f in fields)
+				if (f.DeclaringType.Assembly != Serialized.StandIns) FillField(c, f, c, under, depth);
 		}
 
-		static object Make(Type t, string fieldName, Component owner, int depth, int plainDepth)
+		static void FillField(object target, FieldInfo f, Component owner, Transform under, int depth)
+		{
+			if (owner.m_Unset != null && ReferenceEquals(target, owner) && Array.IndexOf(owner.m_Unset, f.Name) >= 0) return;
+			object v = f.GetValue(target);
+			if (IsPlainStruct(f.FieldType)) { f.SetValue(target, FillPlain(v, owner, under, depth, 0)); return; }
+			if (v is Object ? (bool)(Object)v : v != null) return;
+			object n = Make(f.FieldType, f.Name, owner, under, depth, 0);
+			if (n != null) f.SetValue(target, n);
+		}
+
+		static bool IsPlainStruct(Type t)
+		{
+			return t.IsValueType && !t.IsPrimitive && !t.IsEnum && t.IsSerializable && t.Assembly != Serialized.StandIns
+				&& t.Assembly != typeof(object).Assembly && (t.Namespace == null || !t.Namespace.StartsWith("System"));
+		}
+
+		static object FillPlain(object p, Component owner, Transform under, int depth, int plainDepth)
+		{
+			if (plainDepth >= 2) return p;
+			foreach (FieldInfo f in Serialized.Fields(p.GetType()))
+			{
+				object v = f.GetValue(p);
+				if (IsPlainStruct(f.FieldType)) { f.SetValue(p, FillPlain(v, owner, under, depth, plainDepth + 1)); continue; }
+				if (v is Object ? (bool)(Object)v : v != null) continue;
+				object n = Make(f.FieldType, f.Name, owner, under, depth, plainDepth + 1);
+				if (n != null) f.SetValue(p, n);
+			}
+			return p;
+		}
+
+		static object Make(Type t, string fieldName, Component owner, Transform under, int depth, int plainDepth)
 		{
 			if (t == typeof(string)) return "";
 			if (t.IsArray) return t.GetArrayRank() == 1 ? Array.CreateInstance(t.GetElementType(), 0) : null;
 			if (Serialized.IsList(t)) return Activator.CreateInstance(t);
-			if (t == typeof(GameObject)) return depth < MaxDepth ? Child(owner, fieldName).gameObject : null;
+			if (t == typeof(GameObject)) return depth < MaxDepth ? Child(under, fieldName).gameObject : null;
 			if (typeof(Component).IsAssignableFrom(t))
 			{
+				if (t == typeof(Component) || t == typeof(Behaviour) || t == typeof(MonoBehaviour) || typeof(Networking.NetworkBehaviour).IsAssignableFrom(t)) return null;
 				Component shared = Shared(t, owner);
 				if (shared != null) return shared;
 				if (depth >= MaxDepth) return null;
-				if (t == typeof(Transform)) return Child(owner, fieldName).transform;
+				if (t == typeof(Transform)) return Child(under, fieldName).transform;
 				if (t.IsAbstract || t.GetConstructor(Type.EmptyTypes) == null) return null;
 				for (Component o = owner; o != null; o = o.m_FillOwner) if (o.GetType() == t) return null;
-				GameObject g = Child(owner, fieldName);
+				GameObject g = Child(under, fieldName);
 				Component n = g.AddComponent(t);
 				if (n != null) n.m_FillOwner = owner;
 				return n;
 			}
 			if (typeof(Object).IsAssignableFrom(t)) return Resources.Blank(t, fieldName);
 			if (Serialized.IsPlainSerializable(t) && plainDepth < 2 && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
-			{
-				object p = Activator.CreateInstance(t, true);
-				foreach (FieldInfo f in Serialized.Fields(t))
-					if (f.GetValue(p) == null && !typeof(Object).IsAssignableFrom(f.FieldType))
-					{
-						object n = Make(f.FieldType, f.Name, owner, depth, plainDepth + 1);
-						if (n != null) f.SetValue(p, n);
-					}
-				return p;
-			}
+				return FillPlain(Activator.CreateInstance(t, true), owner, under, depth, plainDepth);
 			return null;
 		}
 
-		static GameObject Child(Component owner, string name)
+		static GameObject Child(Transform parent, string name)
 		{
 			GameObject g = new GameObject(name);
 			g.m_Placeholder = true;
-			g.layer = owner.gameObject.layer;
-			g.m_Transform.SetParent(owner.transform, false);
+			g.layer = parent.gameObject.layer;
+			g.m_Transform.SetParent(parent, false);
 			return g;
 		}
 
@@ -274,6 +305,7 @@ namespace UnityEngine
 				Component c = (Component)o;
 				if (c == owner || IsPlaceholderTree(c.gameObject)) continue;
 				if (named) return c;
+				if (c.GetType() != t) continue;
 				found = c;
 				count++;
 			}

@@ -115,6 +115,13 @@ public static class cInput
 		s_Axes[name] = new Axis { negative = negativeAction, positive = positiveAction, sensitivity = sensitivity };
 	}
 
+	// Stand-in only (Engine.Reset): no actions, axes or modifiers.
+	internal static void ResetState()
+	{
+		s_Actions.Clear(); s_Axes.Clear(); s_Modifiers.Clear(); s_AxisStates.Clear();
+		s_Changing = null; s_Scanner = null;
+	}
+
 	// Keys that may be combined with others; kept, no binding here uses a combination.
 	public static void AddModifier(string modifierKey) { if (!s_Modifiers.Contains(modifierKey)) s_Modifiers.Add(modifierKey); }
 

@@ -201,7 +201,7 @@ namespace UnityEngine.Networking
 		static AsyncOperation s_LoadingScene;
 
 		public string networkAddress = "localhost";
-		public bool dontDestroyOnLoad;
+		public bool dontDestroyOnLoad = true;
 		public bool autoCreatePlayer = true;
 		public GameObject playerPrefab;
 		public NetworkClient client;

@@ -1,0 +1,144 @@
+using System;
+using System.IO;
+using System.Linq;
+using IndustryModel;
+using IndustryModel.Data;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// The start: the main menu and the ways into a game.
+	/// </summary>
+	public class MenuTests
+	{
+		[Fact]
+		public void MainMenuShowsScenariosAndContinueOnlyWithASave()
+		{
+			Assert.Contains("btContinue [button disabled]", Play.Start());
+			string tiles = Play.Run("click btCarreer", "show");
+			Assert.Contains("01_tutorial [button]", tiles);
+			Assert.Contains("lblName \"Texas Tea\"", tiles);
+			Assert.Contains("btStart [button disabled]", tiles);
+			Assert.Contains("btStart [button]", Play.Run("click 02_career01", "show"));
+
+			Play.Save("career01", "mine", DateTime.Now);
+			Play.Start(restart: true);
+			Assert.Contains("btContinue [button]", Play.Show());
+		}
+
+		[Fact]
+		public void FreeGameStartsOnTheMapAndRunsFromTheChosenField()
+		{
+			Play.Start();
+			string win = Play.Run("click btStart", "click msSetupBank/btNext", "click msGoalGametime/btNext", "show");
+			Assert.Contains("msSetupBank [switch 1/3]", win);
+			Assert.Contains("label \"Normal\"", win);
+			Assert.Contains("label \"5 years\"", win);
+			Play.Run("click btCreate", "wait 1");
+			Assert.Equal("mainui", Application.loadedLevelName);
+			Assert.True(Play.Game.IsFreeGame && MCP.i.FreegameStartmode);
+			Assert.Equal(-500000f, Play.Game.scenario.CurrentScenario.AccountBankShutdown);
+			Assert.Contains("freegame_sctarget_survive", Play.Game.scenario.CurrentScenario.target.Select(t => t.langkey));
+			Assert.Contains("am_texas [button]", Play.Show());
+
+			Assert.Contains("btStartPos [button]", Play.Run("click am_texas", "show"));
+			Play.Run("click btStartPos", "wait 5");
+			Company field = Play.Game.HQ.children.Single();
+			Assert.Same(field, Play.Game.CurrentCompany);
+			Assert.Equal(field.site.Scene, Application.loadedLevelName);
+			Assert.False(MCP.i.FreegameStartmode);
+			DateTime day = Play.Game.tc.CurrentTime;
+			Play.Run("key Alpha1", "wait 5");
+			Assert.True(Play.Game.tc.CurrentTime > day.AddHours(5));
+			Assert.Contains("menu_market [button]", Play.Show());
+		}
+
+		[Fact]
+		public void CareerScenarioLoadsItsStartFileAndShowsItsGoals()
+		{
+			Play.Start();
+			Play.Run("click btCarreer", "click 02_career01", "click btStart", "wait 2");
+			Assert.Equal("career01", Play.Game.scenario.CurrentScenario.id);
+			Assert.Equal("Player", Play.Game.CurrentPlayer.name);
+			Play.Run("click am_texas", "click btStartPos", "wait 5", "click menu_scenario");
+			string goals = Play.Show();
+			Assert.Contains("headline \"Texas Tea\"", goals);
+			Assert.Contains("lblCaption \"Reach a balance of 8,000,000 credits\"", goals);
+			Assert.Contains("lblCaption \"Own 2 fields\"", goals);
+		}
+
+		[Fact]
+		public void TutorialStartsItsSteps()
+		{
+			Play.Start();
+			Play.Run("click btCarreer", "click 01_tutorial", "click btStart", "wait 5");
+			Assert.True(Play.Game.IsTutorial && TutorialControl.tutorialActive);
+			Assert.Equal("oil_desert_01", Application.loadedLevelName);
+			Assert.Contains("Welcome to your first oil field!", Play.Show());
+			string next = Play.Run("click btBackground", "show");
+			Assert.Contains("First find the oil", next);
+			Assert.DoesNotContain("Welcome", next);
+		}
+
+		[Fact]
+		public void ContinueLoadsTheNewestSaveLoadListsThemDeleteAsks()
+		{
+			Play.Start();
+			Play.Save("career01", "older", DateTime.Now.AddDays(-1));
+			string newer = Play.Save("tutorial", "newer", DateTime.Now);
+			Play.Start(restart: true);
+			Play.Run("click btContinue", "wait 5");
+			Assert.Equal("newer", Play.Game.caption);
+			Assert.Equal("oil_desert_01", Application.loadedLevelName);
+
+			Play.Start(restart: true);
+			string list = Play.Run("click btLoad", "show");
+			Assert.Contains("lblCaption \"newer\"", list);
+			Assert.Contains("lblCaption \"older\"", list);
+			Play.Run("click SaveGame 001", "click btAction", "wait 2");
+			Assert.Equal("older", Play.Game.caption);
+
+			Play.Start(restart: true);
+			Assert.Contains("lblText \"Delete this save?\"", Play.Run("click btLoad", "click btDelete", "show"));
+			Assert.True(File.Exists(newer));
+			Assert.DoesNotContain("lblCaption \"newer\"", Play.Run("click bt1", "show"));
+			Assert.False(File.Exists(newer));
+		}
+
+		[Fact]
+		public void SettingsAreAppliedAndKeptAcrossARestart()
+		{
+			Play.Start();
+			Play.Run("click btSettings", "click msVolOverall/btPrev", "click msVidQuality/btPrev", "click msGenNormalspeed/btNext",
+				"click keyentry_01/btMain", "key F5", "click btOk");
+			Assert.Equal(0.9f, DarkTonic.MasterAudio.MasterAudio.MasterVolumeLevel, 3);
+			Assert.Equal(2, QualitySettings.GetQualityLevel());
+			Assert.Equal("F5", cInput.GetText("ToggleGamespeed", 1));
+
+			Play.Start(restart: true);
+			Assert.Equal(0.9f, DarkTonic.MasterAudio.MasterAudio.MasterVolumeLevel, 3);
+			Assert.Equal(2, PersistentDataController.video.quality);
+			string win = Play.Run("click btSettings", "show");
+			Assert.Contains("msVolOverall [switch 9/11]", win);
+			Assert.Contains("label \"3 h/s\"", win);
+			Assert.Contains("label \"English\"", win);
+			Assert.Contains("lblMain \"F5\"", win);
+		}
+
+		[Fact]
+		public void CreditsRunAndQuitAsksFirst()
+		{
+			Play.Start();
+			Assert.Contains("Thanks for playing!", Play.Run("click btCredits", "show"));
+			Assert.Contains("btCredits [button]", Play.Run("wait 30", "show"));
+
+			Play.Run("click btCarreer", "click 02_career01", "click btStart", "wait 2", "quit");
+			Assert.False(Engine.QuitRequested);
+			Assert.Contains("lblText \"Quit the game?\"", Play.Show());
+			Play.Run("click bt0");
+			Assert.DoesNotContain("Quit the game?", Play.Show());
+		}
+	}
+}

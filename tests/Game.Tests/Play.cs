@@ -1,0 +1,92 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using IndustryModel;
+using IndustryModel.Tool;
+using OilPlayer;
+using UnityEngine;
+using Xunit;
+
+// The engine, GameControl and the game's statics are process wide.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// Drives the game as the player does: start, commands, show. HOME and PlayerPrefs live in a temp
+	/// folder; an exception logged by the engine fails the test.
+	/// </summary>
+	static class Play
+	{
+		static readonly string Unity = FindUnity();
+		static readonly string Temp = Path.Combine(Path.GetTempPath(), "oilgame-play-" + Guid.NewGuid().ToString("N"));
+		static readonly List<string> Exceptions = new List<string>();
+		public static string Home;
+
+		public static string Saves { get { return MCP.GetPersonalPath("save"); } }
+		public static IndustryModel.Data.Game Game { get { return GameControl.inst.game; } }
+
+		static string FindUnity()
+		{
+			var d = new DirectoryInfo(AppContext.BaseDirectory);
+			while (!Directory.Exists(Path.Combine(d.FullName, "001_Unity", "_gamedata"))) d = d.Parent;
+			return Path.Combine(d.FullName, "001_Unity");
+		}
+
+		/// <summary>
+		/// A fresh start in a new temp home, or, with restart, a new run in the same home; gives what
+		/// show prints then.
+		/// </summary>
+		public static string Start(bool restart = false)
+		{
+			if (!restart)
+			{
+				if (!Directory.Exists(Temp)) AppDomain.CurrentDomain.ProcessExit += (o, e) => Directory.Delete(Temp, true);
+				Home = Path.Combine(Temp, Guid.NewGuid().ToString("N"));
+				Directory.CreateDirectory(Path.Combine(Home, "Documents"));
+				Environment.SetEnvironmentVariable("HOME", Home);
+				PlayerPrefs.FilePath = Path.Combine(Home, "playerprefs.txt");
+			}
+			// What a new process would start with.
+			GameControl.inst.game = null;
+			PersistentDataController.soundset = null;
+			SceneManager.loading = true;
+			Exceptions.Clear();
+			Host.Start(Unity, (text, stack, type) => { if (type == LogType.Exception) Exceptions.Add(text + "\n" + stack); });
+			return Show();
+		}
+
+		/// <summary>
+		/// Runs the commands (each must find what it names); returns what show prints.
+		/// </summary>
+		public static string Run(params string[] commands)
+		{
+			string r = "";
+			foreach (string c in commands)
+			{
+				string o = Host.Run(c);
+				Assert.True(c == "show" || o == "", o);
+				r += o;
+			}
+			Assert.Empty(Exceptions);
+			return r;
+		}
+
+		public static string Show() { return Run("show"); }
+
+		/// <summary>
+		/// A save of a start file in the personal save folder, written at that time.
+		/// </summary>
+		public static string Save(string scenario, string caption, DateTime written)
+		{
+			GameControl.inst.Load(IndustryModel.Setup.BaseGameData.inst.scenario[scenario].GameFile.Replace("[GDD]", GlobalTools.DataDir));
+			Game.IsScenarioStart = false;
+			Directory.CreateDirectory(Saves);
+			string path = Path.Combine(Saves, caption + ".igame");
+			GameControl.inst.Save(path, caption);
+			File.SetLastWriteTime(path, written);
+			GameControl.inst.game = null;
+			return path;
+		}
+	}
+}
