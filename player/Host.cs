@@ -52,6 +52,15 @@ namespace OilPlayer
 					return "";
 				case "key":
 					KeyCode key;
+					// A pad's axis pushed one way, named as cInput names it ("Joy1 Axis 10+").
+					if (arg.StartsWith("Joy") && arg.Contains(" Axis ") && (arg.EndsWith("+") || arg.EndsWith("-")))
+					{
+						string axis = arg.Substring(0, arg.Length - 1);
+						Input.SetAxis(axis, arg.EndsWith("+") ? 1f : -1f);
+						Engine.Frame();
+						Input.SetAxis(axis, 0f);
+						return "";
+					}
 					if (!Enum.TryParse(arg, true, out key)) return "no key " + arg + "\n";
 					Input.PressKey(key);
 					Engine.Frame();
@@ -96,7 +105,7 @@ namespace OilPlayer
 		}
 
 		/// <summary>
-		/// The active UI: each active object with a label, button, toggle, input or switch, under its
+		/// The active UI: each active object with a label, button, toggle, input, switch or bar, under its
 		/// ancestors, indented by depth, with its text and state. Hidden panels (alpha 0) are left out.
 		/// </summary>
 		public static string Show()
@@ -131,6 +140,8 @@ namespace OilPlayer
 			if (tg != null) r += " [toggle " + (tg.value ? "on" : "off") + "]";
 			UIButton bt = Get<UIButton>(go);
 			if (bt != null) r += bt.isEnabled ? " [button]" : " [button disabled]";
+			UIProgressBar bar = Get<UIProgressBar>(go);
+			if (bar != null && bar.alpha > 0f) r += " [bar " + bar.value.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) + "]";
 			UILabel lb = Get<UILabel>(go);
 			if (lb != null) r += " \"" + lb.text.Replace("\n", "\\n") + "\"";
 			return r.Length > 0 ? r : null;

@@ -1,5 +1,8 @@
 using System;
+using IndustryModel.Report;
+using IndustryModel.Tool;
 using UnityEngine;
+using UnityEngine.Networking;
 
 namespace OilPlayer
 {
@@ -37,18 +40,62 @@ namespace OilPlayer
 			Dialogs();
 			MainMenu mm = Root("MainMenu", typeof(MainMenu)).GetComponent<MainMenu>();
 			mm.pLoading = Loading();
-			Root("MainMenuScenario", typeof(MainMenuScenario));
+			MainMenuScenario mms = Root("MainMenuScenario", typeof(MainMenuScenario)).GetComponent<MainMenuScenario>();
+			mms.win = Child(mms.gameObject, "win");
+			mms.choicePrefab = ScoreLabel(Resources.Load<ScenarioChoice>("ScenarioChoice"));
+			mms.currentScenario = ScoreLabel(Child(mms.win, "currentScenario", typeof(ScenarioChoice), typeof(UIButton)).GetComponent<ScenarioChoice>());
 			Settings();
-			SaveLoadWindow sl = Root("SaveLoadWindow", typeof(SaveLoadWindow)).GetComponent<SaveLoadWindow>();
-			sl.win = Child(sl.gameObject, "win");
-			sl.saveRow = Child(sl.win, "saveRow");
-			sl.inpName = Child(sl.saveRow, "inpName", typeof(UIInput), typeof(BoxCollider)).GetComponent<UIInput>();
+			SaveLoad();
 			CreditsControl cc = Root("CreditsControl", typeof(CreditsControl)).GetComponent<CreditsControl>();
 			cc.win = Child(cc.gameObject, "win");
 			cc.content = Child(cc.win, "content", typeof(UILabel), typeof(Translate)).GetComponent<UILabel>();
 			cc.content.GetComponent<Translate>().langkey = "credits_text";
 			FreeGame();
-			Root("NetworkCreateWindow", typeof(NetworkCreateWindow));
+			Lobby();
+		}
+
+		// The network lobby: host or join on one panel; the players, the host's setup and the chat on
+		// the other. The network manager spawns the lobby prefab for each player.
+		static void Lobby()
+		{
+			NetworkCreateWindow nw = Root("NetworkCreateWindow", typeof(NetworkCreateWindow)).GetComponent<NetworkCreateWindow>();
+			nw.win = Child(nw.gameObject, "win");
+			nw.connectPanel = Child(nw.win, "connectPanel");
+			nw.inpName = Widget<UIInput>(nw.connectPanel, "inpName");
+			nw.inpAddress = Widget<UIInput>(nw.connectPanel, "inpAddress");
+			nw.btHost = Widget<UIButton>(nw.connectPanel, "btHost");
+			nw.btJoin = Widget<UIButton>(nw.connectPanel, "btJoin");
+			GameObject lp = nw.lobbyPanel = Child(nw.win, "lobbyPanel");
+			nw.lblPlayers = Widget<UILabel>(lp, "lblPlayers");
+			nw.btReady = Widget<UIButton>(lp, "btReady");
+			nw.btStart = Widget<UIButton>(lp, "btStart");
+			nw.btLeave = Widget<UIButton>(lp, "btLeave");
+			nw.btKick = new UIButton[4];
+			for (int i = 0; i < nw.btKick.Length; i++) nw.btKick[i] = Widget<UIButton>(lp, "btKick" + i);
+			nw.setup = SetupSwitches(lp);
+			nw.goals.msGoalAccount = Switch(lp, "msGoalAccount");
+			nw.goals.msGoalStorage = Switch(lp, "msGoalStorage");
+			nw.goals.msGoalGametime = Switch(lp, "msGoalGametime");
+			nw.goals.msGoalFields = Switch(lp, "msGoalFields");
+			nw.goals.msGoalRegions = Switch(lp, "msGoalRegions");
+			nw.chattbl = Widget<UITable>(lp, "chattbl");
+			nw.chatInput = Widget<UIInput>(lp, "chatInput");
+			nw.btSendMessage = Widget<UIButton>(lp, "btSendMessage");
+			nw.linePrefab = Resources.Load<ChatLine>("ChatLine");
+			DormeZaNetworkManager nm = Root("NetworkManager", typeof(DormeZaNetworkManager)).GetComponent<DormeZaNetworkManager>();
+			GameObject lobby = Resources.Load<GameObject>("LobbyPlayer");
+			if (lobby.GetComponents<LobbyPlayer>().Length == 0)
+				foreach (Type t in new[] { typeof(NetworkIdentity), typeof(LobbyPlayer), typeof(SimpleChatRoom), typeof(GamePlayer), typeof(IngameChat) }) lobby.AddComponent(t);
+			lobby.GetComponent<SimpleChatRoom>().player = lobby.GetComponent<LobbyPlayer>();
+			nm.LobbyPrefab = nm.playerPrefab = lobby;
+		}
+
+		// A scenario tile's score label, which shows the best score.
+		static ScenarioChoice ScoreLabel(ScenarioChoice tile)
+		{
+			if (tile.lblScore == null) tile.lblScore = Child(tile.gameObject, "lblScore", typeof(UILabel), typeof(Translate)).GetComponent<Translate>();
+			tile.lblScore.langkey = "schoice_score";
+			return tile;
 		}
 
 		// The free game's window; its setup switches' choices are set in the scene.
@@ -56,15 +103,22 @@ namespace OilPlayer
 		{
 			FreeGameControl fgc = Root("FreeGameControl", typeof(FreeGameControl)).GetComponent<FreeGameControl>();
 			fgc.win = Child(fgc.gameObject, "win");
-			fgc.setup.msSetupResources = Switch(fgc.win, "msSetupResources", "freegame_res_high", "freegame_res_medium", "freegame_res_low");
-			fgc.setup.msSetupBank = Switch(fgc.win, "msSetupBank", "freegame_bank_lenient", "freegame_bank_normal", "freegame_bank_strict");
-			fgc.setup.msSetupDeposit = Switch(fgc.win, "msSetupDeposit", "freegame_deposit_endless", "freegame_deposit_large", "freegame_deposit_normal", "freegame_deposit_small");
-			fgc.setup.msSetupYield = Switch(fgc.win, "msSetupYield", "freegame_yield_high", "freegame_yield_normal", "freegame_yield_low");
+			fgc.setup = SetupSwitches(fgc.win);
+		}
+
+		static FreeGameControl.SetupUI SetupSwitches(GameObject parent)
+		{
+			FreeGameControl.SetupUI setup;
+			setup.msSetupResources = Switch(parent, "msSetupResources", "freegame_res_high", "freegame_res_medium", "freegame_res_low");
+			setup.msSetupBank = Switch(parent, "msSetupBank", "freegame_bank_lenient", "freegame_bank_normal", "freegame_bank_strict");
+			setup.msSetupDeposit = Switch(parent, "msSetupDeposit", "freegame_deposit_endless", "freegame_deposit_large", "freegame_deposit_normal", "freegame_deposit_small");
+			setup.msSetupYield = Switch(parent, "msSetupYield", "freegame_yield_high", "freegame_yield_normal", "freegame_yield_low");
+			return setup;
 		}
 
 		// The settings window; its switches' choices are set in the scene (resolutions and languages
 		// come from the code).
-		static void Settings()
+		static GameObject Settings()
 		{
 			SettingsWindow sw = Root("SettingsWindow", typeof(SettingsWindow)).GetComponent<SettingsWindow>();
 			sw.win = Child(sw.gameObject, "win");
@@ -85,6 +139,20 @@ namespace OilPlayer
 			sw.msGenNormalspeed = Switch(sw.win, "msGenNormalspeed", "0.5 h/s", "1 h/s", "2 h/s", "3 h/s", "4 h/s");
 			sw.msGenFastspeed = Switch(sw.win, "msGenFastspeed", "6 h/s", "12 h/s", "24 h/s", "48 h/s");
 			sw.msGenHeatmap = Switch(sw.win, "msGenHeatmap", "settings_heatmap0", "settings_heatmap1", "settings_heatmap2", "settings_heatmap3");
+			return sw.gameObject;
+		}
+
+		// The list of saves; the row with the name input shows in save mode.
+		static GameObject SaveLoad()
+		{
+			SaveLoadWindow sl = Root("SaveLoadWindow", typeof(SaveLoadWindow)).GetComponent<SaveLoadWindow>();
+			sl.win = Child(sl.gameObject, "win");
+			sl.saveRow = Child(sl.win, "saveRow");
+			sl.inpName = Child(sl.saveRow, "inpName", typeof(UIInput), typeof(BoxCollider)).GetComponent<UIInput>();
+			// With a pad, the name is typed on the on-screen keyboard.
+			sl.inpName.gameObject.AddComponent<UIKeyNavigation>().startsSelected = true;
+			sl.inpName.gameObject.AddComponent<ShowOnscreenKeyboard>().target = sl.inpName;
+			return sl.gameObject;
 		}
 
 		static UIMultiSwitch Switch(GameObject parent, string name, params string[] elements)
@@ -99,7 +167,7 @@ namespace OilPlayer
 		static void MainUI()
 		{
 			Keep(Root("UI Root", typeof(UIRoot)));
-			Keep(Root("Camera", typeof(UICamera)));
+			UICamera cam = Keep(Root("Camera", typeof(UICamera))).GetComponent<UICamera>();
 			Keep(Root("InputControl", typeof(InputControl)));
 			Keep(Dialogs());
 			GameObject mcp = Keep(Root("MCP", typeof(MCP)));
@@ -107,22 +175,146 @@ namespace OilPlayer
 				Child(mcp, t.Name, t);
 			MiscController misc = mcp.GetComponentInChildren<MiscController>();
 			misc.paperSerious = Newspaper(misc.gameObject, "paperSerious");
+			// Only the fun paper has the fun sentences.
+			Engine.LeaveUnset(misc.paperSerious, "lblFunBig", "lblFunMed", "lblFunSmall");
 			misc.paperFun = Newspaper(misc.gameObject, "paperFun");
+			// The HUD's mission time left.
+			CompanyController cc = mcp.GetComponentInChildren<CompanyController>();
+			cc.missionTimeLeft = Child(cc.gameObject, "missionTimeLeft", typeof(UILabel), typeof(Translate)).GetComponent<Translate>();
+			cc.missionTimeLeft.langkey = "hud_missiontimeleft";
 			Engine.LeaveUnset(mcp.GetComponentInChildren<SceneManager>(true), "hqscene", "cscene", "camControl");
-			foreach (Type t in new[] { typeof(GameOverControl), typeof(EventMessage), typeof(EventMessageBig), typeof(CraftyConsole), typeof(LogoGenerator) })
+			GameOver();
+			foreach (Type t in new[] { typeof(CraftyConsole), typeof(LogoGenerator) })
 				Keep(Root(t.Name, t));
+			Popup<EventMessage>();
+			Popup<EventMessageBig>();
 			Keep(Root("HUD", typeof(TimeSpeedController)));
+			NetworkHud();
+			UnitWindows();
+			Market();
+			Contracts();
+			CompanyWindows();
 			mcp.GetComponent<MCP>().mainNavigation = Keep(Navigation());
 			Tutorial();
 			WorldMap();
 			Regions();
+			Help();
+			RadialMenu(cam);
+			Keyboard();
+			PauseMenu();
+			FieldList();
+			Keep(Settings());
+			Keep(SaveLoad());
+		}
+
+		// The help window: the directory's two columns, the page, the search's results (the directory
+		// shows first).
+		static void Help()
+		{
+			HelpWindow hw = Keep(Root("HelpWindow", typeof(HelpWindow))).GetComponent<HelpWindow>();
+			hw.win = Child(hw.gameObject, "win");
+			hw.dirParent = Child(hw.win, "dirParent");
+			hw.dirCol1 = Child(hw.dirParent, "dirCol1");
+			hw.dirCol2 = Child(hw.dirParent, "dirCol2");
+			hw.viewParent = Child(hw.win, "viewParent");
+			hw.headline = Child(hw.viewParent, "headline", typeof(UILabel), typeof(Translate)).GetComponent<Translate>();
+			hw.content = Widget<UILabel>(hw.viewParent, "content");
+			hw.viewParent.SetActive(false);
+			hw.searchParent = Widget<UIGrid>(hw.win, "searchParent");
+			hw.searchParent.gameObject.SetActive(false);
+			hw.resPrefab = Resources.Load<HelpResultEntry>("HelpResultEntry");
+		}
+
+		// The pad's quick menu: a window for each of the eight stick directions, clockwise from the top.
+		static void RadialMenu(UICamera cam)
+		{
+			RadialMenuControl rm = Keep(Root("RadialMenu", typeof(RadialMenuControl))).GetComponent<RadialMenuControl>();
+			rm.maincam = cam;
+			rm.baseObj = Child(rm.gameObject, "baseObj");
+			rm.caption = Widget<UILabel>(rm.baseObj, "caption");
+			string[] wins = { "scenario", "market", "contracts", "buyunits", "viewmap", "viewhq", "viewfield", "help" };
+			rm.button = new RadialMenuControl.RadialButton[wins.Length];
+			for (int i = 0; i < wins.Length; i++)
+				rm.button[i] = new RadialMenuControl.RadialButton { function = wins[i], caption = "menu_" + wins[i], bt = Widget<UIButton>(rm.baseObj, "radial_" + wins[i]) };
+		}
+
+		// The on-screen keyboard for a pad: a key per letter and digit, named after it.
+		static void Keyboard()
+		{
+			OnscreenKeyboard kb = Keep(Root("OnscreenKeyboard", typeof(OnscreenKeyboard))).GetComponent<OnscreenKeyboard>();
+			kb.keys = Child(kb.gameObject, "keys").transform;
+			foreach (char c in "ABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789")
+				Widget<UIButton>(kb.keys.gameObject, c.ToString());
+		}
+
+		// The pause menu: each entry's name gives its action after two digits of order; it holds
+		// the entry's button.
+		static void PauseMenu()
+		{
+			PauseWindow pw = Keep(Root("PauseWindow", typeof(PauseWindow))).GetComponent<PauseWindow>();
+			pw.win = Child(pw.gameObject, "win");
+			string[] entries = { "Continue", "End", "Save", "Load", "Settings", "CompanyData" };
+			pw.bts = new UIButton[entries.Length];
+			for (int i = 0; i < entries.Length; i++)
+				pw.bts[i] = Child(Child(pw.win, (i + 1).ToString("D2") + entries[i]), "bt", typeof(UIButton), typeof(BoxCollider)).GetComponent<UIButton>();
+		}
+
+		// The list of the fields, with the unit of its cost column.
+		static void FieldList()
+		{
+			CompanyListWindow fl = Keep(Root("CompanyListWindow", typeof(CompanyListWindow))).GetComponent<CompanyListWindow>();
+			fl.win = Child(fl.gameObject, "win");
+			fl.tCostPerUnit = Child(fl.win, "tCostPerUnit", typeof(UILabel), typeof(Translate)).GetComponent<Translate>();
+			fl.tCostPerUnit.langkey = "fieldlist_costperunit";
+		}
+
+		// The game over screen: its window with the headline, a row per target and game over
+		// condition, and the buttons.
+		static void GameOver()
+		{
+			GameOverControl go = Keep(Root("GameOverControl", typeof(GameOverControl))).GetComponent<GameOverControl>();
+			go.gameoverPressanykey = Child(go.gameObject, "gameoverPressanykey", typeof(UILabel), typeof(Translate));
+			go.gameoverPressanykey.GetComponent<Translate>().langkey = "gameover_pressanykey";
+			GameObject win = go.gameoverWindow = Child(go.gameObject, "gameoverWindow");
+			go.headline = Child(win, "headline", typeof(UILabel), typeof(Translate)).GetComponent<Translate>();
+			go.gameoverTargets = Child(win, "gameoverTargets", typeof(UITable)).GetComponent<UITable>();
+			go.targetEntries = new ScenarioTargetGameoverEntry[6];
+			for (int i = 0; i < go.targetEntries.Length; i++)
+				go.targetEntries[i] = Child(go.gameoverTargets.gameObject, "target" + i, typeof(ScenarioTargetGameoverEntry)).GetComponent<ScenarioTargetGameoverEntry>();
+			go.tableYPadding = new int[go.targetEntries.Length + 1];
+			go.gameoverButtons = Child(win, "gameoverButtons", typeof(UIGrid)).GetComponent<UIGrid>();
+			go.btShowTradeaccounts = Child(go.gameoverButtons.gameObject, "btShowTradeaccounts", typeof(UIButton), typeof(BoxCollider)).GetComponent<UIButton>();
+			go.btRestart = Child(go.gameoverButtons.gameObject, "btRestart", typeof(UIButton), typeof(BoxCollider)).GetComponent<UIButton>();
+			go.btClose = Child(go.gameoverButtons.gameObject, "btClose", typeof(UIButton), typeof(BoxCollider)).GetComponent<UIButton>();
+		}
+
+		// A network game's chat panel (it hides itself in other games), open or closed, with the rank
+		// (its long form: "network_rank") and the scoreboard's button; the scoreboard.
+		static void NetworkHud()
+		{
+			ChatWindowController chat = Keep(Root("ChatWindowController", typeof(ChatWindowController))).GetComponent<ChatWindowController>();
+			chat.linePrefab = Resources.Load<ChatLine>("ChatLine");
+			chat.expanded = Child(chat.gameObject, "expanded");
+			chat.chattbl = Widget<UITable>(chat.expanded, "chattbl");
+			chat.chatInput = Widget<UIInput>(chat.expanded, "chatInput");
+			chat.btSendMessage = Widget<UIButton>(chat.expanded, "btSendMessage");
+			chat.btClose = Widget<UIButton>(chat.expanded, "btClose");
+			chat.collapsed = Child(chat.gameObject, "collapsed");
+			chat.unreadParent = Child(chat.collapsed, "unreadParent");
+			chat.unreadCount = Widget<UILabel>(chat.unreadParent, "unreadCount");
+			chat.btBig = Widget<UIButton>(chat.collapsed, "btBig");
+			NetworkRankControl rank = Child(chat.gameObject, "rank", typeof(NetworkRankControl)).GetComponent<NetworkRankControl>();
+			rank.rankLong = Child(rank.gameObject, "rankLong", typeof(UILabel), typeof(Translate)).GetComponent<Translate>();
+			rank.rankLong.langkey = "network_rank";
+			chat.btScoreboard = rank.btScoreboard = Widget<UIButton>(rank.gameObject, "btScoreboard");
+			Keep(Root("ScoreboardWindow", typeof(ScoreboardWindow))).GetComponent<ScoreboardWindow>().linePrefab = Resources.Load<ScoreboardLine>("ScoreboardLine");
 		}
 
 		// The game's menu: a button per window (menu_<window>).
 		static GameObject Navigation()
 		{
 			IngameMainMenuController imm = Root("Navigation", typeof(IngameMainMenuController)).GetComponent<IngameMainMenuController>();
-			string[] wins = { "viewmap", "viewhq", "viewfield", "buyunits", "ownunits", "market", "contracts", "productionoverview", "otheroverview", "pr", "tradeaccounts", "costanalysis", "company", "scenario", "msghist", "help" };
+			string[] wins = { "viewmap", "viewhq", "viewfield", "buyunits", "ownunits", "market", "contracts", "productionoverview", "otheroverview", "pr", "tradeaccounts", "costanalysis", "company", "scenario", "sscore", "msghist", "help" };
 			imm.bts = new IngameMainMenuController.MenuButton[wins.Length];
 			for (int i = 0; i < wins.Length; i++)
 			{
@@ -171,6 +363,33 @@ namespace OilPlayer
 			wm.mapButton = buttons.ToArray();
 		}
 
+		// The build mode that the buy windows and the scenes share; the own units' list, the production
+		// overview's yield line and the unit trader, with its rows (one per offered unit).
+		static void UnitWindows()
+		{
+			Keep(Root("BuildMode", typeof(BuildMode)));
+			UnitScreen("UnitOverview", typeof(UnitOverview)).headline.langkey = "win_headline_ownunits";
+			ProductionOverview po = Keep(Root("ProductionOverview", typeof(ProductionOverview))).GetComponent<ProductionOverview>();
+			po.win = Child(po.gameObject, "win");
+			po.yieldInfo = Child(po.win, "yieldInfo", typeof(UILabel), typeof(Translate)).GetComponent<Translate>();
+			po.yieldInfo.langkey = "productionoverview_yield";
+			UnitTraderBig ut = (UnitTraderBig)UnitScreen("UnitTrader", typeof(UnitTraderBig));
+			ut.shortDisplayList = new UnitTraderBigEntry[4];
+			for (int i = 0; i < ut.shortDisplayList.Length; i++)
+				ut.shortDisplayList[i] = Child(ut.win, "unit" + i, typeof(UnitTraderBigEntry)).GetComponent<UnitTraderBigEntry>();
+		}
+
+		// A unit list: its type switch's choices, the production switch (filled by the code), headline.
+		static UnitScreen UnitScreen(string name, Type type)
+		{
+			UnitScreen w = (UnitScreen)Keep(Root(name, type)).GetComponent(type);
+			w.win = Child(w.gameObject, "win");
+			w.msUnitType = Switch(w.win, "msUnitType", "switch_area_all", "unittype_vehicle", "unittype_machine", "unittype_building");
+			w.msProductionType = Switch(w.win, "msProductionType");
+			w.headline = Child(w.win, "headline", typeof(UILabel), typeof(Translate)).GetComponent<Translate>();
+			return w;
+		}
+
 		// The region window: a button per site (named 00, 01 ...) and the four region infos.
 		static void Regions()
 		{
@@ -185,19 +404,44 @@ namespace OilPlayer
 			rw.info = new RegionInfoElement[4];
 			for (int i = 0; i < rw.info.Length; i++)
 				rw.info[i] = Child(rw.win, "info" + i, typeof(RegionInfoElement)).GetComponent<RegionInfoElement>();
+			// The licence offer, and the buttons for the chosen site (hidden while choosing a start).
+			rw.accessRegion = Child(rw.win, "accessRegion");
+			rw.btAccessRegion = Child(rw.accessRegion, "btAccessRegion", typeof(UIButton), typeof(BoxCollider)).GetComponent<UIButton>();
+			rw.accessRegionCost = Child(rw.accessRegion, "accessRegionCost", typeof(UILabel), typeof(Translate)).GetComponent<Translate>();
+			rw.accessRegionCost.langkey = "region_accesscost";
+			rw.thisSiteButtons = Child(rw.win, "thisSiteButtons");
+			rw.btSurvey = Child(rw.thisSiteButtons, "btSurvey", typeof(UIButton), typeof(BoxCollider)).GetComponent<UIButton>();
+			rw.btBuy = Child(rw.thisSiteButtons, "btBuy", typeof(UIButton), typeof(BoxCollider)).GetComponent<UIButton>();
+			rw.btVisit = Child(rw.thisSiteButtons, "btVisit", typeof(UIButton), typeof(BoxCollider)).GetComponent<UIButton>();
+			// A network game's claimed start, and who still chooses.
+			rw.StartPosDone = Child(rw.win, "StartPosDone");
+			rw.StartPosDone.SetActive(false);
+			rw.StartPosTrans = Child(rw.StartPosDone, "lblStartPos", typeof(UILabel), typeof(Translate)).GetComponent<Translate>();
+			rw.StartPosTrans.langkey = "region_startposclaimed";
 		}
 
-		// The 3D view of the HQ or a field: its camera control (tagged BackSceneControl) with the
-		// building placement over the valid area and the ground, the company logo.
+		// The 3D view of the HQ or a field: its camera control (tagged BackSceneControl, with the keys
+		// for the free camera and the vehicle) with the building placement over the valid area and the
+		// ground, a field's obstacles, the company logo.
 		static BuildingPlacement Site(GameObject root, string field)
 		{
 			BuildingPlacement bp = Child(root, "BuildingPlacement", typeof(BuildingPlacement)).GetComponent<BuildingPlacement>();
 			BoxCollider area = Child(root, "validArea", typeof(BoxCollider)).GetComponent<BoxCollider>();
 			area.size = new Vector3(400f, 10f, 400f);
 			bp.obstacleValidArea = area;
-			GameObject cam = Child(root, "SceneCam", typeof(SceneCamControl));
+			GameObject cam = Child(root, "SceneCam", typeof(SceneCamControl), typeof(FreeCameraActivation), typeof(JustFun));
 			cam.tag = "BackSceneControl";
-			cam.GetComponent<SceneCamControl>().bp = bp;
+			Engine.LeaveUnset(cam.GetComponent<FreeCameraActivation>(), "dacam", "ui");
+			SceneCamControl scc = cam.GetComponent<SceneCamControl>();
+			scc.bp = bp;
+			// The camera looks down on the ground from 100 above its pivot, which moves within the area.
+			GameObject tilt = Child(cam, "tilt");
+			tilt.transform.localRotation = Quaternion.Euler(90f, 0f, 0f);
+			GameObject view = Child(tilt, "cam", typeof(Camera));
+			view.transform.localPosition = new Vector3(0f, 0f, -100f);
+			scc.cam = view.transform;
+			bp.cam = view.GetComponent<Camera>();
+			scc.moveLimit = scc.controllerMoveLimit = area;
 			// The ground: a flat terrain around the origin on its own layer, where buildings may stand.
 			GameObject ground = Child(root, field == null ? "HQTerrain" : "Terrain", typeof(Terrain), typeof(TerrainCollider));
 			ground.tag = "Terrain";
@@ -206,10 +450,23 @@ namespace OilPlayer
 			bp.terrcoll = ground.GetComponent<TerrainCollider>();
 			bp.terrcoll.terrainData = ground.GetComponent<Terrain>().terrainData = new TerrainData();
 			bp.validTerrain = 1 << ground.layer;
+			// A field's obstacles: a big and a small one, their models placeholders like the units'.
+			if (field != null)
+				bp.varObstacles = new[] {
+					new BuildingPlacement.BldObstacle { caption = "obstacle_big", prefab = Resources.Load<GameObject>("Obstacles/obstacle_big"), isBig = true },
+					new BuildingPlacement.BldObstacle { caption = "obstacle_small", prefab = Resources.Load<GameObject>("Obstacles/obstacle_small") } };
 			GameObject logo = Child(root, "logo", typeof(MeshRenderer));
 			logo.tag = "firmenlogo";
 			logo.GetComponent<MeshRenderer>().sharedMaterial = new Material();
 			return bp;
+		}
+
+		// A message popup: its window with the close button.
+		static void Popup<T>() where T : EventMessageBase
+		{
+			T p = Keep(Root(typeof(T).Name, typeof(T))).GetComponent<T>();
+			p.window = Child(p.gameObject, "window");
+			p.btClose = new[] { Widget<UIButton>(p.window, "btClose") };
 		}
 
 		// A newspaper: its window flies in (the first tween).
@@ -242,6 +499,127 @@ namespace OilPlayer
 			UIPanel p = Root("Loading", typeof(UIPanel), typeof(LoadScreenController)).GetComponent<UIPanel>();
 			p.alpha = 0f;
 			return p;
+		}
+
+		// The market window: its headline, the month labels along the price curve (a point every
+		// third day) and the trend texts by volatility.
+		static void Market()
+		{
+			MarketWindow mw = Keep(Root("MarketWindow", typeof(MarketWindow))).GetComponent<MarketWindow>();
+			mw.win = Child(mw.gameObject, "win");
+			mw.headline = Text(mw.win, "headline", "market_headline");
+			mw.priceCurvePos = new UILabel[12];
+			for (int i = 0; i < mw.priceCurvePos.Length; i++) mw.priceCurvePos[i] = Widget<UILabel>(mw.win, "month" + i);
+			mw.drawEvery = 3;
+			mw.trends = new[] {
+				new MarketWindow.TrendSetting { LangKey = "market_trend_calm", TrendAtOrBelow = 0.3f },
+				new MarketWindow.TrendSetting { LangKey = "market_trend_moving", TrendAtOrBelow = 0.6f },
+				new MarketWindow.TrendSetting { LangKey = "market_trend_wild", TrendAtOrBelow = 1f } };
+		}
+
+		// The contract lists with their row (a collider to click, five stars each way) and their
+		// planner (a bar per contract, a storage bar per week), and the contract view: its values in
+		// their order and the main button with its caption.
+		static void Contracts()
+		{
+			ContractListEntry row = Resources.Load<ContractListEntry>("ContractListEntry");
+			if (row.posStar == null || row.posStar.Length == 0)
+			{
+				row.gameObject.AddComponent<BoxCollider>();
+				row.posStar = new GameObject[5];
+				row.negStar = new GameObject[5];
+				for (int i = 0; i < 5; i++) { row.posStar[i] = Child(row.gameObject, "posStar" + i); row.negStar[i] = Child(row.gameObject, "negStar" + i); }
+			}
+			ContractPlannerEntry bar = Resources.Load<ContractPlannerEntry>("contract");
+			if (bar.description == null) bar.description = Text(bar.gameObject, "description", "contractplanner_entry");
+			foreach (Type t in new[] { typeof(OpenContracts), typeof(ActiveContracts) })
+			{
+				ContractScreen cs = (ContractScreen)Keep(Root(t.Name, t)).GetComponent(t);
+				cs.win = Child(cs.gameObject, "win");
+				cs.contractPrefab = row.gameObject;
+				cs.planner = Widget<ContractScreenContractplanner>(cs.win, "planner");
+				cs.planner.weekEntry = Widget<GOPool>(cs.planner.gameObject, "weekEntry");
+				cs.planner.weekEntry.prefab = Resources.Load<ContractPlannerWeek>("week").gameObject;
+				cs.planner.contractEntry = Widget<GOPool>(cs.planner.gameObject, "contractEntry");
+				cs.planner.contractEntry.prefab = bar.gameObject;
+			}
+			ContractView cv = Keep(Root("ContractView", typeof(ContractView))).GetComponent<ContractView>();
+			cv.win = Child(cv.gameObject, "win");
+			cv.lblHeadline = Text(cv.win, "lblHeadline", "contractview_headline");
+			cv.values = Array.ConvertAll(new[] { "partner", "start", "duration", "amount", "price", "revenue", "penalty", "total" }, v => Widget<UILabel>(cv.win, v));
+			cv.lblBtMain = Text(cv.win, "btMainAction", "caption_sign");
+			cv.btMainAction = cv.lblBtMain.gameObject.AddComponent<UIButton>();
+		}
+
+		// PR (a row per opinion: points, need and effect), the company name and logo (the logo's
+		// three parts and background, shown and edited), the trade accounts (income and expenses open
+		// to their parts) and the cost analysis (a row per running cost).
+		static void CompanyWindows()
+		{
+			PublicRelations pr = Keep(Root("PublicRelations", typeof(PublicRelations))).GetComponent<PublicRelations>();
+			pr.win = Child(pr.gameObject, "win");
+			pr.actPub = PRRow(pr.win, "actPub", "pr_effect_pub");
+			pr.actMarket = PRRow(pr.win, "actMarket", "pr_effect_market");
+			pr.actGov = PRRow(pr.win, "actGov", "pr_effect_gov");
+
+			CompanyData cd = Keep(Root("CompanyData", typeof(CompanyData))).GetComponent<CompanyData>();
+			cd.win = Child(cd.gameObject, "win");
+			cd.spShow = new UISprite[4];
+			cd.spEdit = new UISprite[4];
+			for (int i = 0; i < 4; i++) { cd.spShow[i] = Widget<UISprite>(cd.win, "logo" + i); cd.spEdit[i] = Widget<UISprite>(cd.win, "logoEdit" + i); }
+			cd.msElement = Switch(cd.win, "msElement", "logodesign_part1", "logodesign_part2", "logodesign_part3", "logodesign_bg");
+
+			TradeAccounts ta = Keep(Root("TradeAccounts", typeof(TradeAccounts))).GetComponent<TradeAccounts>();
+			ta.win = Child(ta.gameObject, "win");
+			ta.lblCaption = Text(ta.win, "lblCaption", "tradeaccounts_caption");
+			ta.msView = Switch(ta.win, "msView", "tradeaccounts_ledger", "tradeaccounts_graph");
+			ta.detail = Child(ta.win, "detail");
+			Account<AccountsEntry>(ta.detail, ReportGroup.overallIncome, FinancialReport.INCOME);
+			Account<AccountsEntry>(ta.detail, ReportGroup.overallExpense, ReportGroup.overallExpenseProduction,
+				ReportGroup.overallExpenseAdministration, ReportGroup.overallExpenseSpecial);
+			Account<AccountsEntry>(ta.detail, ReportGroup.overallResult);
+
+			CostAnalysisWindow ca = Keep(Root("CostAnalysisWindow", typeof(CostAnalysisWindow))).GetComponent<CostAnalysisWindow>();
+			ca.win = Child(ca.gameObject, "win");
+			ca.lblHeadline = Text(ca.win, "lblHeadline", "costanalysis_headline");
+			ca.lblProduction = Text(ca.win, "lblProduction", "costanalysis_production");
+			ca.msType = Switch(ca.win, "msType", "costanalysis_yearly", "costanalysis_monthly");
+			ca.entries = Array.ConvertAll(FinancialReport.EXPENSEUSUAL, rg => Account<CostAnalysisEntry>(ca.win, rg));
+		}
+
+		static PRActionControl PRRow(GameObject parent, string name, string effect)
+		{
+			PRActionControl row = Child(parent, name, typeof(PRActionControl)).GetComponent<PRActionControl>();
+			row.minValue = Text(row.gameObject, "minValue", "pr_minvalue");
+			row.effectData = Text(row.gameObject, "effectData", effect);
+			return row;
+		}
+
+		// An account row with its caption; with parts, it opens to a panel of their rows.
+		static T Account<T>(GameObject parent, ReportGroup account, params ReportGroup[] parts) where T : AccountsEntryBase
+		{
+			T row = Child(parent, account.ToString(), typeof(T)).GetComponent<T>();
+			row.account = account;
+			row.lblCaption = Text(row.gameObject, "lblCaption", "rg_" + account);
+			Engine.LeaveUnset(row, "tPanel", "tParentAccount");
+			if (parts.Length == 0) return row;
+			row.tPanel = Child(row.gameObject, "tPanel", typeof(UIPanel), typeof(TweenPanel)).GetComponent<TweenPanel>();
+			row.tPanel.gameObject.SetActive(false);
+			foreach (ReportGroup part in parts) Account<T>(row.tPanel.gameObject, part).tParentAccount = row;
+			return row;
+		}
+
+		// A label translated from its key.
+		static Translate Text(GameObject parent, string name, string key)
+		{
+			Translate t = Child(parent, name, typeof(UILabel), typeof(Translate)).GetComponent<Translate>();
+			t.langkey = key;
+			return t;
+		}
+
+		static T Widget<T>(GameObject parent, string name) where T : Component
+		{
+			return Child(parent, name, typeof(T)).GetComponent<T>();
 		}
 
 		static GameObject Keep(GameObject go)

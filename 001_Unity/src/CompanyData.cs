@@ -95,7 +95,7 @@ public class CompanyData : CompanyWindow {
         base.SetCompany(newcomp);
 
         //Update Logo
-        logogen.UpdateCompanyLogo(newcomp.logo);
+        logogen.UpdateCompanyLogo(newcomp.parent.logo);
     }
 
 	void OnColorChange()
@@ -161,9 +161,7 @@ public class CompanyData : CompanyWindow {
 		cc.parent.name = inpMainCompName.value;
 
 		//Update
-		logogen.UpdateCompanyLogo(cc.logo);
-		// The logo is written to the parent company, but the generator is given this company's
-		// logo.
+		logogen.UpdateCompanyLogo(cc.parent.logo);
 		cc.RaiseDataUpdate();
 
 		//Update Pic
@@ -262,7 +260,7 @@ public class CompanyData : CompanyWindow {
 		// The set number is read from the last two characters of the part name, e.g. logo1_07
 		// gives 7. If it does not parse, clogoset stays 0 and the next arrow press moves into the
 		// range.
-		int.TryParse(cc.logo.part1.Substring(cc.logo.part1.Length - 2, 2), out clogoset);
+		int.TryParse(logo.part1.Substring(logo.part1.Length - 2, 2), out clogoset);
 		
 		//Apply to Display
 		SetLogo(spShow, logo);

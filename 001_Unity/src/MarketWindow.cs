@@ -121,6 +121,7 @@ public class MarketWindow : CompanyWindow {
         
     public override void Show() {
         base.Show();
+        this.UpdateData();
 
         if (m != null) {
             m.OnMarketUpdate += UpdateMarketInfo;
@@ -129,7 +130,6 @@ public class MarketWindow : CompanyWindow {
             sellAmount.value = Mathf.FloorToInt((float)cc.CommodityStorage / 2f);
             UpdateMarketInfo();
         }
-        this.UpdateData();
     }
 
     public override void Hide() {

@@ -23,6 +23,10 @@ public class NetworkCreateWindow : BaseWindow
 	[Header("Lobby")]
 	public GameObject lobbyPanel;
 	public UILabel lblPlayers;
+	/// <summary>
+	/// The host's kick button for each player in the list, in its order.
+	/// </summary>
+	public UIButton[] btKick;
 	public UIButton btReady;
 	public UIButton btStart;
 	public UIButton btLeave;
@@ -80,6 +84,11 @@ public class NetworkCreateWindow : BaseWindow
 		EventDelegate.Add(btLeave.onClick, Leave);
 		EventDelegate.Add(btSendMessage.onClick, SendChatMessage);
 		EventDelegate.Add(chatInput.onSubmit, SendChatMessage);
+		for(int i = 0; i < btKick.Length; i++)
+		{
+			int n = i;
+			EventDelegate.Add(btKick[i].onClick, () => DormeZaNetworkManager.inst.KickPlayer(DormeZaNetworkManager.inst.lobbyPlayers[n]));
+		}
 		FreeGameControl.DoFillGoals(goals);
 		foreach(UIMultiSwitch ms in Switches())
 			EventDelegate.Add(ms.onChange, SendGameSettings);
@@ -207,8 +216,8 @@ public class NetworkCreateWindow : BaseWindow
 	}
 
 	/// <summary>
-	/// Lists the players and whether they are ready. Only the host sets up the game, and it can
-	/// start once all are ready.
+	/// Lists the players and whether they are ready. Only the host sets up the game, kicks the
+	/// other players, and it can start once all are ready.
 	/// </summary>
 	public void UpdatePlayerList()
 	{
@@ -223,6 +232,8 @@ public class NetworkCreateWindow : BaseWindow
 		lblPlayers.text = sb.ToString();
 		bool host = NetworkServer.active;
 		btStart.isEnabled = host && allready && nm.isLobby;
+		for(int i = 0; i < btKick.Length; i++)
+			btKick[i].gameObject.SetActive(host && i < nm.lobbyPlayers.Count && !nm.lobbyPlayers[i].isLocalPlayer);
 		foreach(UIMultiSwitch ms in Switches())
 			ms.IsEnabled = host;
 	}

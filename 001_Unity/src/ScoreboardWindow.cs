@@ -28,7 +28,8 @@ public class ScoreboardWindow : BaseWindow
 			lines.Add(sl);
 			sl.Initialize(gp);
 		}
-		foreach(ScoreboardLine sl in lines)
+		// A row whose rank moves reorders the list.
+		foreach(ScoreboardLine sl in lines.ToArray())
 			sl.AfterUpdateCompanyValue();
 		UpdateOrder();
 	}

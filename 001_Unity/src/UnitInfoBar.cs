@@ -118,7 +118,7 @@ public class UnitInfoBar : MonoBehaviour {
 		}
 		AddStandardCalcEntries(ude, cc, IndustryModel.Tool.Resource.constructionTime, data.BaseTime,
 			data.EffectiveDeliveryTime(cc), "baseduration", rmod);
-		ude.UpdateTooltip(IndustryModel.Loca.Get("tooltip_unit_buyprice"));
+		ude.UpdateTooltip(IndustryModel.Loca.Get("tooltip_unit_delay"));
 	}
 	
 	private void HandleModifiedMaint(UnitDetailEntry ude, IndustryModel.Data.Company cc) {

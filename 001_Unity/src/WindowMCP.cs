@@ -114,7 +114,7 @@ public class WindowMCP : MonoBehaviour, IWindowMCP {
 		contractview.SetCompany(cc);
 		cdata.SetCompany(cc);
 		tc.SetCompany(cc.parent);
-		pr.SetCompany(cc);
+		pr.SetCompany(cc.parent);
 		scenario.SetCompany(cc);
 		costa.SetCompany(cc);
 		sscore.SetCompany(cc);
@@ -147,7 +147,7 @@ public class WindowMCP : MonoBehaviour, IWindowMCP {
 		otherOverview.SetCompany(cc);
 		market.SetCompany(cc);
 		unitOverview.SetCompany(cc);
-		pr.SetCompany(cc);
+		pr.SetCompany(cc.parent);
 		sms.Initialize(cc);
 		oilfieldinfo.SetCompany(cc);
 	}

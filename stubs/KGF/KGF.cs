@@ -1,6 +1,6 @@
 // Stand-in for the KGF map system and KGF core (Kolmich Creations' minimap asset). The minimap is not
-// drawn here: its appearance settings and the icons' textures are kept; the click events can be
-// subscribed to, but nothing clicks the map, so they never fire. KGFUtility's helpers do their work.
+// drawn here: its appearance settings and the icons' textures are kept; a click on an icon (the player's
+// click on its object) raises the icon click event. KGFUtility's helpers do their work.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -38,6 +38,11 @@ public class KGFMapSystem : KGFModule
 
 	// Drawing the map: nothing to draw here.
 	public void RenderGUI() { }
+
+	internal void IconClicked(KGFIMapIcon icon)
+	{
+		if (mMouseMapIconClicked != null) mMouseMapIconClicked(this, new KGFMarkerEventArgs(icon));
+	}
 }
 
 public class KGFMapIcon : MonoBehaviour, KGFIMapIcon
@@ -46,6 +51,12 @@ public class KGFMapIcon : MonoBehaviour, KGFIMapIcon
 
 	public Transform GetTransform() { return transform; }
 	public void SetTextureIcon(Texture2D texture) { itsTextureIcon = texture; }
+
+	// The player's click on the icon, as the maps show it: each map system reports it.
+	void OnClick()
+	{
+		if (enabled) foreach (KGFMapSystem map in FindObjectsOfType<KGFMapSystem>()) map.IconClicked(this);
+	}
 }
 
 public class KGFClickEventArgs : EventArgs

@@ -137,8 +137,13 @@ public class UILabel : UIWidget
 	[SerializeField] string mText = "";
 	public string text { get { return mText; } set { mText = value ?? ""; } }
 
-	// Which [url=...] link is under a point needs the text's glyph layout, which is not made here.
-	public string GetUrlAtPosition(Vector3 worldPos) { return null; }
+	// Which [url=...] link is under a point needs the text's glyph layout, which is not made here: the
+	// text's first link stands for any point.
+	public string GetUrlAtPosition(Vector3 worldPos)
+	{
+		int i = mText.IndexOf("[url=", StringComparison.Ordinal), end = i < 0 ? -1 : mText.IndexOf(']', i);
+		return end < 0 ? null : mText.Substring(i + 5, end - i - 5);
+	}
 }
 
 public class UIPanel : UIRect

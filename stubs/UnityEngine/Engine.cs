@@ -297,7 +297,8 @@ namespace UnityEngine
 		// ---- Scenes
 		static readonly List<KeyValuePair<string, bool>> s_Loads = new List<KeyValuePair<string, bool>>();
 
-		// Inside a frame a load waits for the frame's end (as in Unity); outside it loads at once.
+		// Inside a frame a load waits for the frame's end (as in Unity); outside it loads at once, after
+		// the destroys that the frame's end would have done.
 		internal static void RequestLoad(string name, bool additive)
 		{
 			if (s_InFrame) s_Loads.Add(new KeyValuePair<string, bool>(name, additive));
@@ -308,6 +309,7 @@ namespace UnityEngine
 		{
 			if (!additive)
 			{
+				ProcessDestroys();
 				foreach (GameObject g in Objects())
 					if (g.m_Transform.m_Parent == null && !g.m_DontDestroy) DestroyGameObject(g);
 				Application.SetLoadedLevel(name);

@@ -51,6 +51,8 @@ namespace Game.Tests
 			GameControl.inst.game = null;
 			PersistentDataController.soundset = null;
 			SceneManager.loading = true;
+			NetworkTools.manager = null;
+			InputControl.ControllerActive = false;
 			Exceptions.Clear();
 			Host.Start(Unity, (text, stack, type) => { if (type == LogType.Exception) Exceptions.Add(text + "\n" + stack); });
 			return Show();
@@ -73,6 +75,41 @@ namespace Game.Tests
 		}
 
 		public static string Show() { return Run("show"); }
+
+		/// <summary>
+		/// A fresh career game as a user starts one, on the first field in Texas; gives what show prints.
+		/// </summary>
+		public static string Career()
+		{
+			Start();
+			Run("click btCarreer", "click 02_career01", "click btStart", "wait 2", "click am_texas", "click btStartPos", "wait 5");
+			return Show();
+		}
+
+		/// <summary>
+		/// The current field orders these units from the unit market, and the game runs until all have arrived.
+		/// </summary>
+		public static void Build(params string[] units)
+		{
+			IndustryModel.Data.Company field = Game.CurrentCompany;
+			foreach (string id in units)
+				field.BuyUnit(Game.unitmarket.NewUnitMarket.Find(u => u.UnitID == id), Game.tc.CurrentTime);
+			while (field.units.Exists(u => u.IsBeingDelivered)) Days(1);
+		}
+
+		/// <summary>
+		/// The game runs fast for that many days, popups closed as they come (Escape), then pauses.
+		/// </summary>
+		public static void Days(int days)
+		{
+			DateTime end = Game.tc.CurrentTime.AddDays(days);
+			while (Game.tc.CurrentTime < end)
+			{
+				Run("key Alpha2", "wait 0.5");
+				while (EventMessageBig.Visible || EventMessage.Visible || Dialog.Visible || MiscController.mc.PaperVisible) Run("key Escape");
+			}
+			Run("key Alpha0");
+		}
 
 		/// <summary>
 		/// A save of a start file in the personal save folder, written at that time.

@@ -31,6 +31,7 @@ namespace UnityEngine.Networking
 			foreach (NetworkBehaviour b in Behaviours()) Call(b.OnStartServer);
 			if (!NetworkClient.active) return;
 			isClient = true;
+			ClientScene.s_Objects.Add(this);
 			foreach (NetworkBehaviour b in Behaviours()) Call(b.OnStartClient);
 			if (isLocalPlayer)
 				foreach (NetworkBehaviour b in Behaviours()) Call(b.OnStartLocalPlayer);

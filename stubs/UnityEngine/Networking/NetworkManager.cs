@@ -5,7 +5,9 @@
 // Host order: OnStartHost, OnStartServer, OnServerConnect, OnStartClient; next frame OnClientConnect,
 // whose base readies the client and asks for a player: OnServerReady, OnServerAddPlayer, spawn.
 // ServerChangeScene loads through Application.LoadLevelAsync; when it is done, OnServerSceneChanged
-// and OnClientSceneChanged (whose base readies and adds a player if there is none).
+// and OnClientSceneChanged (whose base readies and adds a player if there is none). StopClient
+// destroys the spawned objects. AddExternalConnection takes a remote client's connection, whose
+// messages go nowhere; its player is added by OnServerAddPlayer.
 using System;
 using System.Collections.Generic;
 
@@ -63,6 +65,17 @@ namespace UnityEngine.Networking
 			NetworkConnection c = new NetworkConnection { connectionId = 0, m_Handlers = s_Handlers, m_ServerSide = true };
 			s_Connections.Add(c);
 			return c;
+		}
+
+		// A remote client's connection, from a transport outside the stand-in (the caller stands in for
+		// that client): the server keeps it and hears of it.
+		public static bool AddExternalConnection(NetworkConnection conn)
+		{
+			if (!active || conn == null) return false;
+			conn.m_ServerSide = true;
+			s_Connections.Add(conn);
+			if (NetworkManager.singleton != null) NetworkManager.singleton.OnServerConnect(conn);
+			return true;
 		}
 
 		public static void SetClientReady(NetworkConnection conn) { conn.isReady = true; }
@@ -165,11 +178,19 @@ namespace UnityEngine.Networking
 	public static class ClientScene
 	{
 		internal static readonly List<PlayerController> s_LocalPlayers = new List<PlayerController>();
+		internal static readonly List<NetworkIdentity> s_Objects = new List<NetworkIdentity>();
 		public static List<PlayerController> localPlayers { get { return s_LocalPlayers; } }
 		public static bool ready { get; private set; }
 		public static NetworkConnection readyConnection { get; private set; }
 
-		internal static void ResetState() { s_LocalPlayers.Clear(); ready = false; readyConnection = null; }
+		internal static void ResetState() { s_LocalPlayers.Clear(); s_Objects.Clear(); ready = false; readyConnection = null; }
+
+		// The spawned objects the client sees go with it.
+		public static void DestroyAllClientObjects()
+		{
+			foreach (NetworkIdentity id in s_Objects) if (id) Object.Destroy(id.gameObject);
+			s_Objects.Clear();
+		}
 
 		public static bool Ready(NetworkConnection conn)
 		{
@@ -302,6 +323,7 @@ namespace UnityEngine.Networking
 			OnStopClient();
 			if (client != null) client.Shutdown();
 			client = null;
+			ClientScene.DestroyAllClientObjects();
 			ClientScene.ResetState();
 		}
 

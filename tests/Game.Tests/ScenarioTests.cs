@@ -1,0 +1,33 @@
+using IndustryModel.Tool;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// The scenario's goals and score windows, and the mission time on the HUD.
+	/// </summary>
+	public class ScenarioTests
+	{
+		[Fact]
+		public void GoalsAndScoreFollowTheGameAndAMetGoalCounts()
+		{
+			Assert.Contains("missionTimeLeft \"Time left: 36 months\"", Play.Career());
+			string goals = Play.Run("click menu_scenario", "show");
+			Assert.Contains("lblDetailState \"Balance now: 5,000,000\"", goals);
+			Assert.DoesNotContain("DONE", goals);
+			string score = Play.Run("click menu_sscore", "show");
+			Assert.DoesNotContain("headline \"Texas Tea\"", score);
+			Assert.Contains("caption \"100 points for goal 2\"", score);
+			Assert.Contains("caption \"1 points for every 100,000 above 5,000,000\"", score);
+			Assert.Contains("lblTotal \"183\"", score);
+
+			// A balance above the goal: the goal is done, the balance rule scores.
+			Play.Game.HQ.ModifyAccountBalance(ReportGroup.specialincome, 4000000f);
+			Play.Run("key Alpha1", "wait 1");
+			Assert.Contains("score \"40\"", Play.Show());
+			goals = Play.Run("click menu_scenario", "show");
+			Assert.Contains("lblState \"DONE\"", goals);
+			Assert.Contains("lblState \"OPEN\"", goals);
+		}
+	}
+}

@@ -1,0 +1,129 @@
+using System.Linq;
+using IndustryModel.Data;
+using IndustryModel.Unit;
+using OilPlayer;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// The field's units: the unit trader and the placement of what it sells, the own units' list,
+	/// the removal of obstacles.
+	/// </summary>
+	public class UnitTests
+	{
+		[Fact]
+		public void TraderSellsAMachineThatIsPutDownWhereTheMouseIs()
+		{
+			Play.Career();
+			string trader = Play.Run("click menu_buyunits", "show");
+			Assert.Contains("headline \"Buy units\"", trader);
+			Assert.Contains("msProductionType [switch 0/", trader);
+			Assert.Contains("label \"Drilling\"", trader);
+			Assert.Contains("value \"Drill rig\"", trader);
+			Assert.Contains("value \"900,000\"", trader);
+			Assert.Matches("delay \"Delivery time\"\\s+value \"2 weeks\"\\s+ttText \"Time until ready\"", trader);
+
+			// The model follows the mouse over the ground; a click on it puts it down.
+			Play.Run("click unit1/btBuy", "wait 0.1");
+			Assert.True(BuildingPlacement.bp.placementActive);
+			Assert.DoesNotContain("Buy units", Play.Show());
+			Play.Run("click drill_rig/eventTrigger");
+			Assert.False(BuildingPlacement.bp.placementActive);
+			Assert.Contains("lblText \"Ordered. Delivery in 2 weeks.\"", Play.Show());
+			SingleUnit rig = Play.Game.CurrentCompany.units.Single();
+			Assert.Equal("drill_rig", rig.UnitID);
+			Assert.True(rig.IsBeingDelivered);
+			Assert.Equal(5000000 - 900000, Play.Game.HQ.AccountBalance);
+			PlacedBuilding model = (PlacedBuilding)rig.placedModel;
+			Assert.Same(model.gameObject, Host.Find("placementParent/drill_rig"));
+			Assert.Equal(model.transform.position.x, rig.position.x);
+			Assert.Equal(model.transform.position.z, rig.position.z);
+		}
+
+		[Fact]
+		public void TraderRefusesPastTheBankLimitAsksNearTheWarningLimitAndEscapeCancelsThePlacement()
+		{
+			// career01: the bank stops at -1,000,000 and warns below 0.
+			Play.Career();
+			Play.Game.HQ.AccountBalance = -400000;
+			string refused = Play.Run("click menu_buyunits", "click unit1/btBuy", "show");
+			Assert.Contains("lblSmallertext \"The bank will not let your balance fall to -1,000,000.\"", refused);
+			Assert.Contains("headline \"Buy units\"", refused);
+			Assert.False(BuildingPlacement.bp.placementActive);
+			Assert.Empty(Play.Game.CurrentCompany.units);
+
+			Play.Game.HQ.AccountBalance = 500000;
+			string asked = Play.Run("click bt0", "click unit1/btBuy", "show");
+			Assert.Contains("lblText \"Buy Drill rig for 900,000 credits?\\nCareful: your balance will fall below 0.\"", asked);
+			Play.Run("click bt1", "wait 0.1", "key Escape", "wait 0.1");
+			Assert.False(BuildingPlacement.bp.placementActive);
+			Assert.Null(Host.Find("placementParent/drill_rig"));
+			Assert.Empty(Play.Game.CurrentCompany.units);
+			Assert.Contains("headline \"Buy units\"", Play.Show());
+
+			Play.Run("click unit1/btBuy", "click bt1", "wait 0.1", "click drill_rig/eventTrigger");
+			Assert.Equal("drill_rig", Play.Game.CurrentCompany.units.Single().UnitID);
+			Assert.Equal(-400000, Play.Game.HQ.AccountBalance);
+		}
+
+		[Fact]
+		public void OwnUnitsAreFilteredRepairedAndSold()
+		{
+			Play.Career();
+			Play.Run("click menu_buyunits", "click unit1/btBuy", "wait 0.1", "click drill_rig/eventTrigger", "click bt0");
+			Play.Days(15);
+			SingleUnit rig = Play.Game.CurrentCompany.units.Single();
+			Assert.True(rig.IsOperational);
+
+			Assert.Contains("lblCaption \"Drill rig\"", Play.Run("click menu_ownunits", "show"));
+			string buildings = Play.Run("click msUnitType/btNext", "click msUnitType/btNext", "click msUnitType/btNext", "show");
+			Assert.Contains("label \"Buildings\"", buildings);
+			Assert.DoesNotContain("lblCaption \"Drill rig\"", buildings);
+			string machines = Play.Run("click msUnitType/btPrev", "show");
+			Assert.Contains("label \"Machines\"", machines);
+			Assert.Contains("lblCaption \"Drill rig\"", machines);
+
+			string view = Play.Run("click btDetails", "show");
+			Assert.Contains("lblHeadline \"DRILL RIG BY CRUDE TOOLS\"", view);
+			Assert.Contains("lblBtMain \"Sell\"", view);
+			Assert.Contains("btAddAction [button]", view);
+			double balance = Play.Game.HQ.AccountBalance;
+			Assert.Contains("lblText \"Repair for 180,000 credits?\"", Play.Run("click btAddAction", "show"));
+			Assert.Contains("lblRemark \"Note: This unit is being repaired.\"", Play.Run("click bt1", "show"));
+			Assert.Equal("repair", rig.InoperationalState.Action);
+			Assert.Equal(balance - 180000, Play.Game.HQ.AccountBalance);
+
+			Assert.Contains("lblText \"Sell this machine for", Play.Run("click btMainAction", "show"));
+			Assert.Contains("lblText \"The machine is sold.\"", Play.Run("click bt1", "show"));
+			Assert.Empty(Play.Game.CurrentCompany.units);
+			Assert.True(Play.Game.HQ.AccountBalance > balance);
+			Play.Run("wait 0.1");
+			Assert.Null(Host.Find("placementParent/drill_rig"));
+		}
+
+		[Fact]
+		public void ObstacleIsRemovedForAPrice()
+		{
+			Play.Career();
+			CompanySite site = Play.Game.CurrentCompany.site;
+			CompanySite.Obstacle o = site.obstacles.Single();
+			string obstacle = o.type + " #01", crane = "placementParent/removeobstacle_" + (o.IsBig ? "big" : "small");
+			double balance = Play.Game.HQ.AccountBalance;
+			Assert.Contains("lblText \"Remove the obstacle? It takes", Play.Run("click " + obstacle + "/eventTrigger", "show"));
+			Play.Run("click bt1");
+			Assert.Equal("removal", Play.Game.CurrentCompany.units.Single().InoperationalState.Action);
+			Assert.NotNull(Host.Find(crane));
+			Assert.True(Play.Game.HQ.AccountBalance < balance);
+			Assert.Contains("already being removed", Play.Run("click " + obstacle + "/eventTrigger", "show"));
+
+			Play.Run("click bt0");
+			Play.Days(4);
+			Assert.Empty(site.obstacles);
+			Assert.Empty(Play.Game.CurrentCompany.units);
+			Assert.Null(Host.Find(obstacle));
+			Assert.Null(Host.Find(crane));
+			Assert.Contains("text \"The obstacle is gone.\"", Play.Show());
+		}
+	}
+}
