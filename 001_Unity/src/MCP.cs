@@ -200,7 +200,8 @@ public class MCP: MonoBehaviour
 		msgc.GQ=mygame.globalmsg;
 		msgc.InitSiteQueues(mygame.HQ);
 
-		if(mygame.IsScenarioStart) {
+		// A game saved before its first field was chosen goes back to choosing one.
+		if(mygame.IsScenarioStart || mygame.HQ.children.Count == 0) {
 			mygame.IsScenarioStart=false;
 			if(mygame.IsTutorial)
 			{
