@@ -14,18 +14,22 @@ namespace Game.Tests
 	public class MenuTests
 	{
 		[Fact]
-		public void MainMenuShowsScenariosAndContinueOnlyWithASave()
+		public void CareerScenarioIsChosenLoadsItsStartFileAndShowsItsGoals()
 		{
-			Assert.Contains("btContinue [button disabled]", Play.Start());
+			Play.Start();
 			string tiles = Play.Run("click btCarreer", "show");
 			Assert.Contains("01_tutorial [button]", tiles);
 			Assert.Contains("lblName \"Texas Tea\"", tiles);
 			Assert.Contains("btStart [button disabled]", tiles);
 			Assert.Contains("btStart [button]", Play.Run("click 02_career01", "show"));
-
-			Play.Save("career01", "mine", DateTime.Now);
-			Play.Start(restart: true);
-			Assert.Contains("btContinue [button]", Play.Show());
+			Play.Run("click btStart", "wait 2");
+			Assert.Equal("career01", Play.Game.scenario.CurrentScenario.id);
+			Assert.Equal("Player", Play.Game.CurrentPlayer.name);
+			Play.Run("click am_texas", "click btStartPos", "wait 5", "click menu_scenario");
+			string goals = Play.Show();
+			Assert.Contains("headline \"Texas Tea\"", goals);
+			Assert.Contains("lblCaption \"Reach a balance of 8,000,000 credits\"", goals);
+			Assert.Contains("lblCaption \"Own 2 fields\"", goals);
 		}
 
 		[Fact]
@@ -56,20 +60,6 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void CareerScenarioLoadsItsStartFileAndShowsItsGoals()
-		{
-			Play.Start();
-			Play.Run("click btCarreer", "click 02_career01", "click btStart", "wait 2");
-			Assert.Equal("career01", Play.Game.scenario.CurrentScenario.id);
-			Assert.Equal("Player", Play.Game.CurrentPlayer.name);
-			Play.Run("click am_texas", "click btStartPos", "wait 5", "click menu_scenario");
-			string goals = Play.Show();
-			Assert.Contains("headline \"Texas Tea\"", goals);
-			Assert.Contains("lblCaption \"Reach a balance of 8,000,000 credits\"", goals);
-			Assert.Contains("lblCaption \"Own 2 fields\"", goals);
-		}
-
-		[Fact]
 		public void TutorialStartsItsSteps()
 		{
 			Play.Start();
@@ -83,9 +73,9 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ContinueLoadsTheNewestSaveLoadListsThemDeleteAsks()
+		public void ContinueOnlyWithASaveLoadsTheNewestLoadListsThemDeleteAsks()
 		{
-			Play.Start();
+			Assert.Contains("btContinue [button disabled]", Play.Start());
 			Play.Save("career01", "older", DateTime.Now.AddDays(-1));
 			string newer = Play.Save("tutorial", "newer", DateTime.Now);
 			Play.Start(restart: true);
@@ -99,6 +89,9 @@ namespace Game.Tests
 			Assert.Contains("lblCaption \"older\"", list);
 			Play.Run("click SaveGame 001", "click btAction", "wait 2");
 			Assert.Equal("older", Play.Game.caption);
+			// saved before a field was chosen: back on the map to choose one
+			Assert.True(MCP.i.FreegameStartmode);
+			Assert.False(MCP.i.Loading.gameObject.activeSelf);
 
 			Play.Start(restart: true);
 			Assert.Contains("lblText \"Delete this save?\"", Play.Run("click btLoad", "click btDelete", "show"));
