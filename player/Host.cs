@@ -88,11 +88,10 @@ namespace OilPlayer
 		/// </summary>
 		public static GameObject Find(string name)
 		{
-			int slash = name.LastIndexOf('/');
-			string last = slash < 0 ? name : name.Substring(slash + 1);
+			string last = name.Substring(name.LastIndexOf('/') + 1);
 			foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
 			{
-				if (t.name != last || (slash >= 0 && !PathOf(t).EndsWith("/" + name) && PathOf(t) != name)) continue;
+				if (t.name != last || !("/" + PathOf(t)).EndsWith("/" + name)) continue;
 				Collider c = Get<Collider>(t.gameObject);
 				if (c == null || c.enabled) return t.gameObject;
 			}
@@ -108,7 +107,7 @@ namespace OilPlayer
 		/// The active UI: each active object with a label, button, toggle, input, switch or bar, under its
 		/// ancestors, indented by depth, with its text and state. Hidden panels (alpha 0) are left out.
 		/// </summary>
-		public static string Show()
+		static string Show()
 		{
 			StringBuilder sb = new StringBuilder();
 			foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())

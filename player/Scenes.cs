@@ -19,10 +19,10 @@ namespace OilPlayer
 				case Host.FirstScene: Intro(); break;
 				case "mainmenu": MainMenuScene(); break;
 				case "mainui": MainUI(); break;
-				case "oil_hq": Site(Root(scene, typeof(HQSceneControl)), null); break;
+				case "oil_hq": Site(Root(scene, typeof(HQSceneControl)), false); break;
 				case "oil_lostwon": Root(scene, typeof(GameOverSceneControl)); break;
 				// A field scene, named by the site's data.
-				default: FieldSceneControl f = Root(scene, typeof(FieldSceneControl)).GetComponent<FieldSceneControl>(); f.bp = Site(f.gameObject, scene); break;
+				default: FieldSceneControl f = Root(scene, typeof(FieldSceneControl)).GetComponent<FieldSceneControl>(); f.bp = Site(f.gameObject, true); break;
 			}
 		}
 
@@ -48,8 +48,7 @@ namespace OilPlayer
 			SaveLoad();
 			CreditsControl cc = Root("CreditsControl", typeof(CreditsControl)).GetComponent<CreditsControl>();
 			cc.win = Child(cc.gameObject, "win");
-			cc.content = Child(cc.win, "content", typeof(UILabel), typeof(Translate)).GetComponent<UILabel>();
-			cc.content.GetComponent<Translate>().langkey = "credits_text";
+			cc.content = Text(cc.win, "content", "credits_text").GetComponent<UILabel>();
 			FreeGame();
 			Lobby();
 		}
@@ -157,7 +156,7 @@ namespace OilPlayer
 
 		static UIMultiSwitch Switch(GameObject parent, string name, params string[] elements)
 		{
-			UIMultiSwitch ms = Child(parent, name, typeof(UIMultiSwitch)).GetComponent<UIMultiSwitch>();
+			UIMultiSwitch ms = Widget<UIMultiSwitch>(parent, name);
 			ms.elements = elements;
 			return ms;
 		}
@@ -180,8 +179,7 @@ namespace OilPlayer
 			misc.paperFun = Newspaper(misc.gameObject, "paperFun");
 			// The HUD's mission time left.
 			CompanyController cc = mcp.GetComponentInChildren<CompanyController>();
-			cc.missionTimeLeft = Child(cc.gameObject, "missionTimeLeft", typeof(UILabel), typeof(Translate)).GetComponent<Translate>();
-			cc.missionTimeLeft.langkey = "hud_missiontimeleft";
+			cc.missionTimeLeft = Text(cc.gameObject, "missionTimeLeft", "hud_missiontimeleft");
 			Engine.LeaveUnset(mcp.GetComponentInChildren<SceneManager>(true), "hqscene", "cscene", "camControl");
 			GameOver();
 			foreach (Type t in new[] { typeof(CraftyConsole), typeof(LogoGenerator) })
@@ -256,7 +254,7 @@ namespace OilPlayer
 			string[] entries = { "Continue", "End", "Save", "Load", "Settings", "CompanyData" };
 			pw.bts = new UIButton[entries.Length];
 			for (int i = 0; i < entries.Length; i++)
-				pw.bts[i] = Child(Child(pw.win, (i + 1).ToString("D2") + entries[i]), "bt", typeof(UIButton), typeof(BoxCollider)).GetComponent<UIButton>();
+				pw.bts[i] = Button(Child(pw.win, (i + 1).ToString("D2") + entries[i]), "bt");
 		}
 
 		// The list of the fields, with the unit of its cost column.
@@ -264,8 +262,7 @@ namespace OilPlayer
 		{
 			CompanyListWindow fl = Keep(Root("CompanyListWindow", typeof(CompanyListWindow))).GetComponent<CompanyListWindow>();
 			fl.win = Child(fl.gameObject, "win");
-			fl.tCostPerUnit = Child(fl.win, "tCostPerUnit", typeof(UILabel), typeof(Translate)).GetComponent<Translate>();
-			fl.tCostPerUnit.langkey = "fieldlist_costperunit";
+			fl.tCostPerUnit = Text(fl.win, "tCostPerUnit", "fieldlist_costperunit");
 		}
 
 		// The game over screen: its window with the headline, a row per target and game over
@@ -273,19 +270,18 @@ namespace OilPlayer
 		static void GameOver()
 		{
 			GameOverControl go = Keep(Root("GameOverControl", typeof(GameOverControl))).GetComponent<GameOverControl>();
-			go.gameoverPressanykey = Child(go.gameObject, "gameoverPressanykey", typeof(UILabel), typeof(Translate));
-			go.gameoverPressanykey.GetComponent<Translate>().langkey = "gameover_pressanykey";
+			go.gameoverPressanykey = Text(go.gameObject, "gameoverPressanykey", "gameover_pressanykey").gameObject;
 			GameObject win = go.gameoverWindow = Child(go.gameObject, "gameoverWindow");
 			go.headline = Child(win, "headline", typeof(UILabel), typeof(Translate)).GetComponent<Translate>();
-			go.gameoverTargets = Child(win, "gameoverTargets", typeof(UITable)).GetComponent<UITable>();
+			go.gameoverTargets = Widget<UITable>(win, "gameoverTargets");
 			go.targetEntries = new ScenarioTargetGameoverEntry[6];
 			for (int i = 0; i < go.targetEntries.Length; i++)
-				go.targetEntries[i] = Child(go.gameoverTargets.gameObject, "target" + i, typeof(ScenarioTargetGameoverEntry)).GetComponent<ScenarioTargetGameoverEntry>();
+				go.targetEntries[i] = Widget<ScenarioTargetGameoverEntry>(go.gameoverTargets.gameObject, "target" + i);
 			go.tableYPadding = new int[go.targetEntries.Length + 1];
-			go.gameoverButtons = Child(win, "gameoverButtons", typeof(UIGrid)).GetComponent<UIGrid>();
-			go.btShowTradeaccounts = Child(go.gameoverButtons.gameObject, "btShowTradeaccounts", typeof(UIButton), typeof(BoxCollider)).GetComponent<UIButton>();
-			go.btRestart = Child(go.gameoverButtons.gameObject, "btRestart", typeof(UIButton), typeof(BoxCollider)).GetComponent<UIButton>();
-			go.btClose = Child(go.gameoverButtons.gameObject, "btClose", typeof(UIButton), typeof(BoxCollider)).GetComponent<UIButton>();
+			go.gameoverButtons = Widget<UIGrid>(win, "gameoverButtons");
+			go.btShowTradeaccounts = Button(go.gameoverButtons.gameObject, "btShowTradeaccounts");
+			go.btRestart = Button(go.gameoverButtons.gameObject, "btRestart");
+			go.btClose = Button(go.gameoverButtons.gameObject, "btClose");
 		}
 
 		// A network game's chat panel (it hides itself in other games), open or closed, with the rank
@@ -303,9 +299,8 @@ namespace OilPlayer
 			chat.unreadParent = Child(chat.collapsed, "unreadParent");
 			chat.unreadCount = Widget<UILabel>(chat.unreadParent, "unreadCount");
 			chat.btBig = Widget<UIButton>(chat.collapsed, "btBig");
-			NetworkRankControl rank = Child(chat.gameObject, "rank", typeof(NetworkRankControl)).GetComponent<NetworkRankControl>();
-			rank.rankLong = Child(rank.gameObject, "rankLong", typeof(UILabel), typeof(Translate)).GetComponent<Translate>();
-			rank.rankLong.langkey = "network_rank";
+			NetworkRankControl rank = Widget<NetworkRankControl>(chat.gameObject, "rank");
+			rank.rankLong = Text(rank.gameObject, "rankLong", "network_rank");
 			chat.btScoreboard = rank.btScoreboard = Widget<UIButton>(rank.gameObject, "btScoreboard");
 			Keep(Root("ScoreboardWindow", typeof(ScoreboardWindow))).GetComponent<ScoreboardWindow>().linePrefab = Resources.Load<ScoreboardLine>("ScoreboardLine");
 		}
@@ -319,7 +314,7 @@ namespace OilPlayer
 			for (int i = 0; i < wins.Length; i++)
 			{
 				imm.bts[i].win = wins[i];
-				imm.bts[i].bt = Child(imm.gameObject, "menu_" + wins[i], typeof(UIButton), typeof(BoxCollider)).GetComponent<UIButton>();
+				imm.bts[i].bt = Button(imm.gameObject, "menu_" + wins[i]);
 			}
 			return imm.gameObject;
 		}
@@ -341,9 +336,8 @@ namespace OilPlayer
 
 		static TutorialControl.TutWindow TutStep(GameObject parent, TutorialControl.TutStep step)
 		{
-			TutorialElement el = Child(parent, step.ToString(), typeof(TutorialElement)).GetComponent<TutorialElement>();
-			el.lblContent = Child(el.gameObject, "lblContent", typeof(UILabel), typeof(Translate)).GetComponent<UILabel>();
-			el.GetComponentInChildren<Translate>().langkey = "tut_" + step.ToString().ToLowerInvariant();
+			TutorialElement el = Widget<TutorialElement>(parent, step.ToString());
+			el.lblContent = Text(el.gameObject, "lblContent", "tut_" + step.ToString().ToLowerInvariant()).GetComponent<UILabel>();
 			return new TutorialControl.TutWindow { step = step, el = el };
 		}
 
@@ -371,12 +365,11 @@ namespace OilPlayer
 			UnitScreen("UnitOverview", typeof(UnitOverview)).headline.langkey = "win_headline_ownunits";
 			ProductionOverview po = Keep(Root("ProductionOverview", typeof(ProductionOverview))).GetComponent<ProductionOverview>();
 			po.win = Child(po.gameObject, "win");
-			po.yieldInfo = Child(po.win, "yieldInfo", typeof(UILabel), typeof(Translate)).GetComponent<Translate>();
-			po.yieldInfo.langkey = "productionoverview_yield";
+			po.yieldInfo = Text(po.win, "yieldInfo", "productionoverview_yield");
 			UnitTraderBig ut = (UnitTraderBig)UnitScreen("UnitTrader", typeof(UnitTraderBig));
 			ut.shortDisplayList = new UnitTraderBigEntry[4];
 			for (int i = 0; i < ut.shortDisplayList.Length; i++)
-				ut.shortDisplayList[i] = Child(ut.win, "unit" + i, typeof(UnitTraderBigEntry)).GetComponent<UnitTraderBigEntry>();
+				ut.shortDisplayList[i] = Widget<UnitTraderBigEntry>(ut.win, "unit" + i);
 		}
 
 		// A unit list: its type switch's choices, the production switch (filled by the code), headline.
@@ -403,30 +396,28 @@ namespace OilPlayer
 			}
 			rw.info = new RegionInfoElement[4];
 			for (int i = 0; i < rw.info.Length; i++)
-				rw.info[i] = Child(rw.win, "info" + i, typeof(RegionInfoElement)).GetComponent<RegionInfoElement>();
+				rw.info[i] = Widget<RegionInfoElement>(rw.win, "info" + i);
 			// The licence offer, and the buttons for the chosen site (hidden while choosing a start).
 			rw.accessRegion = Child(rw.win, "accessRegion");
-			rw.btAccessRegion = Child(rw.accessRegion, "btAccessRegion", typeof(UIButton), typeof(BoxCollider)).GetComponent<UIButton>();
-			rw.accessRegionCost = Child(rw.accessRegion, "accessRegionCost", typeof(UILabel), typeof(Translate)).GetComponent<Translate>();
-			rw.accessRegionCost.langkey = "region_accesscost";
+			rw.btAccessRegion = Button(rw.accessRegion, "btAccessRegion");
+			rw.accessRegionCost = Text(rw.accessRegion, "accessRegionCost", "region_accesscost");
 			rw.thisSiteButtons = Child(rw.win, "thisSiteButtons");
-			rw.btSurvey = Child(rw.thisSiteButtons, "btSurvey", typeof(UIButton), typeof(BoxCollider)).GetComponent<UIButton>();
-			rw.btBuy = Child(rw.thisSiteButtons, "btBuy", typeof(UIButton), typeof(BoxCollider)).GetComponent<UIButton>();
-			rw.btVisit = Child(rw.thisSiteButtons, "btVisit", typeof(UIButton), typeof(BoxCollider)).GetComponent<UIButton>();
+			rw.btSurvey = Button(rw.thisSiteButtons, "btSurvey");
+			rw.btBuy = Button(rw.thisSiteButtons, "btBuy");
+			rw.btVisit = Button(rw.thisSiteButtons, "btVisit");
 			// A network game's claimed start, and who still chooses.
 			rw.StartPosDone = Child(rw.win, "StartPosDone");
 			rw.StartPosDone.SetActive(false);
-			rw.StartPosTrans = Child(rw.StartPosDone, "lblStartPos", typeof(UILabel), typeof(Translate)).GetComponent<Translate>();
-			rw.StartPosTrans.langkey = "region_startposclaimed";
+			rw.StartPosTrans = Text(rw.StartPosDone, "lblStartPos", "region_startposclaimed");
 		}
 
 		// The 3D view of the HQ or a field: its camera control (tagged BackSceneControl, with the keys
 		// for the free camera and the vehicle) with the building placement over the valid area and the
 		// ground, a field's obstacles, the company logo.
-		static BuildingPlacement Site(GameObject root, string field)
+		static BuildingPlacement Site(GameObject root, bool field)
 		{
-			BuildingPlacement bp = Child(root, "BuildingPlacement", typeof(BuildingPlacement)).GetComponent<BuildingPlacement>();
-			BoxCollider area = Child(root, "validArea", typeof(BoxCollider)).GetComponent<BoxCollider>();
+			BuildingPlacement bp = Widget<BuildingPlacement>(root, "BuildingPlacement");
+			BoxCollider area = Widget<BoxCollider>(root, "validArea");
 			area.size = new Vector3(400f, 10f, 400f);
 			bp.obstacleValidArea = area;
 			GameObject cam = Child(root, "SceneCam", typeof(SceneCamControl), typeof(FreeCameraActivation), typeof(JustFun));
@@ -443,7 +434,7 @@ namespace OilPlayer
 			bp.cam = view.GetComponent<Camera>();
 			scc.moveLimit = scc.controllerMoveLimit = area;
 			// The ground: a flat terrain around the origin on its own layer, where buildings may stand.
-			GameObject ground = Child(root, field == null ? "HQTerrain" : "Terrain", typeof(Terrain), typeof(TerrainCollider));
+			GameObject ground = Child(root, field ? "Terrain" : "HQTerrain", typeof(Terrain), typeof(TerrainCollider));
 			ground.tag = "Terrain";
 			ground.layer = 8;
 			ground.transform.localPosition = new Vector3(-500f, 0f, -500f);
@@ -451,7 +442,7 @@ namespace OilPlayer
 			bp.terrcoll.terrainData = ground.GetComponent<Terrain>().terrainData = new TerrainData();
 			bp.validTerrain = 1 << ground.layer;
 			// A field's obstacles: a big and a small one, their models placeholders like the units'.
-			if (field != null)
+			if (field)
 				bp.varObstacles = new[] {
 					new BuildingPlacement.BldObstacle { caption = "obstacle_big", prefab = Resources.Load<GameObject>("Obstacles/obstacle_big"), isBig = true },
 					new BuildingPlacement.BldObstacle { caption = "obstacle_small", prefab = Resources.Load<GameObject>("Obstacles/obstacle_small") } };
@@ -472,7 +463,7 @@ namespace OilPlayer
 		// A newspaper: its window flies in (the first tween).
 		static NewspaperControl Newspaper(GameObject parent, string name)
 		{
-			NewspaperControl paper = Child(parent, name, typeof(NewspaperControl)).GetComponent<NewspaperControl>();
+			NewspaperControl paper = Widget<NewspaperControl>(parent, name);
 			paper.win = Child(paper.gameObject, "win", typeof(TweenPosition));
 			return paper;
 		}
@@ -589,7 +580,7 @@ namespace OilPlayer
 
 		static PRActionControl PRRow(GameObject parent, string name, string effect)
 		{
-			PRActionControl row = Child(parent, name, typeof(PRActionControl)).GetComponent<PRActionControl>();
+			PRActionControl row = Widget<PRActionControl>(parent, name);
 			row.minValue = Text(row.gameObject, "minValue", "pr_minvalue");
 			row.effectData = Text(row.gameObject, "effectData", effect);
 			return row;
@@ -598,7 +589,7 @@ namespace OilPlayer
 		// An account row with its caption; with parts, it opens to a panel of their rows.
 		static T Account<T>(GameObject parent, ReportGroup account, params ReportGroup[] parts) where T : AccountsEntryBase
 		{
-			T row = Child(parent, account.ToString(), typeof(T)).GetComponent<T>();
+			T row = Widget<T>(parent, account.ToString());
 			row.account = account;
 			row.lblCaption = Text(row.gameObject, "lblCaption", "rg_" + account);
 			Engine.LeaveUnset(row, "tPanel", "tParentAccount");
@@ -615,6 +606,12 @@ namespace OilPlayer
 			Translate t = Child(parent, name, typeof(UILabel), typeof(Translate)).GetComponent<Translate>();
 			t.langkey = key;
 			return t;
+		}
+
+		// A button with its collider: disabled, the collider is off and the button takes no clicks.
+		static UIButton Button(GameObject parent, string name)
+		{
+			return Child(parent, name, typeof(UIButton), typeof(BoxCollider)).GetComponent<UIButton>();
 		}
 
 		static T Widget<T>(GameObject parent, string name) where T : Component

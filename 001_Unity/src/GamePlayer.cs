@@ -1,5 +1,4 @@
 using System;
-using UnityEngine;
 using UnityEngine.Networking;
 using IndustryModel;
 using IndustryModel.Data;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using UnityEngine;
 using UnityEngine.Networking;
 using IndustryModel.Data;
 using IndustryModel.Tool;

@@ -462,7 +462,7 @@ public class MessageControl : MonoBehaviour
             DisplayHighPriorityMessage(m.langkey, m.data as object[], "boy_08", "white");
         }
         
-        // A priority-5 field message pauses time for any langkey, but it shows a popup only for
+        // A priority-5 general message pauses time for any langkey, but it shows a popup only for
         // the depletion key.
         if (m.area == Message.Area.general && m.priority == 5)
         {
@@ -669,7 +669,7 @@ public class MessageControl : MonoBehaviour
     }
 
     /// <summary>
-    /// Uses currentEvent, which is overwritten by each later GAMEEV message, so the callback acts
+    /// Uses currentEvent, which is overwritten by each later gevent message, so the callback acts
     /// on the most recent event.
     /// </summary>
     void HandleMsgBigCallback(int res)

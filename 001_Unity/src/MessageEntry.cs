@@ -40,7 +40,7 @@ public class MessageEntry : MonoBehaviour
 
 	private void HandleClick()
 	{
-		// Unit and company messages open the unit overview for the unit whose UniqueID matches;
+		// Machine and building messages open the unit overview for the unit whose UniqueID matches;
 		// only the current company's units are searched, so other companies' messages only log.
 		if (m.area == Message.Area.machine || m.area == Message.Area.building)
 		{
@@ -52,9 +52,9 @@ public class MessageEntry : MonoBehaviour
 					return;
 				}
 			}
-			GlobalTools.LogInfo("MessageEntry: Didn't find Unit with UniqueID " + m.uniqueid);
+			GlobalTools.LogInfo("MessageEntry: Didn't find Unit with UniqueID " + m.senderid);
 		}
-		// Only the storage-full market message is routed; other market messages do nothing on
+		// Only the storage-full message is routed; other storage messages do nothing on
 		// click.
 		if (m.area == Message.Area.storage && m.langkey == "msg_storagefull")
 		{

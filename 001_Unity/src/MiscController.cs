@@ -61,7 +61,7 @@ public class MiscController : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Only globalserious messages are shown; every other area is dropped, so paperFun is never
+	/// Only news messages are shown; every other area is dropped, so paperFun is never
 	/// filled from here.
 	/// </summary>
 	public void HandleGlobalMessage( Message m ) {

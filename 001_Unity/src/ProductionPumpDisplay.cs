@@ -37,8 +37,8 @@ public class ProductionPumpDisplay : ProductionDisplay
 		// Set the pumps used
 		foreach (var u in cc.units)
 		{
-			// A unit counts as a pump when its first production value is Pump; every unit needs at
-			// least one.
+			// A unit counts as a pump when its first production value is collection; every unit
+			// needs at least one.
 			if (u.ProductionValues[0].type == IndustryModel.Tool.Resource.collection)
 			{
 				// Assign the pump

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using IndustryModel;
-using IndustryModel.Data;
 using IndustryModel.Scenario;
 using IndustryModel.Tool;
 

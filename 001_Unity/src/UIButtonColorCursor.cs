@@ -1,5 +1,3 @@
-using UnityEngine;
-
 /// <summary>
 /// A button colour that also shows the hover cursor while the pointer is over it.
 /// </summary>

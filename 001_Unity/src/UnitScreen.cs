@@ -77,7 +77,7 @@ public abstract class UnitScreen : CompanyWindow {
 		List<string> l = new List<string>();
 		
 		prodFilter = GlobalTools.ProductionValue;
-		// Index 0 is always Nothing and matches the "switch_area_all" label, so pFilt 0 means no
+		// Index 0 is always none and matches the "switch_area_all" label, so pFilt 0 means no
 		// production filter and pFilt lines up with the switch elements.
 		v.Add(Resource.none);
 		for (int i = 0; i < prodFilter.Length; i++) {

@@ -101,7 +101,7 @@ public class UnitTrader : UnitScreen {
 	protected override void UpdateByFilters() {
 		filteredUnits.Clear();
 		foreach (SingleUnit su in um.NewUnitMarket) {
-			// prodFilter[pFilt] relies on the order built in FillProductionType; index 0 (Nothing)
+			// prodFilter[pFilt] relies on the order built in FillProductionType; index 0 (none)
 			// is never looked up because of the pFilt != 0 check.
 			if (pFilt != 0 && su.Property[prodFilter[pFilt]] <= 0) {
 				continue;

@@ -36,7 +36,7 @@ public class UnitTraderBig : UnitScreen {
 		List<string> l = new List<string>();
 		
 		prodFilter = GlobalTools.ProductionValue;
-		// There is no Nothing entry at index 0 here, so pFilt always points at a real resource and
+		// There is no none entry at index 0 here, so pFilt always points at a real resource and
 		// every unit is filtered by production.
 		for (int i = 0; i < prodFilter.Length; i++) {
 			if (ProductionlistentryValid(prodFilter[i])) {
@@ -193,7 +193,7 @@ public class UnitTraderBig : UnitScreen {
 
 		traderMode = true;
 		// When the default filter matches nothing, it switches to the first resource that a market
-		// unit mainly produces, with Cash used as the "not found" marker.
+		// unit mainly produces, with credits used as the "not found" marker.
 		if (filteredUnits.Count == 0) {
 			Resource r = Resource.credits;
 			foreach (var unit in um.NewUnitMarket) {

@@ -3,17 +3,15 @@
 // click on its object) raises the icon click event. KGFUtility's helpers do their work.
 using System;
 using System.Collections.Generic;
-using System.Text;
+using System.Linq;
 using UnityEngine;
-
-public abstract class KGFModule : MonoBehaviour { }
 
 public interface KGFIMapIcon
 {
 	Transform GetTransform();
 }
 
-public class KGFMapSystem : KGFModule
+public class KGFMapSystem : MonoBehaviour
 {
 	[Serializable]
 	public class KGFAppearanceMiniMap
@@ -31,17 +29,17 @@ public class KGFMapSystem : KGFModule
 
 	public KGFDataModuleMinimap itsDataModuleMinimap = new KGFDataModuleMinimap();
 
-	// Raised with KGFClickEventArgs (a click on the map) and KGFMarkerEventArgs (a click on an icon).
-	EventHandler mClickedOnMinimap, mMouseMapIconClicked;
-	public event EventHandler EventClickedOnMinimap { add { mClickedOnMinimap += value; } remove { mClickedOnMinimap -= value; } }
-	public event EventHandler EventMouseMapIconClicked { add { mMouseMapIconClicked += value; } remove { mMouseMapIconClicked -= value; } }
+	// A click on an icon raises EventMouseMapIconClicked with KGFMarkerEventArgs; no click on the map
+	// itself (EventClickedOnMinimap, with KGFClickEventArgs) comes here.
+	public event EventHandler EventClickedOnMinimap { add { } remove { } }
+	public event EventHandler EventMouseMapIconClicked;
 
 	// Drawing the map: nothing to draw here.
 	public void RenderGUI() { }
 
 	internal void IconClicked(KGFIMapIcon icon)
 	{
-		if (mMouseMapIconClicked != null) mMouseMapIconClicked(this, new KGFMarkerEventArgs(icon));
+		if (EventMouseMapIconClicked != null) EventMouseMapIconClicked(this, new KGFMarkerEventArgs(icon));
 	}
 }
 
@@ -62,7 +60,6 @@ public class KGFMapIcon : MonoBehaviour, KGFIMapIcon
 public class KGFClickEventArgs : EventArgs
 {
 	public Vector3 itsPosition;
-	public KGFClickEventArgs(Vector3 position) { itsPosition = position; }
 }
 
 public class KGFMarkerEventArgs : EventArgs
@@ -73,24 +70,7 @@ public class KGFMarkerEventArgs : EventArgs
 
 public static class KGFUtility
 {
-	public static bool ContainsItem<T>(this IEnumerable<T> list, T item)
-	{
-		if (list == null) return false;
-		foreach (T x in list) if (EqualityComparer<T>.Default.Equals(x, item)) return true;
-		return false;
-	}
+	public static bool ContainsItem<T>(this IEnumerable<T> list, T item) { return list != null && list.Contains(item); }
 
-	public static string JoinToString<T>(this IEnumerable<T> list, string separator)
-	{
-		StringBuilder sb = new StringBuilder();
-		bool first = true;
-		if (list != null)
-			foreach (T x in list)
-			{
-				if (!first) sb.Append(separator);
-				sb.Append(x);
-				first = false;
-			}
-		return sb.ToString();
-	}
+	public static string JoinToString<T>(this IEnumerable<T> list, string separator) { return list == null ? "" : string.Join(separator, list); }
 }

@@ -1,23 +1,20 @@
 // Stand-in for NGUI (Tasharen Entertainment's UI asset): the interactive parts. Buttons, toggles,
 // progress bars, text inputs, event listeners and triggers, key navigation entries, drag-scroll
-// forwarders. Events arrive as the messages NGUI's UICamera sends to the object under the pointer:
-// OnClick, OnDoubleClick, OnHover(bool), OnPress(bool), OnSelect(bool), OnScroll(float). Here the
-// host sends them with GameObject.SendMessage.
+// targets. Events arrive as the messages NGUI's UICamera sends to the object under the pointer:
+// OnClick and OnHover(bool). Here the host and the scripts send them with GameObject.SendMessage.
 using System.Collections.Generic;
 using UnityEngine;
 
-public class UIWidgetContainer : MonoBehaviour { }
-
-// Colours a target widget by the button's state (normal, hover, pressed, disabled).
-public class UIButtonColor : UIWidgetContainer
+// Colours a target widget by the button's state (normal, hover, disabled); the pressed colour is kept,
+// no press comes here.
+public class UIButtonColor : MonoBehaviour
 {
-	public enum State { Normal, Hover, Pressed, Disabled }
+	public enum State { Normal, Hover, Disabled }
 
 	public GameObject tweenTarget;
 	public Color hover = new Color(0.88f, 0.78f, 0.59f, 1f);
 	public Color pressed = new Color(0.72f, 0.64f, 0.48f, 1f);
 	public Color disabledColor = new Color(0.5f, 0.5f, 0.5f, 1f);
-	public float duration = 0.2f;
 
 	[SerializeField] State mState = State.Normal;
 	[SerializeField] Color mDefaultColor;
@@ -52,8 +49,6 @@ public class UIButtonColor : UIWidgetContainer
 
 	protected virtual void OnHover(bool isOver) { if (isEnabled) SetState(isOver ? State.Hover : State.Normal, false); }
 
-	protected virtual void OnPress(bool isPressed) { if (isEnabled) SetState(isPressed ? State.Pressed : State.Normal, false); }
-
 	// Changing state recolours the target (at once: no colour fades here).
 	public virtual void SetState(State state, bool instant)
 	{
@@ -70,7 +65,6 @@ public class UIButtonColor : UIWidgetContainer
 		switch (mState)
 		{
 			case State.Hover: w.color = hover; break;
-			case State.Pressed: w.color = pressed; break;
 			case State.Disabled: w.color = disabledColor; break;
 			default: w.color = mDefaultColor; break;
 		}
@@ -121,7 +115,7 @@ public class UIButton : UIButtonColor
 }
 
 // A check box or tab: a click flips `value`; a change runs onChange with `current` set to it.
-public class UIToggle : UIWidgetContainer
+public class UIToggle : MonoBehaviour
 {
 	public static UIToggle current;
 
@@ -146,34 +140,17 @@ public class UIToggle : UIWidgetContainer
 	void OnClick() { if (enabled) value = !value; }
 }
 
-// A bar with a value 0..1; a change runs onChange with `current` set to it.
-public class UIProgressBar : UIWidgetContainer
+// A bar with a value 0..1.
+public class UIProgressBar : MonoBehaviour
 {
-	public static UIProgressBar current;
-
-	public List<EventDelegate> onChange = new List<EventDelegate>();
 	public UIWidget foregroundWidget;
-	public UIWidget backgroundWidget;
 
 	[SerializeField] float mValue = 1f;
 	[SerializeField] float mAlpha = 1f;
 
-	public float value
-	{
-		get { return mValue; }
-		set
-		{
-			float v = Mathf.Clamp01(value);
-			if (mValue == v) return;
-			mValue = v;
-			UIProgressBar prev = current;
-			current = this;
-			try { EventDelegate.Execute(onChange); }
-			finally { current = prev; }
-		}
-	}
+	public float value { get { return mValue; } set { mValue = Mathf.Clamp01(value); } }
 
-	// The bar's alpha is its widgets' alpha.
+	// The bar's alpha is its foreground's alpha.
 	public float alpha
 	{
 		get { return mAlpha; }
@@ -181,24 +158,21 @@ public class UIProgressBar : UIWidgetContainer
 		{
 			mAlpha = value;
 			if (foregroundWidget != null) foregroundWidget.alpha = value;
-			if (backgroundWidget != null) backgroundWidget.alpha = value;
 		}
 	}
 }
 
-// A text field. A click (or OnSelect(true)) focuses it: it becomes `selection` and, while focused,
-// takes the typed text (Input.inputString; backspace deletes) each frame. Enter (Return or keypad
-// Enter) submits and ends the focus; Escape ends the focus. Setting `value` runs onChange, Submit
-// runs onSubmit, both with `current` set to it. The label shows the value, or defaultText when empty.
+// A text field. A click focuses it: it becomes `selection` and, while focused, takes the typed text
+// (Input.inputString; backspace deletes) each frame. Enter (Return or keypad Enter) submits and ends
+// the focus; Escape ends the focus. Setting `value` runs onChange, Submit runs onSubmit. The label
+// shows the value, or defaultText when empty.
 public class UIInput : MonoBehaviour
 {
-	public static UIInput current;
 	public static UIInput selection;
 
 	public UILabel label;
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 	public List<EventDelegate> onSubmit = new List<EventDelegate>();
-	public int characterLimit;
 
 	[SerializeField] string mValue = "";
 	[SerializeField] string mDefaultText = "";
@@ -215,14 +189,10 @@ public class UIInput : MonoBehaviour
 		set
 		{
 			string v = value ?? "";
-			if (characterLimit > 0 && v.Length > characterLimit) v = v.Substring(0, characterLimit);
 			if (mValue == v) return;
 			mValue = v;
 			UpdateLabel();
-			UIInput prev = current;
-			current = this;
-			try { EventDelegate.Execute(onChange); }
-			finally { current = prev; }
+			EventDelegate.Execute(onChange);
 		}
 	}
 
@@ -243,13 +213,7 @@ public class UIInput : MonoBehaviour
 		}
 	}
 
-	public void Submit()
-	{
-		UIInput prev = current;
-		current = this;
-		try { EventDelegate.Execute(onSubmit); }
-		finally { current = prev; }
-	}
+	public void Submit() { EventDelegate.Execute(onSubmit); }
 
 	public void RemoveFocus() { isSelected = false; }
 
@@ -268,7 +232,6 @@ public class UIInput : MonoBehaviour
 	}
 
 	void OnClick() { if (enabled) isSelected = true; }
-	void OnSelect(bool selected) { if (enabled) isSelected = selected; }
 	void OnDisable() { if (isSelected) isSelected = false; }
 
 	void Update()
@@ -295,7 +258,8 @@ public class UIInput : MonoBehaviour
 	}
 }
 
-// Plain delegates for an object's events; Get adds the listener to the object if it has none.
+// Plain delegates for an object's events; Get adds the listener to the object if it has none. Only
+// clicks and hovers come here: onDoubleClick and onScroll are kept and never run.
 public class UIEventListener : MonoBehaviour
 {
 	public delegate void VoidDelegate(GameObject go);
@@ -305,8 +269,6 @@ public class UIEventListener : MonoBehaviour
 	public VoidDelegate onClick;
 	public VoidDelegate onDoubleClick;
 	public BoolDelegate onHover;
-	public BoolDelegate onPress;
-	public BoolDelegate onSelect;
 	public FloatDelegate onScroll;
 
 	public static UIEventListener Get(GameObject go)
@@ -316,35 +278,15 @@ public class UIEventListener : MonoBehaviour
 	}
 
 	void OnClick() { if (onClick != null) onClick(gameObject); }
-	void OnDoubleClick() { if (onDoubleClick != null) onDoubleClick(gameObject); }
 	void OnHover(bool isOver) { if (onHover != null) onHover(gameObject, isOver); }
-	void OnPress(bool isPressed) { if (onPress != null) onPress(gameObject, isPressed); }
-	void OnSelect(bool selected) { if (onSelect != null) onSelect(gameObject, selected); }
-	void OnScroll(float delta) { if (onScroll != null) onScroll(gameObject, delta); }
 }
 
-// EventDelegate lists for an object's events, with `current` set while they run.
+// An EventDelegate list for an object's clicks.
 public class UIEventTrigger : MonoBehaviour
 {
-	public static UIEventTrigger current;
-
 	public List<EventDelegate> onClick = new List<EventDelegate>();
-	public List<EventDelegate> onDoubleClick = new List<EventDelegate>();
-	public List<EventDelegate> onHoverOver = new List<EventDelegate>();
-	public List<EventDelegate> onHoverOut = new List<EventDelegate>();
 
-	void Run(List<EventDelegate> list)
-	{
-		if (!enabled) return;
-		UIEventTrigger prev = current;
-		current = this;
-		try { EventDelegate.Execute(list); }
-		finally { current = prev; }
-	}
-
-	void OnClick() { Run(onClick); }
-	void OnDoubleClick() { Run(onDoubleClick); }
-	void OnHover(bool isOver) { Run(isOver ? onHoverOver : onHoverOut); }
+	void OnClick() { if (enabled) EventDelegate.Execute(onClick); }
 }
 
 // Where controller navigation goes from this object; enabled entries are in `list`.
@@ -357,16 +299,13 @@ public class UIKeyNavigation : MonoBehaviour
 	public GameObject onDown;
 	public GameObject onLeft;
 	public GameObject onRight;
-	public GameObject onClick;
 
-	protected virtual void OnEnable() { list.RemoveDestroyed(); list.Add(this); }
+	protected virtual void OnEnable() { list.Add(this); }
 	protected virtual void OnDisable() { list.Remove(this); }
 }
 
-// Forwards the wheel over this object to its scroll view.
+// The scroll view that a drag or the wheel over this object would move (none comes here).
 public class UIDragScrollView : MonoBehaviour
 {
 	public UIScrollView scrollView;
-
-	void OnScroll(float delta) { if (scrollView != null && enabled) scrollView.Scroll(delta); }
 }

@@ -12,12 +12,8 @@ public class EventDelegate
 
 	// The handler; a clone of a widget gets it pointing at the clone's components (Instantiate copies it).
 	Callback mCallback;
-	public bool oneShot;
 
-	public EventDelegate() { }
 	public EventDelegate(Callback call) { mCallback = call; }
-
-	public bool isValid { get { return mCallback != null; } }
 
 	public bool Execute()
 	{
@@ -38,18 +34,16 @@ public class EventDelegate
 			if (del == null || !list.Contains(del)) continue;
 			try { del.Execute(); }
 			catch (Exception e) { UnityEngine.Debug.LogException(e); }
-			if (del.oneShot) list.Remove(del);
 		}
 	}
 
 	// Adds the callback unless the list has it already; returns its entry.
-	public static EventDelegate Add(List<EventDelegate> list, Callback callback) { return Add(list, callback, false); }
-	public static EventDelegate Add(List<EventDelegate> list, Callback callback, bool oneShot)
+	public static EventDelegate Add(List<EventDelegate> list, Callback callback)
 	{
 		if (list == null) return null;
 		foreach (EventDelegate d in list)
-			if (d != null && d.mCallback == callback) { d.oneShot &= oneShot; return d; }
-		EventDelegate e = new EventDelegate(callback) { oneShot = oneShot };
+			if (d != null && d.mCallback == callback) return d;
+		EventDelegate e = new EventDelegate(callback);
 		list.Add(e);
 		return e;
 	}
@@ -71,11 +65,6 @@ public class EventDelegate
 			if (list[i] != null && list[i].mCallback == callback) { list.RemoveAt(i); return true; }
 		return false;
 	}
-
-	public override string ToString()
-	{
-		return mCallback == null ? "<null>" : mCallback.Method.DeclaringType.Name + "." + mCallback.Method.Name;
-	}
 }
 
 // A list whose backing array is public: `buffer` holds `size` items, the rest are default.
@@ -84,21 +73,15 @@ public class BetterList<T> : IEnumerable<T>
 	public T[] buffer = new T[0];
 	public int size;
 
-	public T this[int i] { get { return buffer[i]; } set { buffer[i] = value; } }
-
 	public void Add(T item)
 	{
 		if (size == buffer.Length) Array.Resize(ref buffer, Math.Max(8, buffer.Length * 2));
 		buffer[size++] = item;
 	}
 
-	public bool Contains(T item) { return IndexOf(item) >= 0; }
-
-	public int IndexOf(T item) { return size == 0 ? -1 : Array.IndexOf(buffer, item, 0, size); }
-
 	public bool Remove(T item)
 	{
-		int i = IndexOf(item);
+		int i = Array.IndexOf(buffer, item, 0, size);
 		if (i < 0) return false;
 		size--;
 		Array.Copy(buffer, i + 1, buffer, i, size - i);
@@ -107,18 +90,6 @@ public class BetterList<T> : IEnumerable<T>
 	}
 
 	public void Clear() { Array.Clear(buffer, 0, buffer.Length); size = 0; }
-
-	// Drops entries whose engine object was destroyed without being disabled first (Engine.Reset).
-	internal void RemoveDestroyed()
-	{
-		for (int i = size - 1; i >= 0; i--)
-		{
-			UnityEngine.Object o = buffer[i] as UnityEngine.Object;
-			if (!ReferenceEquals(o, null) && !o) Remove(buffer[i]);
-		}
-	}
-
-	public T[] ToArray() { T[] r = new T[size]; Array.Copy(buffer, r, size); return r; }
 
 	public IEnumerator<T> GetEnumerator() { for (int i = 0; i < size; i++) yield return buffer[i]; }
 	IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }

@@ -1,19 +1,17 @@
 // Stand-in for NGUI (Tasharen Entertainment's UI asset): tweens. A playing tween does not animate
 // here: at its first Update after it is enabled or played (and its delay is over) it jumps to its
-// end (the `to` value forward, the `from` value in reverse), runs onFinished once with `current` set
-// to it, and disables itself, as a finished NGUI tween does.
+// end (the `to` value forward, the `from` value in reverse), runs onFinished once and disables
+// itself, as a finished NGUI tween does. The ends are the same for every easing method, so `method`
+// is kept and not applied.
 using System.Collections.Generic;
 using UnityEngine;
 
 public abstract class UITweener : MonoBehaviour
 {
-	public enum Method { Linear, EaseIn, EaseOut, EaseInOut }
-
-	public static UITweener current;
+	public enum Method { Linear, EaseInOut }
 
 	public Method method = Method.Linear;
 	public float delay;
-	public float duration = 1f;
 	public List<EventDelegate> onFinished = new List<EventDelegate>();
 
 	[SerializeField] float mFactor;
@@ -35,25 +33,12 @@ public abstract class UITweener : MonoBehaviour
 		int plays = mPlays;
 		mFactor = mForward ? 1f : 0f;
 		Sample(mFactor, true);
-		UITweener prev = current;
-		current = this;
-		try { EventDelegate.Execute(onFinished); }
-		finally { current = prev; }
+		EventDelegate.Execute(onFinished);
 		// A handler that played the tween again keeps it running.
 		if (plays == mPlays) enabled = false;
 	}
 
-	public void Sample(float factor, bool isFinished)
-	{
-		float v = Mathf.Clamp01(factor);
-		switch (method)
-		{
-			case Method.EaseIn: v = 1f - Mathf.Sin(0.5f * Mathf.PI * (1f - v)); break;
-			case Method.EaseOut: v = Mathf.Sin(0.5f * Mathf.PI * v); break;
-			case Method.EaseInOut: v = v * v * (3f - 2f * v); break;
-		}
-		OnUpdate(v, isFinished);
-	}
+	public void Sample(float factor, bool isFinished) { OnUpdate(Mathf.Clamp01(factor), isFinished); }
 
 	protected abstract void OnUpdate(float factor, bool isFinished);
 
@@ -76,12 +61,12 @@ public abstract class UITweener : MonoBehaviour
 	}
 
 	public void SetOnFinished(EventDelegate.Callback del) { EventDelegate.Set(onFinished, del); }
-	public void AddOnFinished(EventDelegate.Callback del) { EventDelegate.Add(onFinished, del); }
 
 	public virtual void SetStartToCurrentValue() { }
 	public virtual void SetEndToCurrentValue() { }
 
-	// The object's tween of that type (added if missing), set to play forward from the start.
+	// The object's tween of that type (added if missing), set to play forward from the start; the
+	// duration is not kept, tweens jump to their end here.
 	public static T Begin<T>(GameObject go, float duration) where T : UITweener
 	{
 		T comp = NGUITools.Peek<T>(go);
@@ -90,7 +75,6 @@ public abstract class UITweener : MonoBehaviour
 		comp.mFactor = 0f;
 		comp.mForward = true;
 		comp.mPlays++;
-		comp.duration = duration;
 		comp.enabled = true;
 		return comp;
 	}
@@ -121,9 +105,6 @@ public class TweenAlpha : UITweener
 	}
 
 	protected override void OnUpdate(float factor, bool isFinished) { value = Mathf.Lerp(from, to, factor); }
-
-	public override void SetStartToCurrentValue() { from = value; }
-	public override void SetEndToCurrentValue() { to = value; }
 
 	public static TweenAlpha Begin(GameObject go, float duration, float alpha)
 	{
@@ -161,9 +142,6 @@ public class TweenColor : UITweener
 
 	protected override void OnUpdate(float factor, bool isFinished) { value = Color.Lerp(from, to, factor); }
 
-	public override void SetStartToCurrentValue() { from = value; }
-	public override void SetEndToCurrentValue() { to = value; }
-
 	public static TweenColor Begin(GameObject go, float duration, Color color)
 	{
 		TweenColor comp = Begin<TweenColor>(go, duration);
@@ -174,23 +152,21 @@ public class TweenColor : UITweener
 	}
 }
 
-// Tweens the object's local position (its world position with worldSpace).
+// Tweens the object's local position.
 public class TweenPosition : UITweener
 {
 	public Vector3 from;
 	public Vector3 to;
-	public bool worldSpace;
 
 	public Vector3 value
 	{
-		get { return worldSpace ? transform.position : transform.localPosition; }
-		set { if (worldSpace) transform.position = value; else transform.localPosition = value; }
+		get { return transform.localPosition; }
+		set { transform.localPosition = value; }
 	}
 
 	protected override void OnUpdate(float factor, bool isFinished) { value = from * (1f - factor) + to * factor; }
 
 	public override void SetStartToCurrentValue() { from = value; }
-	public override void SetEndToCurrentValue() { to = value; }
 
 	public static TweenPosition Begin(GameObject go, float duration, Vector3 pos)
 	{

@@ -1,9 +1,9 @@
 // Stand-in for NGUI (Tasharen Entertainment's UI asset): UICamera, NGUITools and NGUIText. UICamera's
-// statics are plain values that the host and the scripts set: the control scheme, the hovered and
-// the selected object (setting them sends OnHover/OnSelect to the old and the new object, as NGUI
-// does), the touch id of the event being handled (-1 left click, -2 right click). Its Update reports
-// screen size changes (onScreenResize) and mouse moves (onMouseMove). Events themselves are sent by the
-// host (see Controls.cs).
+// statics are plain values that the host and the scripts set: the control scheme, the hovered object
+// (setting it sends OnHover to the old and the new object, as NGUI does), the touch id of the event
+// being handled (-1 left click, -2 right click). Its Update reports screen size changes
+// (onScreenResize) and mouse moves (onMouseMove). Events themselves are sent by the host (see
+// Controls.cs).
 using UnityEngine;
 
 [RequireComponent(typeof(Camera))]
@@ -27,11 +27,9 @@ public class UICamera : MonoBehaviour
 	public static GetAxisFunc GetAxis = Input.GetAxis;
 
 	public bool useMouse = true;
-	public bool useTouch = true;
-	public bool useKeyboard = true;
 	public bool useController = true;
 
-	static GameObject s_Hovered, s_Selected;
+	static GameObject s_Hovered;
 	static int s_ScreenW, s_ScreenH, s_LastFrame = -1;
 	static Vector3 s_LastMouse;
 
@@ -50,28 +48,14 @@ public class UICamera : MonoBehaviour
 		}
 	}
 
-	public static GameObject selectedObject
-	{
-		get { return s_Selected; }
-		set
-		{
-			if (s_Selected == value) return;
-			GameObject old = s_Selected;
-			s_Selected = value;
-			if (old != null) old.SendMessage("OnSelect", false, SendMessageOptions.DontRequireReceiver);
-			if (value != null) value.SendMessage("OnSelect", true, SendMessageOptions.DontRequireReceiver);
-		}
-	}
-
 	// Stand-in only (Engine.Reset): NGUI's statics back to their start.
 	internal static void ResetState()
 	{
 		list.Clear(); UIRoot.list.Clear(); UIKeyNavigation.list.Clear();
 		currentScheme = ControlScheme.Mouse; ignoreControllerInput = false; currentTouchID = -1;
 		onScreenResize = null; onMouseMove = null; GetAxis = Input.GetAxis;
-		s_Hovered = s_Selected = null; s_LastFrame = -1;
-		UIButton.current = null; UIToggle.current = null; UIProgressBar.current = null; UIInput.current = null;
-		UIInput.selection = null; UIEventTrigger.current = null; UITweener.current = null;
+		s_Hovered = null; s_LastFrame = -1;
+		UIButton.current = null; UIToggle.current = null; UIInput.selection = null;
 	}
 
 	// A text input has the keyboard.
@@ -88,7 +72,6 @@ public class UICamera : MonoBehaviour
 
 	void OnEnable()
 	{
-		list.RemoveDestroyed();
 		// The first UI camera takes the screen size and mouse position as they are.
 		if (list.size == 0) { s_ScreenW = Screen.width; s_ScreenH = Screen.height; s_LastMouse = Input.mousePosition; }
 		list.Add(this);
@@ -118,32 +101,20 @@ public class UICamera : MonoBehaviour
 
 public static class NGUITools
 {
-	// A new child of parent (at its origin, on its layer), or a root object without parent.
-	public static GameObject AddChild(GameObject parent)
-	{
-		GameObject go = new GameObject();
-		Attach(go, parent);
-		return go;
-	}
-
 	// An instance of the prefab as a child of parent (at its origin, on its layer), named as the prefab.
 	public static GameObject AddChild(GameObject parent, GameObject prefab)
 	{
 		GameObject go = parent != null ? Object.Instantiate(prefab, parent.transform, false) : Object.Instantiate(prefab);
 		go.name = prefab.name;
-		Attach(go, parent);
+		if (parent != null)
+		{
+			Transform t = go.transform;
+			t.localPosition = Vector3.zero;
+			t.localRotation = Quaternion.identity;
+			t.localScale = Vector3.one;
+			go.layer = parent.layer;
+		}
 		return go;
-	}
-
-	static void Attach(GameObject go, GameObject parent)
-	{
-		if (parent == null) return;
-		Transform t = go.transform;
-		if (t.parent != parent.transform) t.SetParent(parent.transform, false);
-		t.localPosition = Vector3.zero;
-		t.localRotation = Quaternion.identity;
-		t.localScale = Vector3.one;
-		go.layer = parent.layer;
 	}
 
 	// The camera that draws that layer: a UI camera's first, else any enabled camera's.

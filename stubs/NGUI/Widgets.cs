@@ -1,5 +1,5 @@
 // Stand-in for NGUI (Tasharen Entertainment's UI asset): the drawn elements. UIRect (anchors, alpha),
-// UIWidget (colour, size, depth), sprites, textures, labels, UIPanel (alpha, clip region), UIRoot,
+// UIWidget (colour, size), sprites, textures, labels, UIPanel (alpha, clip region), UIRoot,
 // UIStretch. Nothing is drawn; the widgets keep their state. Anchors are kept but lay nothing out.
 using System;
 using System.Collections.Generic;
@@ -7,31 +7,26 @@ using UnityEngine;
 
 public abstract class UIRect : MonoBehaviour
 {
+	// The relative part of an anchor is not kept: nothing is laid out here.
 	[Serializable]
 	public class AnchorPoint
 	{
 		public Transform target;
-		public float relative;
 		public int absolute;
-
-		public AnchorPoint() { }
-		public AnchorPoint(float relative) { this.relative = relative; }
 
 		public void Set(Transform target, float relative, float absolute)
 		{
 			this.target = target;
-			this.relative = relative;
 			this.absolute = Mathf.FloorToInt(absolute + 0.5f);
 		}
 	}
 
-	public AnchorPoint leftAnchor = new AnchorPoint(0f);
-	public AnchorPoint rightAnchor = new AnchorPoint(1f);
-	public AnchorPoint bottomAnchor = new AnchorPoint(0f);
-	public AnchorPoint topAnchor = new AnchorPoint(1f);
+	public AnchorPoint leftAnchor = new AnchorPoint();
+	public AnchorPoint rightAnchor = new AnchorPoint();
+	public AnchorPoint bottomAnchor = new AnchorPoint();
+	public AnchorPoint topAnchor = new AnchorPoint();
 
 	public Transform cachedTransform { get { return transform; } }
-	public GameObject cachedGameObject { get { return gameObject; } }
 
 	public abstract float alpha { get; set; }
 	// Corners bottom-left, top-left, top-right, bottom-right; local to the rect, and in world space.
@@ -63,13 +58,11 @@ public class UIWidget : UIRect
 	[SerializeField] Color mColor = Color.white;
 	[SerializeField] int mWidth = 100;
 	[SerializeField] int mHeight = 100;
-	[SerializeField] int mDepth;
 	public AspectRatioSource keepAspectRatio = AspectRatioSource.Free;
 	public float aspectRatio = 1f;
 
 	public Color color { get { return mColor; } set { mColor = value; } }
 	public override float alpha { get { return mColor.a; } set { mColor.a = value; } }
-	public int depth { get { return mDepth; } set { mDepth = value; } }
 
 	// With a kept aspect ratio the other side follows.
 	public int width
@@ -111,7 +104,7 @@ public class UIWidget : UIRect
 
 public class UIBasicSprite : UIWidget
 {
-	public enum Flip { Nothing, Horizontally, Vertically, Both }
+	public enum Flip { Nothing, Horizontally, Vertically }
 
 	[SerializeField] Flip mFlip = Flip.Nothing;
 	[SerializeField] float mFillAmount = 1f;
@@ -148,29 +141,23 @@ public class UILabel : UIWidget
 
 public class UIPanel : UIRect
 {
-	public enum Clipping { None, SoftClip, ConstrainButDontClip }
-
 	[SerializeField] float mAlpha = 1f;
-	[SerializeField] int mDepth;
 	[SerializeField] Vector2 mClipOffset;
 	[SerializeField] Vector4 mClipRange = new Vector4(0f, 0f, 300f, 200f);
-	public Clipping clipping = Clipping.None;
 
 	public override float alpha { get { return mAlpha; } set { mAlpha = Mathf.Clamp01(value); } }
-	public int depth { get { return mDepth; } set { mDepth = value; } }
 	public Vector2 clipOffset { get { return mClipOffset; } set { mClipOffset = value; } }
 	// Centre (x, y) and size (z, w) of the clip region.
 	public Vector4 baseClipRegion { get { return mClipRange; } set { mClipRange = value; } }
 
-	// A clipping panel's size is its clip region's, else the screen's.
-	public float width { get { return clipping != Clipping.None ? mClipRange.z : Screen.width; } }
-	public float height { get { return clipping != Clipping.None ? mClipRange.w : Screen.height; } }
+	// No panel clips here: a panel's size is the screen's.
+	public float height { get { return Screen.height; } }
 
 	public override Vector3[] localCorners
 	{
 		get
 		{
-			float x = mClipOffset.x + mClipRange.x, y = mClipOffset.y + mClipRange.y, w = width * 0.5f, h = height * 0.5f;
+			float x = mClipOffset.x + mClipRange.x, y = mClipOffset.y + mClipRange.y, w = Screen.width * 0.5f, h = Screen.height * 0.5f;
 			return Corners(x - w, y - h, x + w, y + h);
 		}
 	}
@@ -180,7 +167,7 @@ public class UIRoot : MonoBehaviour
 {
 	public static List<UIRoot> list = new List<UIRoot>();
 
-	void OnEnable() { list.RemoveAll(r => r == null); list.Add(this); }
+	void OnEnable() { list.Add(this); }
 	void OnDisable() { list.Remove(this); }
 }
 

@@ -3,14 +3,13 @@
 // strings or defaults, and callbacks and call results never fire.
 namespace Steamworks
 {
-	public enum EResult { k_EResultOK = 1, k_EResultFail = 2 }
-	public enum EGamepadTextInputMode { k_EGamepadTextInputModeNormal = 0, k_EGamepadTextInputModePassword = 1 }
-	public enum EGamepadTextInputLineMode { k_EGamepadTextInputLineModeSingleLine = 0, k_EGamepadTextInputLineModeMultipleLines = 1 }
+	public enum EResult { k_EResultOK = 1 }
+	public enum EGamepadTextInputMode { k_EGamepadTextInputModeNormal = 0 }
+	public enum EGamepadTextInputLineMode { k_EGamepadTextInputLineModeSingleLine = 0 }
 
 	public struct AppId_t
 	{
 		public uint m_AppId;
-		public AppId_t(uint value) { m_AppId = value; }
 	}
 
 	public struct UserStatsReceived_t
@@ -36,29 +35,20 @@ namespace Steamworks
 	public static class SteamAPI
 	{
 		public static bool Init() { return false; }
-		public static void Shutdown() { }
-		public static void RunCallbacks() { }
 	}
 
 	// A registered Steam callback; Steam never calls it here.
 	public sealed class Callback<T>
 	{
 		public delegate void DispatchDelegate(T param);
-		readonly DispatchDelegate m_Func;
-		Callback(DispatchDelegate func) { m_Func = func; }
-		public static Callback<T> Create(DispatchDelegate func) { return new Callback<T>(func); }
-		public void Unregister() { }
+		public static Callback<T> Create(DispatchDelegate func) { return new Callback<T>(); }
 	}
 
 	// The result of an asynchronous Steam call; none comes here.
 	public sealed class CallResult<T>
 	{
 		public delegate void APIDispatchDelegate(T param, bool bIOFailure);
-		APIDispatchDelegate m_Func;
-		CallResult(APIDispatchDelegate func) { m_Func = func; }
-		public static CallResult<T> Create(APIDispatchDelegate func = null) { return new CallResult<T>(func); }
-		public void Set(ulong hAPICall, APIDispatchDelegate func = null) { if (func != null) m_Func = func; }
-		public void Cancel() { }
+		public static CallResult<T> Create(APIDispatchDelegate func) { return new CallResult<T>(); }
 	}
 
 	public static class SteamApps
@@ -89,7 +79,7 @@ namespace Steamworks
 
 	public static class SteamUtils
 	{
-		public static AppId_t GetAppID() { return new AppId_t(0); }
+		public static AppId_t GetAppID() { return new AppId_t(); }
 		public static bool ShowGamepadTextInput(EGamepadTextInputMode eInputMode, EGamepadTextInputLineMode eLineInputMode, string pchDescription, uint unCharMax, string pchExistingText) { return false; }
 		public static bool GetEnteredGamepadTextInput(out string pchText, uint cchText) { pchText = ""; return false; }
 	}

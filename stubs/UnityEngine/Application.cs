@@ -8,7 +8,7 @@ namespace UnityEngine
 {
 	public enum RuntimePlatform { OSXPlayer = 1, WindowsPlayer = 2, LinuxPlayer = 13 }
 
-	public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
+	public enum LogType { Error = 0, Warning = 2, Log = 3, Exception = 4 }
 
 	public static class Application
 	{
@@ -52,8 +52,7 @@ namespace UnityEngine
 			loadedLevelName = name;
 		}
 
-		public static void LoadLevel(string name) { Engine.RequestLoad(name, false); }
-		public static void LoadLevelAdditive(string name) { Engine.RequestLoad(name, true); }
+		public static void LoadLevel(string name) { Engine.RequestLoad(name); }
 		public static AsyncOperation LoadLevelAsync(string name) { return new AsyncOperation(name, false); }
 		public static AsyncOperation LoadLevelAdditiveAsync(string name) { return new AsyncOperation(name, true); }
 

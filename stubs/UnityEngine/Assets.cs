@@ -47,8 +47,8 @@ namespace UnityEngine
 		}
 	}
 
-	public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-	public enum RenderTextureFormat { ARGB32 = 0, Default = 7 }
+	public enum TextureFormat { ARGB32 = 5 }
+	public enum RenderTextureFormat { ARGB32 = 0 }
 
 	public class Texture : Object
 	{
@@ -57,28 +57,14 @@ namespace UnityEngine
 		public int height { get { return m_Height; } }
 	}
 
+	// Nothing reads pixels back, so none are kept.
 	public class Texture2D : Texture
 	{
-		readonly Color[] m_Pixels;
-
-		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
-		public Texture2D(int width, int height, TextureFormat format, bool mipmap)
-		{
-			m_Width = width; m_Height = height;
-			m_Pixels = new Color[Math.Max(0, width * height)];
-		}
-		public Color GetPixel(int x, int y)
-		{
-			return x >= 0 && y >= 0 && x < m_Width && y < m_Height ? m_Pixels[y * m_Width + x] : Color.clear;
-		}
-		public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < m_Width && y < m_Height) m_Pixels[y * m_Width + x] = c; }
+		public Texture2D(int width, int height) { m_Width = width; m_Height = height; }
+		public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height) { }
+		public void SetPixel(int x, int y, Color c) { }
 		public void Apply() { }
-		// Nothing is rendered: reading the screen gives blank (clear) pixels.
-		public void ReadPixels(Rect source, int destX, int destY)
-		{
-			for (int y = 0; y < (int)source.height; y++)
-				for (int x = 0; x < (int)source.width; x++) SetPixel(destX + x, destY + y, Color.clear);
-		}
+		public void ReadPixels(Rect source, int destX, int destY) { }
 	}
 
 	public class RenderTexture : Texture
@@ -99,7 +85,6 @@ namespace UnityEngine
 		public AudioClip audioClip = new AudioClip();
 		public bool isReadyToPlay { get { return true; } }
 		public bool isPlaying { get { return m_Started >= 0f && Time.time < m_Started + duration; } }
-		public MovieTexture() { m_Width = 8; m_Height = 8; }
 		public void Play() { m_Started = Time.time; }
 	}
 
@@ -112,8 +97,5 @@ namespace UnityEngine
 		public void SetTextureOffset(string n, Vector2 o) { m_Offsets[n] = o; }
 	}
 
-	public class AudioClip : Object
-	{
-		public float length;
-	}
+	public class AudioClip : Object { }
 }

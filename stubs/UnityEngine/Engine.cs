@@ -1,10 +1,10 @@
 // Stand-in for the Unity engine (UnityEngine): the engine loop. `Engine` is the stand-in's own control
 // surface (no Unity type). The player program and tests: set Application.dataPath and SceneBuilder,
-// load a scene with Application.LoadLevel (at once outside a frame), then Frame/RunFrames/RunSeconds;
+// load a scene with Application.LoadLevel (at once outside a frame), then Frame/RunSeconds;
 // LeaveUnset for inspector fields that a scene leaves empty (the fill skips them);
-// input through Input.PressKey/HoldKey/PressMouseButton/SetMousePosition/Scroll/SetAxis/TypeText
-// (felt in the next frame); PlayerPrefs.FilePath for the prefs file; Reset between tests (keeps
-// SceneBuilder, FrameTime, Application.dataPath and PlayerPrefs.FilePath; prefs are read again).
+// input through Input.PressKey/SetAxis/TypeText (felt in the next frame); PlayerPrefs.FilePath for
+// the prefs file; Reset between tests (keeps SceneBuilder, Application.dataPath and
+// PlayerPrefs.FilePath; prefs are read again).
 using System;
 using System.Collections.Generic;
 
@@ -12,8 +12,8 @@ namespace UnityEngine
 {
 	public static class Engine
 	{
-		// Engine time of one frame (Time.deltaTime at timeScale 1).
-		public static float FrameTime = 0.05f;
+		// Engine time of one frame (Time.deltaTime).
+		internal const float FrameTime = 0.05f;
 
 		// Builds a scene's root objects in code when Application.LoadLevel* loads it (name of the scene).
 		// While it runs, Awake/OnEnable wait; when it returns, inspector fields are filled, then
@@ -27,18 +27,17 @@ namespace UnityEngine
 		// Set by Application.Quit (unless OnApplicationQuit cancelled it).
 		public static bool QuitRequested { get; internal set; }
 
-		public static void RunFrames(int frames) { for (int i = 0; i < frames; i++) Frame(); }
-		public static void RunSeconds(float seconds) { RunFrames(Mathf.Max(1, Mathf.CeilToInt(seconds / FrameTime - 1e-4f))); }
+		public static void RunSeconds(float seconds)
+		{
+			int frames = Mathf.Max(1, Mathf.CeilToInt(seconds / FrameTime - 1e-4f));
+			for (int i = 0; i < frames; i++) Frame();
+		}
 
 		// Destroys all objects (no messages), clears the engine's statics (and NGUI's and cInput's),
 		// time back to 0.
 		public static void Reset()
 		{
-			foreach (GameObject g in s_Objects)
-			{
-				g.m_Destroyed = true;
-				foreach (Component c in g.m_Components) c.m_Destroyed = true;
-			}
+			MarkDestroyed(s_Objects);
 			s_Objects.Clear();
 			s_Pending.Clear();
 			s_Batch = 0;
@@ -91,9 +90,9 @@ namespace UnityEngine
 				ProcessDestroys();
 				while (s_Loads.Count > 0)
 				{
-					KeyValuePair<string, bool> l = s_Loads[0];
+					string l = s_Loads[0];
 					s_Loads.RemoveAt(0);
-					LoadScene(l.Key, l.Value);
+					LoadScene(l, false);
 				}
 			}
 			finally { s_InFrame = false; }
@@ -187,7 +186,7 @@ namespace UnityEngine
 
 		internal static void AddPending(Component c) { c.m_Pending = true; s_Pending.Add(c); }
 
-		internal static Component AddComponent(GameObject go, Type type, bool fill)
+		internal static Component AddComponent(GameObject go, Type type)
 		{
 			if (!go) throw new NullReferenceException("The object of type 'GameObject' has been destroyed.");
 			if (type == typeof(Transform)) return go.m_Transform;
@@ -200,16 +199,14 @@ namespace UnityEngine
 			try
 			{
 				foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-					foreach (Type t in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-						if (t != null && go.GetComponents(t).Length == 0) AddComponent(go, t, fill);
+					if (go.GetComponents(rc.m_Type0).Length == 0) AddComponent(go, rc.m_Type0);
 				Component c;
 				try { c = (Component)Activator.CreateInstance(type, true); }
 				catch (System.Reflection.TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); return null; }
 				c.m_GameObject = go;
 				go.m_Components.Add(c);
-				c.m_Pending = true;
-				c.m_WantsFill = fill;
-				s_Pending.Add(c);
+				c.m_WantsFill = true;
+				AddPending(c);
 				return c;
 			}
 			finally { EndBatch(); }
@@ -271,12 +268,17 @@ namespace UnityEngine
 			Transform p = go.m_Transform.m_Parent;
 			if (p != null) p.m_Children.Remove(go.m_Transform);
 			go.m_Transform.m_Parent = null;
-			foreach (GameObject g in tree)
+			MarkDestroyed(tree);
+			s_Objects.RemoveAll(g => g.m_Destroyed);
+		}
+
+		static void MarkDestroyed(List<GameObject> objects)
+		{
+			foreach (GameObject g in objects)
 			{
 				g.m_Destroyed = true;
 				foreach (Component c in g.m_Components) c.m_Destroyed = true;
 			}
-			s_Objects.RemoveAll(g => g.m_Destroyed);
 		}
 
 		internal static void DestroyComponent(Component c)
@@ -295,14 +297,14 @@ namespace UnityEngine
 		}
 
 		// ---- Scenes
-		static readonly List<KeyValuePair<string, bool>> s_Loads = new List<KeyValuePair<string, bool>>();
+		static readonly List<string> s_Loads = new List<string>();
 
 		// Inside a frame a load waits for the frame's end (as in Unity); outside it loads at once, after
 		// the destroys that the frame's end would have done.
-		internal static void RequestLoad(string name, bool additive)
+		internal static void RequestLoad(string name)
 		{
-			if (s_InFrame) s_Loads.Add(new KeyValuePair<string, bool>(name, additive));
-			else LoadScene(name, additive);
+			if (s_InFrame) s_Loads.Add(name);
+			else LoadScene(name, false);
 		}
 
 		internal static void LoadScene(string name, bool additive)

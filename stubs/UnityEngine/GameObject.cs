@@ -63,7 +63,7 @@ namespace UnityEngine
 
 		// ---- Components
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
-		public Component AddComponent(Type type) { return Engine.AddComponent(this, type, true); }
+		public Component AddComponent(Type type) { return Engine.AddComponent(this, type); }
 
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
 		public Component GetComponent(Type type)
@@ -76,7 +76,12 @@ namespace UnityEngine
 			foreach (Component c in m_Components) if (c && (c.GetType().Name == type || c.GetType().FullName == type)) return c;
 			return null;
 		}
-		public T[] GetComponents<T>() { return Collect<T>(false, false, false).ToArray(); }
+		public T[] GetComponents<T>()
+		{
+			List<T> r = new List<T>();
+			foreach (Component c in m_Components) if (c && c is T) r.Add((T)(object)c);
+			return r.ToArray();
+		}
 		public Component[] GetComponents(Type type)
 		{
 			List<Component> r = new List<Component>();
@@ -86,46 +91,17 @@ namespace UnityEngine
 		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
 		public T GetComponentInChildren<T>(bool includeInactive)
 		{
-			return (T)(object)GetComponentInChildren(typeof(T), includeInactive);
-		}
-		public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
-		public Component GetComponentInChildren(Type type, bool includeInactive)
-		{
-			foreach (Component c in Engine.Walk(this, includeInactive)) if (type.IsInstanceOfType(c)) return c;
-			return PlaceholderAdd(type);
+			foreach (Component c in Engine.Walk(this, includeInactive)) if (c is T) return (T)(object)c;
+			return (T)(object)PlaceholderAdd(typeof(T));
 		}
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive)
 		{
-			List<T> r = Collect<T>(true, includeInactive, false);
+			List<T> r = new List<T>();
+			foreach (Component c in Engine.Walk(this, includeInactive)) if (c is T) r.Add((T)(object)c);
 			Component added = r.Count == 0 ? PlaceholderAdd(typeof(T)) : null;
 			if (added != null) r.Add((T)(object)added);
 			return r.ToArray();
-		}
-		public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) { result.Clear(); result.AddRange(Collect<T>(true, includeInactive, false)); }
-		public T GetComponentInParent<T>()
-		{
-			List<T> r = Collect<T>(false, false, true);
-			return r.Count > 0 ? r[0] : default(T);
-		}
-		public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }
-		public T[] GetComponentsInParent<T>(bool includeInactive) { return Collect<T>(false, includeInactive, true).ToArray(); }
-
-		List<T> Collect<T>(bool children, bool includeInactive, bool parents)
-		{
-			List<T> r = new List<T>();
-			if (parents)
-			{
-				for (Transform t = m_Transform; t != null; t = t.m_Parent)
-					if (includeInactive || t.m_GameObject.activeInHierarchy)
-						foreach (Component c in t.m_GameObject.m_Components) if (c && c is T) r.Add((T)(object)c);
-			}
-			else if (children)
-			{
-				foreach (Component c in Engine.Walk(this, includeInactive)) if (c is T) r.Add((T)(object)c);
-			}
-			else foreach (Component c in m_Components) if (c && c is T) r.Add((T)(object)c);
-			return r;
 		}
 
 		// Placeholders (blank prefabs and inspector objects) get the component first asked of them
@@ -140,8 +116,6 @@ namespace UnityEngine
 		}
 
 		// ---- Messages
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
@@ -149,35 +123,13 @@ namespace UnityEngine
 			if (!got && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
-		public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
+		// The game broadcasts with DontRequireReceiver only.
+		public void BroadcastMessage(string methodName, SendMessageOptions options)
 		{
-			bool got = false;
-			foreach (GameObject g in Engine.WalkObjects(this, false)) got |= Messages.Send(g, methodName, parameter);
-			if (!got && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
+			foreach (GameObject g in Engine.WalkObjects(this, false)) Messages.Send(g, methodName, null);
 		}
 
 		// ---- Find (active scene objects only)
-		public static GameObject Find(string name)
-		{
-			if (name == null) return null;
-			string path = name.TrimStart('/');
-			int slash = path.IndexOf('/');
-			string first = slash < 0 ? path : path.Substring(0, slash);
-			foreach (GameObject g in Engine.Objects())
-			{
-				if (!g.activeInHierarchy) continue;
-				if (slash < 0) { if (g.name == path) return g; continue; }
-				if (g.transform.m_Parent != null && name.StartsWith("/")) continue;
-				if (g.name != first) continue;
-				Transform t = g.transform.Find(path.Substring(slash + 1));
-				if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
-			}
-			return null;
-		}
 		public static GameObject FindGameObjectWithTag(string tag)
 		{
 			foreach (GameObject g in Engine.Objects()) if (g.m_Tag == tag && g.activeInHierarchy) return g;

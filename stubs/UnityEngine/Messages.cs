@@ -47,15 +47,6 @@ namespace UnityEngine
 			return none;
 		}
 
-		// Calls the method on the component; returns its result (null if none). Exceptions are logged.
-		internal static object Call(Component c, string name, object value)
-		{
-			bool withArg;
-			MethodInfo m = Pick(c.GetType(), name, value, out withArg);
-			if (m == null) return null;
-			return Invoke(c, m, withArg ? new object[] { value } : null);
-		}
-
 		static object Invoke(Component c, MethodInfo m, object[] args)
 		{
 			try { return m.Invoke(c, args); }

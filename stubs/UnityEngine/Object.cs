@@ -31,29 +31,14 @@ namespace UnityEngine
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
 		// ---- Instantiate
-		public static Object Instantiate(Object original) { return Clone(original, null, false, null, null); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-		{
-			return Clone(original, null, false, position, rotation);
-		}
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-		{
-			return Clone(original, parent, false, position, rotation);
-		}
-		public static Object Instantiate(Object original, Transform parent) { return Clone(original, parent, false, null, null); }
-		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
-		{
-			return Clone(original, parent, instantiateInWorldSpace, null, null);
-		}
-		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
+		public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null, false, null, null); }
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
 		{
-			return (T)Instantiate((Object)original, position, rotation);
+			return (T)Clone(original, null, false, position, rotation);
 		}
-		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate((Object)original, parent); }
 		public static T Instantiate<T>(T original, Transform parent, bool worldSpace) where T : Object
 		{
-			return (T)Instantiate((Object)original, parent, worldSpace);
+			return (T)Clone(original, parent, worldSpace, null, null);
 		}
 
 		static Object Clone(Object original, Transform parent, bool worldSpace, Vector3? position, Quaternion? rotation)
@@ -89,8 +74,7 @@ namespace UnityEngine
 			if (obj is GameObject || obj is Component) Engine.QueueDestroy(obj, t);
 			else obj.m_Destroyed = true;
 		}
-		public static void DestroyImmediate(Object obj) { DestroyImmediate(obj, false); }
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
+		public static void DestroyImmediate(Object obj)
 		{
 			if (!obj) return;
 			GameObject go = obj as GameObject;
@@ -108,10 +92,9 @@ namespace UnityEngine
 		}
 
 		// ---- Find: active objects of the loaded scenes only (as Unity)
-		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
-		public static Object FindObjectOfType(Type type)
+		public static T FindObjectOfType<T>() where T : Object
 		{
-			foreach (Object o in Engine.FindAll(type, false)) return o;
+			foreach (Object o in Engine.FindAll(typeof(T), false)) return (T)o;
 			return null;
 		}
 		public static T[] FindObjectsOfType<T>() where T : Object
@@ -120,7 +103,6 @@ namespace UnityEngine
 			foreach (Object o in Engine.FindAll(typeof(T), false)) r.Add((T)o);
 			return r.ToArray();
 		}
-		public static Object[] FindObjectsOfType(Type type) { return new List<Object>(Engine.FindAll(type, false)).ToArray(); }
 	}
 
 }

@@ -54,7 +54,6 @@ namespace UnityEngine
 		}
 		public void SetFromToRotation(Vector3 from, Vector3 to) { this = FromToRotation(from, to); }
 
-		public static Quaternion LookRotation(Vector3 forward) { return LookRotation(forward, Vector3.up); }
 		public static Quaternion LookRotation(Vector3 forward, Vector3 up)
 		{
 			Vector3 f = forward.normalized;
@@ -236,8 +235,7 @@ namespace UnityEngine
 			Vector3 a = min, b = max;
 			return p.x >= a.x && p.x <= b.x && p.y >= a.y && p.y <= b.y && p.z >= a.z && p.z <= b.z;
 		}
-		public void Encapsulate(Vector3 p) { SetMinMax(Vector3.Min(min, p), Vector3.Max(max, p)); }
-		public void Encapsulate(Bounds b) { Encapsulate(b.min); Encapsulate(b.max); }
+		public void Encapsulate(Bounds b) { SetMinMax(Vector3.Min(min, b.min), Vector3.Max(max, b.max)); }
 		// Slab test; distance along the ray to the entry point.
 		internal bool IntersectRay(Ray ray, out float distance)
 		{

@@ -66,16 +66,10 @@ namespace UnityEngine
 	public class Renderer : Component
 	{
 		Material[] m_Materials = new Material[0];
-		public bool enabled = true;
 		public Material sharedMaterial
 		{
 			get { return m_Materials.Length > 0 ? m_Materials[0] : null; }
 			set { if (m_Materials.Length > 0) m_Materials[0] = value; else m_Materials = new[] { value }; }
-		}
-		public Material material
-		{
-			get { if (sharedMaterial == null) sharedMaterial = new Material(); return sharedMaterial; }
-			set { sharedMaterial = value; }
 		}
 		public Material[] materials { get { return m_Materials; } set { m_Materials = value ?? new Material[0]; } }
 	}
@@ -139,15 +133,11 @@ namespace UnityEngine
 		public Vector3 point;
 		public float distance;
 		public Collider collider;
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
 	}
 
 	public static class Physics
 	{
-		const int DefaultRaycastLayers = ~4;
-
 		public static bool Raycast(Ray ray, float maxDistance, int layerMask) { RaycastHit h; return Raycast(ray, out h, maxDistance, layerMask); }
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { return Raycast(ray, out hitInfo, maxDistance, DefaultRaycastLayers); }
 		// The nearest enabled collider of an active object in the layer mask.
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
 		{
@@ -203,9 +193,6 @@ namespace UnityEngine
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip;
-		public float volume = 1f;
-		public bool loop;
-		public bool isPlaying { get { return false; } }
 		public void Play() { }
 		public void Stop() { }
 	}

@@ -83,11 +83,7 @@ namespace UnityEngine
 				}
 				Transform rt = root.m_Transform;
 				if (position.HasValue) { rt.localPosition = position.Value; rt.localRotation = rotation.Value; }
-				if (parent != null)
-				{
-					if (position.HasValue || worldSpace) rt.SetParent(parent, true);
-					else rt.SetParent(parent, false);
-				}
+				if (parent != null) rt.SetParent(parent, worldSpace);
 				return root;
 			}
 			finally { Engine.EndBatch(); }

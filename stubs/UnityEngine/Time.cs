@@ -3,27 +3,19 @@ namespace UnityEngine
 {
 	public static class Time
 	{
-		static float s_TimeScale = 1f;
-
 		public static float time { get; private set; }
 		public static float deltaTime { get; private set; }
 		public static float unscaledDeltaTime { get; private set; }
 		public static int frameCount { get; private set; }
 		public static float fixedTime { get; internal set; }
 		public static float fixedDeltaTime { get; set; }
-		public static float timeScale
-		{
-			get { return s_TimeScale; }
-			set { s_TimeScale = value < 0f ? 0f : value; }
-		}
 
 		static Time() { ResetState(); }
 
 		internal static void Advance(float frame)
 		{
 			frameCount++;
-			unscaledDeltaTime = frame;
-			deltaTime = frame * s_TimeScale;
+			unscaledDeltaTime = deltaTime = frame;
 			time += deltaTime;
 		}
 
@@ -32,7 +24,6 @@ namespace UnityEngine
 			time = fixedTime = 0f;
 			deltaTime = unscaledDeltaTime = Engine.FrameTime;
 			frameCount = 0;
-			s_TimeScale = 1f;
 			fixedDeltaTime = 0.02f;
 		}
 	}

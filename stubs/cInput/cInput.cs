@@ -22,7 +22,6 @@ public static class cInput
 	sealed class Axis
 	{
 		public string negative, positive;
-		public float sensitivity;
 	}
 
 	// Whether an axis input counted as held, by input name, at the last frame it was read.
@@ -30,7 +29,6 @@ public static class cInput
 
 	static readonly List<Action> s_Actions = new List<Action>();
 	static readonly Dictionary<string, Axis> s_Axes = new Dictionary<string, Axis>();
-	static readonly List<string> s_Modifiers = new List<string>();
 	static readonly Dictionary<string, AxisState> s_AxisStates = new Dictionary<string, AxisState>();
 
 	const string SavePrefix = "cInput.";
@@ -71,11 +69,6 @@ public static class cInput
 		s_ChangingSlot = slot;
 		if (s_Scanner == null) s_Scanner = new GameObject("cInput", typeof(Scanner));
 	}
-	public static void ChangeKey(string action, int slot)
-	{
-		Action a = Find(action);
-		if (a != null) ChangeKey(s_Actions.IndexOf(a), slot);
-	}
 
 	static void Bind(string input)
 	{
@@ -109,21 +102,21 @@ public static class cInput
 	public static void SetAxis(string name, string negativeAction, string positiveAction) { SetAxis(name, negativeAction, positiveAction, 1f); }
 
 	// A virtual axis: -1 while the negative action is held, +1 for the positive one (analog inputs give
-	// their amount). The sensitivity is kept; values are not smoothed here.
+	// their amount). The sensitivity is not applied; values are not smoothed here.
 	public static void SetAxis(string name, string negativeAction, string positiveAction, float sensitivity)
 	{
-		s_Axes[name] = new Axis { negative = negativeAction, positive = positiveAction, sensitivity = sensitivity };
+		s_Axes[name] = new Axis { negative = negativeAction, positive = positiveAction };
 	}
 
-	// Stand-in only (Engine.Reset): no actions, axes or modifiers.
+	// Stand-in only (Engine.Reset): no actions or axes.
 	internal static void ResetState()
 	{
-		s_Actions.Clear(); s_Axes.Clear(); s_Modifiers.Clear(); s_AxisStates.Clear();
+		s_Actions.Clear(); s_Axes.Clear(); s_AxisStates.Clear();
 		s_Changing = null; s_Scanner = null;
 	}
 
-	// Keys that may be combined with others; kept, no binding here uses a combination.
-	public static void AddModifier(string modifierKey) { if (!s_Modifiers.Contains(modifierKey)) s_Modifiers.Add(modifierKey); }
+	// Keys that may be combined with others; no binding here uses a combination.
+	public static void AddModifier(string modifierKey) { }
 
 	// Deletes the saved bindings (the current ones stay until ResetInputs).
 	public static void Clear()
@@ -154,9 +147,7 @@ public static class cInput
 	public static bool GetKey(string action) { return Check(action, 0); }
 	public static bool GetKeyDown(string action) { return Check(action, 1); }
 	public static bool GetKeyUp(string action) { return Check(action, 2); }
-	public static bool GetButton(string action) { return GetKey(action); }
 	public static bool GetButtonDown(string action) { return GetKeyDown(action); }
-	public static bool GetButtonUp(string action) { return GetKeyUp(action); }
 
 	public static float GetAxis(string name)
 	{
@@ -237,7 +228,7 @@ public static class cInput
 	{
 		if (input.StartsWith("Joy") && input.Contains(" Button "))
 			input = "Joystick" + input.Substring(3).Replace(" Button ", "Button").Replace(" ", "");
-		if (input.Length > 0 && char.IsLetter(input[0]) && Enum.IsDefined(typeof(KeyCode), input))
+		if (Enum.IsDefined(typeof(KeyCode), input))
 		{
 			key = (KeyCode)Enum.Parse(typeof(KeyCode), input);
 			return true;

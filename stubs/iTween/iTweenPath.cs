@@ -1,5 +1,5 @@
-// Stand-in for iTween's path component (the Visual Path Editor add-on): a named list of nodes; an
-// enabled path is registered under its name in `paths`.
+// Stand-in for iTween's path component (the Visual Path Editor add-on): a list of nodes. No path is
+// named here, so `paths`, the enabled paths by name, stays empty.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -7,17 +7,5 @@ public class iTweenPath : MonoBehaviour
 {
 	public static Dictionary<string, iTweenPath> paths = new Dictionary<string, iTweenPath>();
 
-	public string pathName = "";
 	public List<Vector3> nodes = new List<Vector3>();
-
-	void OnEnable()
-	{
-		if (!string.IsNullOrEmpty(pathName)) paths[pathName.ToLower()] = this;
-	}
-
-	void OnDisable()
-	{
-		iTweenPath p;
-		if (!string.IsNullOrEmpty(pathName) && paths.TryGetValue(pathName.ToLower(), out p) && p == this) paths.Remove(pathName.ToLower());
-	}
 }

@@ -21,7 +21,6 @@ namespace Game.Tests
 		static readonly string Unity = FindUnity();
 		static readonly string Temp = Path.Combine(Path.GetTempPath(), "oilgame-play-" + Guid.NewGuid().ToString("N"));
 		static readonly List<string> Exceptions = new List<string>();
-		public static string Home;
 
 		public static string Saves { get { return MCP.GetPersonalPath("save"); } }
 		public static IndustryModel.Data.Game Game { get { return GameControl.inst.game; } }
@@ -42,10 +41,10 @@ namespace Game.Tests
 			if (!restart)
 			{
 				if (!Directory.Exists(Temp)) AppDomain.CurrentDomain.ProcessExit += (o, e) => Directory.Delete(Temp, true);
-				Home = Path.Combine(Temp, Guid.NewGuid().ToString("N"));
-				Directory.CreateDirectory(Path.Combine(Home, "Documents"));
-				Environment.SetEnvironmentVariable("HOME", Home);
-				PlayerPrefs.FilePath = Path.Combine(Home, "playerprefs.txt");
+				string home = Path.Combine(Temp, Guid.NewGuid().ToString("N"));
+				Directory.CreateDirectory(Path.Combine(home, "Documents"));
+				Environment.SetEnvironmentVariable("HOME", home);
+				PlayerPrefs.FilePath = Path.Combine(home, "playerprefs.txt");
 			}
 			// What a new process would start with.
 			GameControl.inst.game = null;

@@ -20,7 +20,7 @@ namespace IndustryModel.Tests
 	static class Play
 	{
 		public static readonly string DataDir = FindDataDir();
-		public static readonly string Personal = Path.Combine(Path.GetTempPath(), "oilgame-tests-" + Guid.NewGuid().ToString("N"));
+		static readonly string Personal = Path.Combine(Path.GetTempPath(), "oilgame-tests-" + Guid.NewGuid().ToString("N"));
 		public static readonly List<string> Errors = new List<string>();
 
 		static string FindDataDir()
@@ -50,7 +50,9 @@ namespace IndustryModel.Tests
 			Loca.LoadDataFile("en");
 		}
 
-		/// <summary>MainMenu.LoadBase</summary>
+		/// <summary>
+		/// MainMenu.LoadBase
+		/// </summary>
 		public static BaseGameData LoadBase()
 		{
 			var bgd = new BaseGameData();
@@ -65,8 +67,11 @@ namespace IndustryModel.Tests
 			return BaseGameData.inst.scenario[scenario].GameFile.Replace("[GDD]", DataDir);
 		}
 
-		/// <summary>Loads a start file as the main menu and MCP.FinalizeLoading do; with a region, also claims the start site.</summary>
-		public static Game Start(string scenario = "career01", string region = "am_texas", int site = 0)
+		/// <summary>
+		/// Loads a start file as the main menu and MCP.FinalizeLoading do; with a region, also claims
+		/// its first site as the start.
+		/// </summary>
+		public static Game Start(string scenario = "career01", string region = "am_texas")
 		{
 			GlobalTools.RandGen.Seed = 7;
 			Errors.Clear();
@@ -74,15 +79,16 @@ namespace IndustryModel.Tests
 			var g = GameControl.inst.game;
 			g.IsScenarioStart = false;
 			if (region != null)
-				g.CurrentCompany = GameControl.inst.SetStartingPosition(region, site);
+				g.CurrentCompany = GameControl.inst.SetStartingPosition(region, 0);
 			return g;
 		}
 
 		public static Game Game { get { return GameControl.inst.game; } }
-		public static MainCompany HQ { get { return Game.HQ; } }
 		public static Company Field { get { return Game.HQ.children[0]; } }
 
-		/// <summary>One real second is twelve game hours, so each step here is one day.</summary>
+		/// <summary>
+		/// One real second is twelve game hours, so each step here is one day.
+		/// </summary>
 		public static void Days(int n)
 		{
 			for (int i = 0; i < n; i++)
@@ -94,7 +100,9 @@ namespace IndustryModel.Tests
 			return Game.unitmarket.NewUnitMarket.First(u => u.UnitID == unitid);
 		}
 
-		/// <summary>Buys new units into the company and waits until all of them have arrived.</summary>
+		/// <summary>
+		/// Buys new units into the company and waits until all of them have arrived.
+		/// </summary>
 		public static void Build(Company c, params string[] unitids)
 		{
 			foreach (var id in unitids)

@@ -7,7 +7,10 @@ using Xunit;
 
 namespace IndustryModel.Tests
 {
-	/// <summary>The rules under the jobs: storage and reserve limits, failing contracts, wear, the bank and the clock.</summary>
+	/// <summary>
+	/// The rules under the jobs: storage and reserve limits, failing contracts, wear, the bank and the
+	/// clock.
+	/// </summary>
 	public class RuleTests
 	{
 		[Fact]

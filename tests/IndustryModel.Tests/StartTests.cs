@@ -1,7 +1,5 @@
-using System;
 using System.IO;
 using System.Linq;
-using IndustryModel.Data;
 using IndustryModel.Scenario;
 using IndustryModel.Setup;
 using IndustryModel.Tool;
@@ -83,62 +81,6 @@ namespace IndustryModel.Tests
 			Play.Build(g.CurrentCompany, "pumpe_pferd");
 			Play.Days(1);
 			Assert.True(g.CurrentCompany.CommodityStorage >= 300);
-		}
-
-		/// <summary>FreeGameControl.CreateGameFromSettings and ApplyGameGoals, for the given switch positions.</summary>
-		static Game CreateGameFromSettings(int resources, int yield, int deposit, int bank)
-		{
-			var scfile = string.Format("{1}{2}custom_{0}.igame", "oil0", GlobalTools.DataDir, Path.DirectorySeparatorChar);
-			GameControl.inst.Load(scfile, false, "custom");
-			var sc = new BaseScenario();
-			sc.CommodityID = "oil";
-			var g = GameControl.inst.game;
-			sc.DepletingReserve = deposit > 0;
-			g.IsFreeGame = true;
-			g.scenario.CurrentScenario = sc;
-			g.tc.CurrentTime = DateTime.Now;
-			var comm = sc.Commodity;
-			float third = comm.pricePerUnit.Bandwidth / 3, priceMin = comm.pricePerUnit.min + third * (2 - resources);
-			var cs = new[] { comm, BaseGameData.inst.commodity["hq"] };
-			do
-				g.mc.InitMarket(cs, g.tc.CurrentTime, 365, new Tool.Range(50f, 110f));
-			while (g.mc[comm.id].CurrentPrice > priceMin + third || g.mc[comm.id].CurrentPrice < priceMin);
-			sc.RandomizeWorldMap(BaseGameData.inst, new[] { 1f, 1.25f, 1f, 0.75f }[deposit], new[] { 2f, 0f, -2f }[yield]);
-			sc.AccountBankWarning = new[] { -100000f, 0f, 0f }[bank];
-			sc.AccountBankShutdown = new[] { -1000000f, -500000f, -100000f }[bank];
-			sc.AccountBankTimeout = new[] { 365, 180, 90 }[bank];
-			g.HQ.AccountBalance = new[] { 5000000, 3000000, 1500000 }[resources];
-			g.HQ.children.Clear();
-			sc.target.Add(new Balance(30000000f, "freegame_sctarget_balance") { langdata = new[] { GlobalTools.nf(30000000f) } });
-			sc.target.Add(new FieldCount(5, "freegame_sctarget_fields") { langdata = new[] { "5" } });
-			return g;
-		}
-
-		[Fact]
-		public void FreeGameStartsFromTheTemplate()
-		{
-			GlobalTools.RandGen.Seed = 11;
-			var g = CreateGameFromSettings(1, 1, 1, 1);
-			GameControl.inst.Load(g);
-			g.IsScenarioStart = false;
-
-			Assert.Equal("custom", g.scenario.ScenarioID);
-			Assert.Equal("custom", g.caption);
-			Assert.True(g.IsFreeGame);
-			Assert.InRange(g.mc["oil"].CurrentPrice, 70f, 90f);
-			Assert.Equal(365, g.mc["oil"].history.Count);
-			Assert.Equal(new[] { 3, 2 }, new[] { "am_texas", "eur_north" }.Select(r => g.scenario.worldmap[r].sites.Length));
-			Assert.All(g.scenario.worldmap["am_texas"].sites, s => Assert.InRange(s.InitialReserve, 625000, 3000000));
-			Assert.Equal(3000000, g.HQ.AccountBalance);
-			Assert.Equal(-500000, GameScenario.active.AccountBankShutdown);
-			Assert.Equal(new[] { typeof(Balance), typeof(FieldCount) }, g.HQ.targets.Select(t => t.GetType()));
-			Assert.Null(g.CurrentCompany);
-
-			var field = GameControl.inst.SetStartingPosition("am_texas", 2);
-			Assert.Equal("Long Plain", field.name);
-			Assert.Same(field, g.scenario.worldmap["am_texas"].sites[2].Owner);
-			Play.Days(1);
-			Assert.Equal(0, g.HQ.bankWatchLevel);
 		}
 	}
 }

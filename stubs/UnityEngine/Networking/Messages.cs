@@ -1,26 +1,17 @@
 // Stand-in for the Unity engine's networking (UnityEngine.Networking, UNET): messages, connections,
-// attributes. A connection's Send writes the message and delivers it to the handler registered on the
-// other side in the next frame (one process is host and local client; no socket).
+// attributes. A connection's Send calls the handler registered for the message type on the other side
+// in the next frame; no content travels, as the game sends only EmptyMessage (one process is host and
+// local client; no socket).
 using System;
 using System.Collections.Generic;
 
 namespace UnityEngine.Networking
 {
-	public abstract class MessageBase
-	{
-		public virtual void Deserialize(NetworkReader reader) { }
-		public virtual void Serialize(NetworkWriter writer) { }
-	}
+	public abstract class MessageBase { }
 
 	public delegate void NetworkMessageDelegate(NetworkMessage netMsg);
 
-	public class NetworkMessage
-	{
-		public short msgType;
-		public NetworkConnection conn;
-		public NetworkReader reader;
-		public TMsg ReadMessage<TMsg>() where TMsg : MessageBase, new() { TMsg m = new TMsg(); m.Deserialize(reader); return m; }
-	}
+	public class NetworkMessage { }
 
 	public class NetworkConnection
 	{
@@ -38,18 +29,15 @@ namespace UnityEngine.Networking
 		public virtual bool Send(short msgType, MessageBase msg)
 		{
 			if (!m_Connected || m_Peer == null) return false;
-			NetworkWriter w = new NetworkWriter();
-			msg.Serialize(w);
-			Network.Queue(m_Peer, msgType, w.ToArray());
+			Network.Queue(m_Peer, msgType);
 			return true;
 		}
 
-		public void RegisterHandler(short msgType, NetworkMessageDelegate handler) { if (m_Handlers != null) m_Handlers[msgType] = handler; }
-		internal bool InvokeHandler(short msgType, NetworkReader reader)
+		internal bool InvokeHandler(short msgType)
 		{
 			NetworkMessageDelegate h;
 			if (m_Handlers == null || !m_Handlers.TryGetValue(msgType, out h)) return false;
-			h(new NetworkMessage { msgType = msgType, conn = this, reader = reader });
+			h(new NetworkMessage());
 			return true;
 		}
 
@@ -77,7 +65,6 @@ namespace UnityEngine.Networking
 		public short playerControllerId = -1;
 		public NetworkIdentity unetView;
 		public GameObject gameObject;
-		public PlayerController() { }
 		internal PlayerController(GameObject go, short id) { gameObject = go; playerControllerId = id; unetView = go.GetComponent<NetworkIdentity>(); }
 		public bool IsValid { get { return playerControllerId != -1; } }
 		public override string ToString() { return "ID=" + playerControllerId + " NetworkIdentity NetID=" + (unetView != null ? unetView.netId.ToString() : "null") + " Player=" + (gameObject != null ? gameObject.name : "null"); }
@@ -88,29 +75,19 @@ namespace UnityEngine.Networking
 	{
 		readonly uint m_Value;
 		public NetworkInstanceId(uint value) { m_Value = value; }
-		public uint Value { get { return m_Value; } }
 		public bool IsEmpty() { return m_Value == 0; }
-		public static bool operator ==(NetworkInstanceId a, NetworkInstanceId b) { return a.m_Value == b.m_Value; }
-		public static bool operator !=(NetworkInstanceId a, NetworkInstanceId b) { return a.m_Value != b.m_Value; }
 		public bool Equals(NetworkInstanceId o) { return m_Value == o.m_Value; }
 		public override bool Equals(object o) { return o is NetworkInstanceId && Equals((NetworkInstanceId)o); }
 		public override int GetHashCode() { return (int)m_Value; }
 		public override string ToString() { return m_Value.ToString(); }
 	}
 
-	[AttributeUsage(AttributeTargets.Method)] public class CommandAttribute : Attribute { public int channel; }
-	[AttributeUsage(AttributeTargets.Method)] public class ClientRpcAttribute : Attribute { public int channel; }
-	[AttributeUsage(AttributeTargets.Field)] public class SyncVarAttribute : Attribute { public string hook; }
-	[AttributeUsage(AttributeTargets.Method)] public class ServerAttribute : Attribute { }
-	[AttributeUsage(AttributeTargets.Method)] public class ClientAttribute : Attribute { }
-	[AttributeUsage(AttributeTargets.Class)] public class NetworkSettingsAttribute : Attribute { public int channel; public float sendInterval = 0.1f; }
+	[AttributeUsage(AttributeTargets.Method)] public class CommandAttribute : Attribute { }
+	[AttributeUsage(AttributeTargets.Method)] public class ClientRpcAttribute : Attribute { }
+	[AttributeUsage(AttributeTargets.Field)] public class SyncVarAttribute : Attribute { }
 }
 
 namespace UnityEngine.Networking.NetworkSystem
 {
-	public class EmptyMessage : MessageBase
-	{
-		public override void Deserialize(NetworkReader reader) { }
-		public override void Serialize(NetworkWriter writer) { }
-	}
+	public class EmptyMessage : MessageBase { }
 }

@@ -2,12 +2,12 @@
 // NetworkServer, NetworkClient, ClientScene. A game's server is not rebuilt: one process is host and
 // local client over a pair of local connections (id 0); no address is called. A client alone
 // (StartClient with no local server) cannot connect and is told so (OnClientDisconnect) next frame.
-// Host order: OnStartHost, OnStartServer, OnServerConnect, OnStartClient; next frame OnClientConnect,
-// whose base readies the client and asks for a player: OnServerReady, OnServerAddPlayer, spawn.
-// ServerChangeScene loads through Application.LoadLevelAsync; when it is done, OnServerSceneChanged
-// and OnClientSceneChanged (whose base readies and adds a player if there is none). StopClient
-// destroys the spawned objects. AddExternalConnection takes a remote client's connection, whose
-// messages go nowhere; its player is added by OnServerAddPlayer.
+// Host order: OnServerConnect, OnStartClient; next frame OnClientConnect, whose base readies the
+// client and asks for a player: OnServerReady, OnServerAddPlayer, spawn. ServerChangeScene loads
+// through Application.LoadLevelAsync; when it is done, OnClientSceneChanged (whose base readies and
+// adds a player if there is none). StopClient destroys the spawned objects. AddExternalConnection
+// takes a remote client's connection, whose messages go nowhere; its player is added by
+// OnServerAddPlayer.
 using System;
 using System.Collections.Generic;
 
@@ -16,10 +16,10 @@ namespace UnityEngine.Networking
 	// Stand-in only: the queue of messages between the two ends, delivered each frame after Update.
 	internal static class Network
 	{
-		struct Pending { public NetworkConnection to; public short type; public byte[] data; public Action action; }
+		struct Pending { public NetworkConnection to; public short type; public Action action; }
 		static readonly List<Pending> s_Queue = new List<Pending>();
 
-		internal static void Queue(NetworkConnection to, short type, byte[] data) { s_Queue.Add(new Pending { to = to, type = type, data = data }); }
+		internal static void Queue(NetworkConnection to, short type) { s_Queue.Add(new Pending { to = to, type = type }); }
 		internal static void Later(Action a) { s_Queue.Add(new Pending { action = a }); }
 		internal static void Clear() { s_Queue.Clear(); }
 
@@ -32,7 +32,7 @@ namespace UnityEngine.Networking
 				try
 				{
 					if (p.action != null) p.action();
-					else if (p.to.isConnected && !p.to.InvokeHandler(p.type, new NetworkReader(p.data)))
+					else if (p.to.isConnected && !p.to.InvokeHandler(p.type))
 						Debug.LogError("Unknown message ID " + p.type + " connId:" + p.to.connectionId);
 				}
 				catch (Exception e) { Debug.LogException(e); }
@@ -44,7 +44,6 @@ namespace UnityEngine.Networking
 	public static class NetworkServer
 	{
 		static readonly List<NetworkConnection> s_Connections = new List<NetworkConnection>();
-		static readonly Dictionary<short, NetworkMessageDelegate> s_Handlers = new Dictionary<short, NetworkMessageDelegate>();
 		static readonly Dictionary<NetworkInstanceId, NetworkIdentity> s_Objects = new Dictionary<NetworkInstanceId, NetworkIdentity>();
 
 		public static bool active { get; internal set; }
@@ -54,15 +53,12 @@ namespace UnityEngine.Networking
 		{
 			active = false;
 			s_Connections.Clear();
-			s_Handlers.Clear();
 			s_Objects.Clear();
 		}
 
-		public static void RegisterHandler(short msgType, NetworkMessageDelegate handler) { s_Handlers[msgType] = handler; }
-
 		internal static NetworkConnection AddLocalConnection()
 		{
-			NetworkConnection c = new NetworkConnection { connectionId = 0, m_Handlers = s_Handlers, m_ServerSide = true };
+			NetworkConnection c = new NetworkConnection { connectionId = 0, m_ServerSide = true };
 			s_Connections.Add(c);
 			return c;
 		}
@@ -93,15 +89,12 @@ namespace UnityEngine.Networking
 			}
 			if (old != null) conn.playerControllers.Remove(old);
 			id.connectionToClient = conn;
-			id.playerControllerId = playerControllerId;
 			PlayerController pc = new PlayerController(player, playerControllerId);
 			conn.playerControllers.Add(pc);
-			NetworkConnection toServer = conn.m_Peer;
-			if (toServer != null && NetworkClient.active)
+			if (conn.m_Peer != null && NetworkClient.active)
 			{
 				id.isLocalPlayer = true;
 				id.hasAuthority = true;
-				id.connectionToServer = toServer;
 				ClientScene.s_LocalPlayers.RemoveAll(p => p.playerControllerId == playerControllerId);
 				ClientScene.s_LocalPlayers.Add(new PlayerController(player, playerControllerId));
 			}
@@ -170,9 +163,11 @@ namespace UnityEngine.Networking
 		}
 		internal void SetNoConnection() { m_Connection = new NetworkConnection { connectionId = 0, m_Handlers = m_Handlers, m_Connected = false }; }
 
-		public bool Send(short msgType, MessageBase msg) { return m_Connection != null && m_Connection.Send(msgType, msg); }
-		public void Disconnect() { if (m_Connection != null) m_Connection.m_Connected = false; }
-		public void Shutdown() { Disconnect(); s_Clients.Remove(this); }
+		public void Shutdown()
+		{
+			if (m_Connection != null) m_Connection.m_Connected = false;
+			s_Clients.Remove(this);
+		}
 	}
 
 	public static class ClientScene
@@ -181,9 +176,8 @@ namespace UnityEngine.Networking
 		internal static readonly List<NetworkIdentity> s_Objects = new List<NetworkIdentity>();
 		public static List<PlayerController> localPlayers { get { return s_LocalPlayers; } }
 		public static bool ready { get; private set; }
-		public static NetworkConnection readyConnection { get; private set; }
 
-		internal static void ResetState() { s_LocalPlayers.Clear(); s_Objects.Clear(); ready = false; readyConnection = null; }
+		internal static void ResetState() { s_LocalPlayers.Clear(); s_Objects.Clear(); ready = false; }
 
 		// The spawned objects the client sees go with it.
 		public static void DestroyAllClientObjects()
@@ -197,7 +191,6 @@ namespace UnityEngine.Networking
 			if (ready) return false;
 			if (conn == null || !conn.isConnected) return false;
 			ready = true;
-			readyConnection = conn;
 			conn.isReady = true;
 			NetworkManager m = NetworkManager.singleton;
 			if (m != null && conn.m_Peer != null) m.OnServerReady(conn.m_Peer);
@@ -205,7 +198,6 @@ namespace UnityEngine.Networking
 		}
 		internal static void NotReady() { ready = false; }
 
-		public static bool AddPlayer(short playerControllerId) { return AddPlayer(readyConnection, playerControllerId); }
 		public static bool AddPlayer(NetworkConnection readyConn, short playerControllerId)
 		{
 			if (readyConn == null || !ready) { Debug.LogError("Must call AddPlayer() with a connection the first time to become ready."); return false; }
@@ -264,7 +256,6 @@ namespace UnityEngine.Networking
 		// ---- Starting and stopping
 		public NetworkClient StartHost()
 		{
-			OnStartHost();
 			if (!StartServer()) return null;
 			client = new NetworkClient();
 			NetworkConnection server = client.ConnectLocal();
@@ -280,7 +271,6 @@ namespace UnityEngine.Networking
 			if (NetworkServer.active) return false;
 			singleton = this;
 			NetworkServer.active = true;
-			OnStartServer();
 			return true;
 		}
 
@@ -306,7 +296,6 @@ namespace UnityEngine.Networking
 
 		public void StopHost()
 		{
-			OnStopHost();
 			StopServer();
 			StopClient();
 		}
@@ -314,13 +303,11 @@ namespace UnityEngine.Networking
 		public void StopServer()
 		{
 			if (!NetworkServer.active) return;
-			OnStopServer();
 			NetworkServer.Shutdown();
 		}
 
 		public void StopClient()
 		{
-			OnStopClient();
 			if (client != null) client.Shutdown();
 			client = null;
 			ClientScene.DestroyAllClientObjects();
@@ -353,7 +340,6 @@ namespace UnityEngine.Networking
 			s_LoadingScene = null;
 			NetworkManager m = singleton;
 			if (m == null) return;
-			m.OnServerSceneChanged(networkSceneName);
 			if (m.client != null && m.client.isConnected)
 			{
 				m.m_ClientLoadedScene = true;
@@ -371,14 +357,13 @@ namespace UnityEngine.Networking
 		public virtual void OnServerAddPlayer(NetworkConnection conn, short playerControllerId)
 		{
 			if (playerPrefab == null) { Debug.LogError("The PlayerPrefab is empty on the NetworkManager. Please setup a PlayerPrefab object."); return; }
-			GameObject player = (GameObject)Instantiate(playerPrefab, Vector3.zero, Quaternion.identity);
+			GameObject player = Instantiate(playerPrefab, Vector3.zero, Quaternion.identity);
 			NetworkServer.AddPlayerForConnection(conn, player, playerControllerId);
 		}
 		public virtual void OnServerRemovePlayer(NetworkConnection conn, PlayerController player)
 		{
 			if (player.gameObject != null) NetworkServer.Destroy(player.gameObject);
 		}
-		public virtual void OnServerSceneChanged(string sceneName) { }
 
 		// ---- Client callbacks
 		public virtual void OnClientConnect(NetworkConnection conn)
@@ -398,12 +383,6 @@ namespace UnityEngine.Networking
 			if (!found) ClientScene.AddPlayer(conn, 0);
 		}
 
-		// ---- Start/stop callbacks
-		public virtual void OnStartHost() { }
-		public virtual void OnStartServer() { }
 		public virtual void OnStartClient(NetworkClient client) { }
-		public virtual void OnStopServer() { }
-		public virtual void OnStopClient() { }
-		public virtual void OnStopHost() { }
 	}
 }

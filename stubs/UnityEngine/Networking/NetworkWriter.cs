@@ -12,7 +12,7 @@ namespace UnityEngine.Networking
 		byte[] m_Buffer = new byte[64];
 		int m_Pos;
 
-		public byte[] ToArray() { byte[] r = new byte[m_Pos]; Array.Copy(m_Buffer, r, m_Pos); return r; }
+		internal byte[] ToArray() { byte[] r = new byte[m_Pos]; Array.Copy(m_Buffer, r, m_Pos); return r; }
 
 		void Put(byte b)
 		{
@@ -21,16 +21,9 @@ namespace UnityEngine.Networking
 		}
 		void PutLE(ulong v, int bytes) { for (int i = 0; i < bytes; i++) Put((byte)(v >> (8 * i))); }
 
-		public void Write(byte value) { Put(value); }
 		public void Write(bool value) { Put(value ? (byte)1 : (byte)0); }
-		public void Write(short value) { PutLE((ushort)value, 2); }
 		public void Write(ushort value) { PutLE(value, 2); }
-		public void Write(int value) { PutLE((uint)value, 4); }
-		public void Write(uint value) { PutLE(value, 4); }
-		public void Write(long value) { PutLE((ulong)value, 8); }
-		public void Write(ulong value) { PutLE(value, 8); }
-		public void Write(float value) { Write(BitConverter.ToUInt32(BitConverter.GetBytes(value), 0)); }
-		public void Write(double value) { Write((ulong)BitConverter.DoubleToInt64Bits(value)); }
+		public void Write(float value) { PutLE(BitConverter.ToUInt32(BitConverter.GetBytes(value), 0), 4); }
 		public void Write(string value)
 		{
 			if (value == null) { Write((ushort)0); return; }
@@ -58,8 +51,7 @@ namespace UnityEngine.Networking
 		readonly byte[] m_Buffer;
 		int m_Pos;
 
-		public NetworkReader(byte[] buffer) { m_Buffer = buffer; }
-		public NetworkReader(NetworkWriter writer) : this(writer.ToArray()) { }
+		public NetworkReader(NetworkWriter writer) { m_Buffer = writer.ToArray(); }
 
 		byte Get()
 		{
@@ -68,16 +60,9 @@ namespace UnityEngine.Networking
 		}
 		ulong GetLE(int bytes) { ulong v = 0; for (int i = 0; i < bytes; i++) v |= (ulong)Get() << (8 * i); return v; }
 
-		public byte ReadByte() { return Get(); }
 		public bool ReadBoolean() { return Get() != 0; }
-		public short ReadInt16() { return (short)GetLE(2); }
 		public ushort ReadUInt16() { return (ushort)GetLE(2); }
-		public int ReadInt32() { return (int)GetLE(4); }
-		public uint ReadUInt32() { return (uint)GetLE(4); }
-		public long ReadInt64() { return (long)GetLE(8); }
-		public ulong ReadUInt64() { return GetLE(8); }
-		public float ReadSingle() { return BitConverter.ToSingle(BitConverter.GetBytes(ReadUInt32()), 0); }
-		public double ReadDouble() { return BitConverter.Int64BitsToDouble((long)ReadUInt64()); }
+		public float ReadSingle() { return BitConverter.ToSingle(BitConverter.GetBytes((uint)GetLE(4)), 0); }
 		public string ReadString()
 		{
 			ushort n = ReadUInt16();

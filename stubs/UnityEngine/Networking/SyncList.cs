@@ -9,7 +9,7 @@ namespace UnityEngine.Networking
 {
 	public abstract class SyncList<T> : IEnumerable<T>
 	{
-		public enum Operation { OP_ADD, OP_CLEAR, OP_INSERT, OP_REMOVE, OP_REMOVEAT, OP_SET }
+		public enum Operation { OP_ADD, OP_CLEAR, OP_SET }
 		public delegate void SyncListChanged(Operation op, int itemIndex);
 
 		readonly List<T> m_Objects = new List<T>();
