@@ -14,9 +14,7 @@ namespace Game.Tests
 		[Fact]
 		public void LedgerGraphAndCostsByYearAndMonth()
 		{
-			Play.Career();
-			GlobalTools.RandGen.Seed = 1;
-			Play.Build("drill_rig", "pumpe_gas", "tank_truck", "verb_sepa", "lager_klein", "pipe_nat");
+			Play.Producing();
 			Play.Run("click menu_market", "click btMax", "click btExecute", "click MarketWindow/win/btClose");
 			Play.Days(20);
 			MainCompany hq = Play.Game.HQ;

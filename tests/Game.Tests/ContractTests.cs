@@ -14,9 +14,7 @@ namespace Game.Tests
 		[Fact]
 		public void OfferIsBrowsedSignedForecastAndCanceledWithPenalty()
 		{
-			Play.Career();
-			GlobalTools.RandGen.Seed = 1;
-			Play.Build("drill_rig", "pumpe_gas", "tank_truck", "verb_sepa", "lager_klein", "pipe_nat");
+			Play.Producing();
 			Company field = Play.Game.CurrentCompany;
 			var offers = Play.Game.contractmarket.contracts;
 			string list = Play.Run("click menu_contracts", "show");

@@ -12,9 +12,7 @@ namespace Game.Tests
 		[Fact]
 		public void OilIsSoldFromStorage()
 		{
-			Play.Career();
-			GlobalTools.RandGen.Seed = 1;
-			Play.Build("drill_rig", "pumpe_gas", "tank_truck", "verb_sepa", "lager_klein", "pipe_nat");
+			Play.Producing();
 			Company field = Play.Game.CurrentCompany;
 			double stored = field.CommodityStorage, balance = Play.Game.HQ.AccountBalance;
 			float price = Play.Game.mc["oil"].CurrentPrice;

@@ -86,6 +86,16 @@ namespace Game.Tests
 		}
 
 		/// <summary>
+		/// A career game whose first field has its whole production chain built, on a fixed seed.
+		/// </summary>
+		public static void Producing()
+		{
+			Career();
+			GlobalTools.RandGen.Seed = 1;
+			Build("drill_rig", "pumpe_gas", "tank_truck", "verb_sepa", "lager_klein", "pipe_nat");
+		}
+
+		/// <summary>
 		/// The current field orders these units from the unit market, and the game runs until all have arrived.
 		/// </summary>
 		public static void Build(params string[] units)
