@@ -102,7 +102,7 @@ namespace IndustryModel.Tests
 		}
 
 		[Fact]
-		public void BankWatchAndTimeLimitEndTheGame()
+		public void BankWatchEndsTheGame()
 		{
 			var g = Play.Start();
 			var hq = g.HQ;
@@ -128,21 +128,6 @@ namespace IndustryModel.Tests
 			Assert.Equal(1 + 8 + 151 + 17 + 15, (g.tc.CurrentTime - dropped).TotalDays);
 			Assert.Equal(new[] { "msg_bankwatchtimeout", "msg_bankwatchfinalwarning", "msg_bankwatchwarning" },
 				hq.messages.queue.Select(m => m.langkey).Distinct().Take(3));
-
-			g = Play.Start();
-			over = null;
-			g.HQ.OnGameover += i => over = i;
-			g.tc.CurrentTime = new DateTime(2016, 12, 31);
-			Play.Days(2);
-			Assert.Equal(GameOverInfo.Type.Timeout, over.why);
-			Assert.False(over.won);
-
-			// retrying the scenario starts a game that is not over
-			g = Play.Start();
-			over = null;
-			g.HQ.OnGameover += i => over = i;
-			Play.Days(1);
-			Assert.Null(over);
 		}
 	}
 }

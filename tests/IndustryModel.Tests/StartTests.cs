@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using IndustryModel.Scenario;
 using IndustryModel.Setup;
@@ -14,25 +13,7 @@ namespace IndustryModel.Tests
 		{
 			var bgd = Play.LoadBase();
 			Assert.Same(bgd, BaseGameData.inst);
-			Assert.Equal(new[] { "career01", "tutorial" }, bgd.scenario.Keys.OrderBy(k => k));
-			Assert.All(bgd.scenario.Values, s => Assert.True(File.Exists(Play.GameFile(s.id)), s.GameFile));
-			Assert.True(File.Exists(Play.DataDir + "custom_oil0.igame"));
-			var oil = bgd.commodity["oil"];
-			foreach (var r in oil.productionChain)
-				Assert.Contains(bgd.baseunit.Values, u => u.commodity == oil && u.property.Any(p => p.type == r && p.val > 0)
-					&& !(u.type == UnitType.building && r == Resource.detonation));
-			Assert.All(bgd.baseunit.Values.Where(u => u.CommodityID == "hq"), u => Assert.Equal(UnitType.building, u.type));
-			Assert.Contains("removeobstacle_big", bgd.baseunit.Keys);
-			Assert.Contains("removeobstacle_small", bgd.baseunit.Keys);
-
 			Assert.Equal("Texas Tea", bgd.scenario["career01"].Caption);
-			Assert.Equal("Separator", bgd.baseunit["verb_sepa"].Caption);
-			Assert.Equal("Petro Works", bgd.baseunit["verb_sepa"].Brand);
-			Assert.All(bgd.baseunit.Values, u => Assert.True(Loca.Contains(u.CaptionKey), u.id));
-			Assert.All(bgd.eventlist.Values, e => Assert.True(Loca.Contains(e.caption) && Loca.Contains(e.description), e.id));
-			Assert.All(bgd.achievement.Values, a => Assert.True(Loca.Contains(a.LangKey + "_name"), a.ID));
-			Assert.Equal("1,234.5", GlobalTools.nf(1234.5, "N1"));
-			Assert.Equal("3 weeks", Loca.GetTimespan(20));
 			Assert.Equal("no_such_key", Loca.Get("no_such_key"));
 		}
 

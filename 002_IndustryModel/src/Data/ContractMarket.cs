@@ -68,7 +68,7 @@ namespace IndustryModel.Data
 			comm = BaseGameData.inst.commodity[g.MainCommID];
 			cmprice = g.mc[comm.id].CurrentPrice;
 			// Ranges are derived from companies, so they are only recalculated when HQ has
-			// children; otherwise the amounts from the constructor stay.
+			// children; otherwise the defaults from the constructor stay.
 			if (g.HQ.children.Count > 0)
 			{
 				UpdateRanges(g.companies, g.mc[comm.id].CurrentPrice);
@@ -130,7 +130,7 @@ namespace IndustryModel.Data
 				}
 				// Logistics capacity and region production both feed one shared min/max, so the
 				// tighter of the two sets the low end.
-				float sum = comp.GetSum(Resource.logistics);
+				float sum = comp.GetSum(Resource.logistics, true, false, false, true);
 				if (sum < num)
 				{
 					num = sum;
