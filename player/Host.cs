@@ -7,7 +7,7 @@ namespace OilPlayer
 {
 	/// <summary>
 	/// The engine host's part: starts the engine on the game's first scene and runs the player's
-	/// commands (click, key, type, wait, show, quit) as frames of the engine stand-in.
+	/// commands (click, rclick, key, type, wait, show, quit) as frames of the engine stand-in.
 	/// </summary>
 	public static class Host
 	{
@@ -15,6 +15,11 @@ namespace OilPlayer
 		/// The first scene: the intro, which hands over to the main menu.
 		/// </summary>
 		public const string FirstScene = "intro";
+
+		// The last click: its object, touch id and engine time.
+		static GameObject s_LastClicked;
+		static int s_LastTouch;
+		static float s_LastClickTime;
 
 		/// <summary>
 		/// Fresh engine, data folder `dataPath` (the folder holding _gamedata), first scene loaded; `log`
@@ -44,10 +49,17 @@ namespace OilPlayer
 			{
 				case "": return "";
 				case "click":
+				case "rclick":
 					GameObject go = Find(arg);
 					if (go == null) return "no active object " + arg + "\n";
-					UICamera.currentTouchID = -1;
+					UICamera.currentTouchID = cmd == "click" ? -1 : -2;
 					go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+					// As in NGUI, the same object clicked with the same button again within 0.35 s: a double click.
+					if (go == s_LastClicked && UICamera.currentTouchID == s_LastTouch && Time.time < s_LastClickTime + 0.35f)
+						go.SendMessage("OnDoubleClick", SendMessageOptions.DontRequireReceiver);
+					s_LastClicked = go;
+					s_LastTouch = UICamera.currentTouchID;
+					s_LastClickTime = Time.time;
 					Engine.Frame();
 					return "";
 				case "key":
@@ -85,22 +97,36 @@ namespace OilPlayer
 
 		/// <summary>
 		/// The active object of that name (or path a/b/c) that takes clicks: its collider, if any, is on.
+		/// A name "row[N]" is the Nth active object of that name among its siblings.
 		/// </summary>
 		public static GameObject Find(string name)
 		{
-			string last = name.Substring(name.LastIndexOf('/') + 1);
 			foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
 			{
-				if (t.name != last || !("/" + PathOf(t)).EndsWith("/" + name)) continue;
+				if (!Is(t, name)) continue;
 				Collider c = Get<Collider>(t.gameObject);
 				if (c == null || c.enabled) return t.gameObject;
 			}
 			return null;
 		}
 
-		static string PathOf(Transform t)
+		static bool Is(Transform t, string path)
 		{
-			return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+			int cut = path.LastIndexOf('/'), nth = 0;
+			string name = path.Substring(cut + 1);
+			int open = name.LastIndexOf('[');
+			if (open > 0 && name.EndsWith("]") && int.TryParse(name.Substring(open + 1, name.Length - open - 2), out nth)) name = name.Substring(0, open);
+			if (t == null || t.name != name || (nth > 0 && Position(t) != nth)) return false;
+			return cut < 0 || Is(t.parent, path.Substring(0, cut));
+		}
+
+		// Its place among the active siblings of its name, from 1.
+		static int Position(Transform t)
+		{
+			int n = 1;
+			for (int i = 0; t.parent != null && t.parent.GetChild(i) != t; i++)
+				if (t.parent.GetChild(i).name == t.name && t.parent.GetChild(i).gameObject.activeSelf) n++;
+			return n;
 		}
 
 		/// <summary>

@@ -166,7 +166,7 @@ public class MainMenu : MonoBehaviour, IWindowMCP
 					}
 					else
 					{
-						Process.Start (updateURI);
+						Application.OpenURL (updateURI);
 					}
 				}
 			});
@@ -299,7 +299,7 @@ public class MainMenu : MonoBehaviour, IWindowMCP
 		}
 		else
 		{
-			Process.Start (forumURI);
+			Application.OpenURL (forumURI);
 		}
 	}
 

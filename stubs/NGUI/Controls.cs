@@ -1,7 +1,8 @@
 // Stand-in for NGUI (Tasharen Entertainment's UI asset): the interactive parts. Buttons, toggles,
 // progress bars, text inputs, event listeners and triggers, key navigation entries, drag-scroll
 // targets. Events arrive as the messages NGUI's UICamera sends to the object under the pointer:
-// OnClick and OnHover(bool). Here the host and the scripts send them with GameObject.SendMessage.
+// OnClick, OnDoubleClick and OnHover(bool). Here the host and the scripts send them with
+// GameObject.SendMessage.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -71,7 +72,7 @@ public class UIButtonColor : MonoBehaviour
 	}
 }
 
-// A clickable button: OnClick runs onClick (only while enabled), with `current` set to it.
+// A clickable button: a left click (OnClick) runs onClick (only while enabled), with `current` set to it.
 public class UIButton : UIButtonColor
 {
 	public static UIButton current;
@@ -106,7 +107,7 @@ public class UIButton : UIButtonColor
 
 	protected virtual void OnClick()
 	{
-		if (!isEnabled) return;
+		if (!isEnabled || UICamera.currentTouchID == -2) return;
 		UIButton prev = current;
 		current = this;
 		try { EventDelegate.Execute(onClick); }
@@ -114,7 +115,7 @@ public class UIButton : UIButtonColor
 	}
 }
 
-// A check box or tab: a click flips `value`; a change runs onChange with `current` set to it.
+// A check box or tab: a left click flips `value`; a change runs onChange with `current` set to it.
 public class UIToggle : MonoBehaviour
 {
 	public static UIToggle current;
@@ -137,7 +138,7 @@ public class UIToggle : MonoBehaviour
 		}
 	}
 
-	void OnClick() { if (enabled) value = !value; }
+	void OnClick() { if (enabled && UICamera.currentTouchID != -2) value = !value; }
 }
 
 // A bar with a value 0..1.
@@ -259,7 +260,7 @@ public class UIInput : MonoBehaviour
 }
 
 // Plain delegates for an object's events; Get adds the listener to the object if it has none. Only
-// clicks and hovers come here: onDoubleClick and onScroll are kept and never run.
+// clicks, double clicks and hovers come here: onScroll is kept and never run.
 public class UIEventListener : MonoBehaviour
 {
 	public delegate void VoidDelegate(GameObject go);
@@ -278,6 +279,7 @@ public class UIEventListener : MonoBehaviour
 	}
 
 	void OnClick() { if (onClick != null) onClick(gameObject); }
+	void OnDoubleClick() { if (onDoubleClick != null) onDoubleClick(gameObject); }
 	void OnHover(bool isOver) { if (onHover != null) onHover(gameObject, isOver); }
 }
 

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): Application (scene loading through the engine's scene
-// builder, quitting, log events), AsyncOperation, Debug.
+// builder, quitting, log events, URLs to open: logged), AsyncOperation, Debug.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -21,6 +21,8 @@ namespace UnityEngine
 		public static string dataPath { get; set; }
 		public static string loadedLevelName { get; private set; }
 		public static bool isEditor { get { return false; } }
+		// No browser here: the URL is logged.
+		public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
 		public static bool isPlaying { get { return true; } }
 		public static int targetFrameRate { get; set; }
 		public static RuntimePlatform platform

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine): Screen, QualitySettings, Cursor, SystemInfo, Random,
-// LayerMask; they keep plain values.
+// LayerMask; they keep plain values. The screen size, fullscreen and quality level are kept between
+// runs in the prefs, as Unity keeps them.
 using System;
 
 namespace UnityEngine
@@ -16,15 +17,27 @@ namespace UnityEngine
 		static Resolution[] s_Resolutions;
 		public static int width { get; private set; }
 		public static int height { get; private set; }
-		public static bool fullScreen { get; set; }
+		static bool s_FullScreen;
+		public static bool fullScreen
+		{
+			get { return s_FullScreen; }
+			set { s_FullScreen = value; PlayerPrefs.SetInt("Screenmanager Is Fullscreen mode", value ? 1 : 0); }
+		}
 		public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
 		public static Resolution[] resolutions { get { return (Resolution[])s_Resolutions.Clone(); } }
-		public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
+		public static void SetResolution(int w, int h, bool full)
+		{
+			width = w; height = h; fullScreen = full;
+			PlayerPrefs.SetInt("Screenmanager Resolution Width", w);
+			PlayerPrefs.SetInt("Screenmanager Resolution Height", h);
+		}
 
 		static Screen() { ResetState(); }
 		internal static void ResetState()
 		{
-			width = 1920; height = 1080; fullScreen = true;
+			width = PlayerPrefs.GetInt("Screenmanager Resolution Width", 1920);
+			height = PlayerPrefs.GetInt("Screenmanager Resolution Height", 1080);
+			s_FullScreen = PlayerPrefs.GetInt("Screenmanager Is Fullscreen mode", 1) == 1;
 			s_Resolutions = new[]
 			{
 				new Resolution { width = 1280, height = 720, refreshRate = 60 },
@@ -40,9 +53,13 @@ namespace UnityEngine
 		public static int antiAliasing { get; set; }
 		public static int vSyncCount { get; set; }
 		public static int GetQualityLevel() { return s_Level; }
-		public static void SetQualityLevel(int index) { s_Level = Mathf.Clamp(index, 0, 5); }
+		public static void SetQualityLevel(int index)
+		{
+			s_Level = Mathf.Clamp(index, 0, 5);
+			PlayerPrefs.SetInt("UnityGraphicsQuality", s_Level);
+		}
 		static QualitySettings() { ResetState(); }
-		internal static void ResetState() { s_Level = 3; antiAliasing = 0; vSyncCount = 1; }
+		internal static void ResetState() { s_Level = PlayerPrefs.GetInt("UnityGraphicsQuality", 3); antiAliasing = 0; vSyncCount = 1; }
 	}
 
 	public enum CursorLockMode { None = 0, Locked = 1 }

@@ -41,6 +41,8 @@ namespace Game.Tests
 			Play.Run("click btJump", "wait 5");
 			Assert.Same(dryCreek, Play.Game.CurrentCompany);
 			Assert.Equal("oil_desert_01", Application.loadedLevelName);
+			Play.Run("click menu_viewfield", "click listEntryPrefab[2]/btJump", "wait 5");
+			Assert.Same(redMesa, Play.Game.CurrentCompany);
 		}
 	}
 }

@@ -63,7 +63,8 @@ namespace Game.Tests
 		public void TutorialStartsItsSteps()
 		{
 			Play.Start();
-			Play.Run("click btCarreer", "click 01_tutorial", "click btStart", "wait 5");
+			// a double click on the tile starts it
+			Play.Run("click btCarreer", "click 01_tutorial", "click 01_tutorial", "wait 5");
 			Assert.True(Play.Game.IsTutorial && TutorialControl.tutorialActive);
 			Assert.Equal("oil_desert_01", Application.loadedLevelName);
 			Assert.Contains("Welcome to your first oil field!", Play.Show());
@@ -87,7 +88,8 @@ namespace Game.Tests
 			string list = Play.Run("click btLoad", "show");
 			Assert.Contains("lblCaption \"newer\"", list);
 			Assert.Contains("lblCaption \"older\"", list);
-			Play.Run("click SaveGame 001", "click btAction", "wait 2");
+			// a double click on the row loads it
+			Play.Run("click SaveGame 001", "click SaveGame 001", "wait 2");
 			Assert.Equal("older", Play.Game.caption);
 			// saved before a field was chosen: back on the map to choose one
 			Assert.True(MCP.i.FreegameStartmode);
@@ -105,7 +107,7 @@ namespace Game.Tests
 		{
 			Play.Start();
 			Play.Run("click btSettings", "click msVolOverall/btPrev", "click msVidQuality/btPrev", "click msGenNormalspeed/btNext",
-				"click keyentry_01/btMain", "key F5", "click btOk");
+				"click msVidFullscreen/btPrev", "click msVidResolution/btPrev", "click keyentry_01/btMain", "key F5", "click btOk");
 			Assert.Equal(0.9f, DarkTonic.MasterAudio.MasterAudio.MasterVolumeLevel, 3);
 			Assert.Equal(2, QualitySettings.GetQualityLevel());
 			Assert.Equal("F5", cInput.GetText("ToggleGamespeed", 1));
@@ -118,6 +120,18 @@ namespace Game.Tests
 			Assert.Contains("label \"3 h/s\"", win);
 			Assert.Contains("label \"English\"", win);
 			Assert.Contains("lblMain \"F5\"", win);
+			Assert.Matches("msVidFullscreen \\[switch 0/2\\]\\s+label \"Off\"", win);
+			Assert.Contains("label \"1600x900\"", win);
+		}
+
+		[Fact]
+		public void ForumButtonOpensTheForum()
+		{
+			Play.Start();
+			string log = "";
+			Application.logMessageReceived += (text, stack, type) => log += text + "\n";
+			Play.Run("click btForum");
+			Assert.Contains("OpenURL http://forum.oilgame.example", log);
 		}
 
 		[Fact]

@@ -24,16 +24,17 @@ namespace Game.Tests
 			Assert.Contains("value \"900,000\"", trader);
 			Assert.Matches("delay \"Delivery time\"\\s+value \"2 weeks\"\\s+ttText \"Time until ready\"", trader);
 
-			// The model follows the mouse over the ground; a click on it puts it down.
+			// The model follows the mouse over the ground; a right click on it turns it, a click puts it down.
 			Play.Run("click unit1/btBuy", "wait 0.1");
 			Assert.True(BuildingPlacement.bp.placementActive);
 			Assert.DoesNotContain("Buy units", Play.Show());
-			Play.Run("click drill_rig/eventTrigger");
+			Play.Run("rclick drill_rig/eventTrigger", "click drill_rig/eventTrigger");
 			Assert.False(BuildingPlacement.bp.placementActive);
 			Assert.Contains("lblText \"Ordered. Delivery in 2 weeks.\"", Play.Show());
 			SingleUnit rig = Play.Game.CurrentCompany.units.Single();
 			Assert.Equal("drill_rig", rig.UnitID);
 			Assert.True(rig.IsBeingDelivered);
+			Assert.Equal(90, rig.rotation);
 			Assert.Equal(5000000 - 900000, Play.Game.HQ.AccountBalance);
 			PlacedBuilding model = (PlacedBuilding)rig.placedModel;
 			Assert.Same(model.gameObject, Host.Find("placementParent/drill_rig"));
