@@ -165,7 +165,7 @@ namespace OilPlayer
 		// stay while the field scenes load.
 		static void MainUI()
 		{
-			Keep(Root("UI Root", typeof(UIRoot)));
+			GameObject ui = Keep(Root("UI Root", typeof(UIRoot)));
 			UICamera cam = Keep(Root("Camera", typeof(UICamera))).GetComponent<UICamera>();
 			Keep(Root("InputControl", typeof(InputControl)));
 			Keep(Dialogs());
@@ -173,26 +173,35 @@ namespace OilPlayer
 			foreach (Type t in new[] { typeof(CompanyController), typeof(TimeController), typeof(MessageControl), typeof(MiscController), typeof(WindowMCP), typeof(SceneManager) })
 				Child(mcp, t.Name, t);
 			MiscController misc = mcp.GetComponentInChildren<MiscController>();
-			misc.paperSerious = Newspaper(misc.gameObject, "paperSerious");
+			misc.paperSerious = Newspaper(ui, "paperSerious");
 			// Only the fun paper has the fun sentences.
 			Engine.LeaveUnset(misc.paperSerious, "lblFunBig", "lblFunMed", "lblFunSmall");
-			misc.paperFun = Newspaper(misc.gameObject, "paperFun");
-			// The HUD's mission time left.
-			CompanyController cc = mcp.GetComponentInChildren<CompanyController>();
-			cc.missionTimeLeft = Text(cc.gameObject, "missionTimeLeft", "hud_missiontimeleft");
+			misc.paperFun = Newspaper(ui, "paperFun");
+			// The HUD (the game over hides it): the speed buttons, the company's bars, the message feed,
+			// the pause menu's button and the navigation.
+			GameObject hud = Keep(Root("HUD", typeof(TimeSpeedController)));
+			CompanyHud(mcp.GetComponentInChildren<CompanyController>(), hud);
+			// Its message feed: the newest message with its priority's colour, the latest ones in their
+			// scroll view, the button to the history.
+			MessageControl msgs = mcp.GetComponentInChildren<MessageControl>();
+			msgs.lblMainMessage = Child(hud, "lblMainMessage", typeof(UILabel), typeof(Translate)).GetComponent<Translate>();
+			msgs.spMessageColor = Widget<UISprite>(hud, "spMessageColor");
+			msgs.scrollView = Widget<UIScrollView>(hud, "scrollView");
+			msgs.orderMessages = Child(msgs.scrollView.gameObject, "orderMessages");
+			msgs.btFullHistory = Widget<UIButton>(hud, "btFullHistory");
+			Widget<PauseMenuBtController>(hud, "pauseMenu");
 			Engine.LeaveUnset(mcp.GetComponentInChildren<SceneManager>(true), "hqscene", "cscene", "camControl");
-			GameOver();
+			GameOver().alwaysThere = hud;
 			foreach (Type t in new[] { typeof(CraftyConsole), typeof(LogoGenerator) })
 				Keep(Root(t.Name, t));
 			Popup<EventMessage>();
 			Popup<EventMessageBig>();
-			Keep(Root("HUD", typeof(TimeSpeedController)));
 			NetworkHud();
 			UnitWindows();
 			Market();
 			Contracts();
 			CompanyWindows();
-			mcp.GetComponent<MCP>().mainNavigation = Keep(Navigation());
+			mcp.GetComponent<MCP>().mainNavigation = Navigation(hud);
 			Tutorial();
 			WorldMap();
 			Regions();
@@ -203,6 +212,43 @@ namespace OilPlayer
 			FieldList();
 			Keep(Settings());
 			Keep(SaveLoad());
+			// The HUD and the windows are under the UI root, which the free camera and the vehicle hide.
+			foreach (DontDestroy d in UnityEngine.Object.FindObjectsOfType<DontDestroy>())
+				if (Array.IndexOf(new[] { "UI Root", "Camera", "InputControl", "MCP", "LogoGenerator", "BuildMode" }, d.name) < 0)
+					d.transform.SetParent(ui.transform, false);
+		}
+
+		// The company's HUD: the opinions with their effects, maintenance and safety with their help, the
+		// bars' buttons, the mission time left, the units out of order, and the company bar (its name,
+		// region, production and storage, income and credits; all but the income open a window).
+		static void CompanyHud(CompanyController cc, GameObject hud)
+		{
+			cc.barOpinionPub = OpinionBar(hud, "barOpinionPub", "pr_effect_pub");
+			cc.barOpinionMarket = OpinionBar(hud, "barOpinionMarket", "pr_effect_market");
+			cc.barOpinionGov = OpinionBar(hud, "barOpinionGov", "pr_effect_gov");
+			cc.barMaint = Widget<UIColorProgressBar>(hud, "barMaint");
+			cc.barSafety = Widget<UIColorProgressBar>(hud, "barSafety");
+			cc.maintHelp = Child(hud, "maintHelp", typeof(UILabel), typeof(Translate)).GetComponent<Translate>();
+			cc.safetyHelp = Child(hud, "safetyHelp", typeof(UILabel), typeof(Translate)).GetComponent<Translate>();
+			cc.btOpinionPub = Widget<UIButton>(hud, "btOpinionPub");
+			cc.btOpinionMarket = Widget<UIButton>(hud, "btOpinionMarket");
+			cc.btOpinionGov = Widget<UIButton>(hud, "btOpinionGov");
+			cc.btMaint = Widget<UIButton>(hud, "btMaint");
+			cc.btSafety = Widget<UIButton>(hud, "btSafety");
+			cc.missionTimeLeft = Text(hud, "missionTimeLeft", "hud_missiontimeleft");
+			cc.inopGrid = Widget<UIGrid>(hud, "inopGrid");
+			CompanyControllerCC bar = Widget<CompanyControllerCC>(hud, "companyBar");
+			bar.lblProduction = Text(bar.gameObject, "lblProduction", "hud_production");
+			bar.lblStorage = Text(bar.gameObject, "lblStorage", "hud_storage");
+			Engine.LeaveUnset(bar, "btIncome", "pbStorage");
+			cc.commonData = new[] { bar };
+		}
+
+		static PosNegBar OpinionBar(GameObject parent, string name, string effect)
+		{
+			PosNegBar bar = Widget<PosNegBar>(parent, name);
+			bar.effect = Text(bar.gameObject, "effect", effect);
+			return bar;
 		}
 
 		// The help window: the directory's two columns, the page, the search's results (the directory
@@ -267,7 +313,7 @@ namespace OilPlayer
 
 		// The game over screen: its window with the headline, a row per target and game over
 		// condition, and the buttons.
-		static void GameOver()
+		static GameOverControl GameOver()
 		{
 			GameOverControl go = Keep(Root("GameOverControl", typeof(GameOverControl))).GetComponent<GameOverControl>();
 			go.gameoverPressanykey = Text(go.gameObject, "gameoverPressanykey", "gameover_pressanykey").gameObject;
@@ -282,6 +328,7 @@ namespace OilPlayer
 			go.btShowTradeaccounts = Button(go.gameoverButtons.gameObject, "btShowTradeaccounts");
 			go.btRestart = Button(go.gameoverButtons.gameObject, "btRestart");
 			go.btClose = Button(go.gameoverButtons.gameObject, "btClose");
+			return go;
 		}
 
 		// A network game's chat panel (it hides itself in other games), open or closed, with the rank
@@ -306,9 +353,9 @@ namespace OilPlayer
 		}
 
 		// The game's menu: a button per window (menu_<window>).
-		static GameObject Navigation()
+		static GameObject Navigation(GameObject hud)
 		{
-			IngameMainMenuController imm = Root("Navigation", typeof(IngameMainMenuController)).GetComponent<IngameMainMenuController>();
+			IngameMainMenuController imm = Child(hud, "Navigation", typeof(IngameMainMenuController)).GetComponent<IngameMainMenuController>();
 			string[] wins = { "viewmap", "viewhq", "viewfield", "buyunits", "ownunits", "market", "contracts", "productionoverview", "otheroverview", "pr", "tradeaccounts", "costanalysis", "company", "scenario", "sscore", "msghist", "help" };
 			imm.bts = new IngameMainMenuController.MenuButton[wins.Length];
 			for (int i = 0; i < wins.Length; i++)

@@ -22,11 +22,11 @@ namespace Game.Tests
 
 			string ledger = Play.Run("click menu_tradeaccounts", "show");
 			Assert.Contains("lblCaption \"Trade accounts 2014\"", ledger);
-			Assert.Contains("lblCaption \"Income\"\n        posValue \"" + GlobalTools.nf(hq.GetYearlySum(ReportGroup.overallIncome, 2014)) + "\"", ledger);
-			Assert.Contains("lblCaption \"Expenses\"\n        negValue \"" + GlobalTools.nf(hq.GetYearlySum(ReportGroup.overallExpense, 2014)) + "\"", ledger);
+			Assert.Contains("lblCaption \"Income\"\n          posValue \"" + GlobalTools.nf(hq.GetYearlySum(ReportGroup.overallIncome, 2014)) + "\"", ledger);
+			Assert.Contains("lblCaption \"Expenses\"\n          negValue \"" + GlobalTools.nf(hq.GetYearlySum(ReportGroup.overallExpense, 2014)) + "\"", ledger);
 			Assert.DoesNotContain("Market sales", ledger);
 			string parts = Play.Run("click overallIncome/btBg", "show");
-			Assert.Contains("lblCaption \"Market sales\"\n            posValue \"" + GlobalTools.nf(hq.GetYearlySum(ReportGroup.marketincome, 2014)) + "\"", parts);
+			Assert.Contains("lblCaption \"Market sales\"\n              posValue \"" + GlobalTools.nf(hq.GetYearlySum(ReportGroup.marketincome, 2014)) + "\"", parts);
 
 			Play.Run("click msView/btNext");
 			TradeAccountCurves curve = WindowMCP.inst.tc.curve;

@@ -26,10 +26,12 @@ namespace Game.Tests
 				Play.Run("key " + key);
 				Assert.NotNull(Host.Find(prefab));
 				Assert.Null(Host.Find("UI Root"));
+				Assert.Null(Host.Find("menu_viewmap"));
 				Assert.Null(Host.Find("BuildingPlacement"));
 				Play.Run("key " + key, "wait 0.1");
 				Assert.Null(Host.Find(prefab));
 				Assert.NotNull(Host.Find("UI Root"));
+				Assert.NotNull(Host.Find("menu_viewmap"));
 				Assert.NotNull(Host.Find("BuildingPlacement"));
 			}
 		}

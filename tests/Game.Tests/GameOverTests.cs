@@ -34,9 +34,12 @@ namespace Game.Tests
 			Assert.Contains("lblCaption \"Own 2 fields\"", screen);
 			Assert.Contains("lblCaption \"Time limit: 3 years\"", screen);
 			Assert.Contains("btRestart [button]", screen);
+			// The HUD is gone.
+			Assert.DoesNotContain("btNormal", screen);
+			Assert.DoesNotContain("menu_viewmap", screen);
 			Assert.Equal(100, PersistentDataController.score.store["career01"]);
 			// The game can't go on.
-			Assert.Contains("01Continue\n      bt [button disabled]", Play.Run("key Escape", "show"));
+			Assert.Contains("01Continue\n        bt [button disabled]", Play.Run("key Escape", "show"));
 
 			Play.Run("click btRestart", "wait 2");
 			Assert.Equal(new DateTime(2014, 1, 1), Play.Game.tc.CurrentTime);

@@ -17,7 +17,7 @@ namespace Game.Tests
 			// No random event's popup takes the Escape key.
 			Play.Game.econt.eventChance = 0f;
 			Play.Run("key Alpha1");
-			Assert.Contains("01Continue", Play.Run("key Escape", "show"));
+			Assert.Contains("01Continue", Play.Run("click btPauseMenu", "show"));
 			Assert.True(Play.Game.tc.Paused);
 			Play.Run("click 01Continue/bt");
 			Assert.False(Play.Game.tc.Paused);

@@ -1,17 +1,28 @@
 using IndustryModel.Tool;
+using OilPlayer;
 using Xunit;
 
 namespace Game.Tests
 {
 	/// <summary>
-	/// The scenario's goals and score windows, and the mission time on the HUD.
+	/// The scenario's goals and score windows, and the HUD: the mission time, the company bar with its
+	/// links, the opinions' effects.
 	/// </summary>
 	public class ScenarioTests
 	{
 		[Fact]
 		public void GoalsAndScoreFollowTheGameAndAMetGoalCounts()
 		{
-			Assert.Contains("missionTimeLeft \"Time left: 36 months\"", Play.Career());
+			string hud = Play.Career();
+			Assert.Contains("missionTimeLeft \"Time left: 36 months\"", hud);
+			Assert.Matches("lblName \"Dry Creek\"(.|\n)*lblCredits \"5,000,000\"(.|\n)*lblRegion \"Texas\"", hud);
+			Assert.Matches("effect \"Public: average wage (.|\n)*effect \"Market: contract level (.|\n)*effect \"Government: delivery time ", hud);
+			foreach (string link in new[] { "btName CompanyData", "btProduction ProductionOverview", "btStorage MarketWindow", "btCredits TradeAccounts" })
+			{
+				Play.Run("click " + link.Split(' ')[0]);
+				Assert.NotNull(Host.Find(link.Split(' ')[1] + "/win"));
+				Play.Run("key Escape");
+			}
 			string goals = Play.Run("click menu_scenario", "show");
 			Assert.Contains("lblDetailState \"Balance now: 5,000,000\"", goals);
 			Assert.DoesNotContain("DONE", goals);

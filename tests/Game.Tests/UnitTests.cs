@@ -35,6 +35,7 @@ namespace Game.Tests
 			Assert.Equal("drill_rig", rig.UnitID);
 			Assert.True(rig.IsBeingDelivered);
 			Assert.Equal(5000000 - 900000, Play.Game.HQ.AccountBalance);
+			Assert.Contains("lblCredits \"4,100,000\"", Play.Show());
 			PlacedBuilding model = (PlacedBuilding)rig.placedModel;
 			Assert.Same(model.gameObject, Host.Find("placementParent/drill_rig"));
 			Assert.Equal(model.transform.position.x, rig.position.x);
