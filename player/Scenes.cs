@@ -330,6 +330,9 @@ namespace OilPlayer
 				TutorialControl.TutStep.Cash2, TutorialControl.TutStep.WorldMarket, TutorialControl.TutStep.SellOil,
 				TutorialControl.TutStep.Contracts, TutorialControl.TutStep.EverythingElse };
 			tc.tutwins = Array.ConvertAll(steps, st => TutStep(tc.gameObject, st));
+			// These steps go on when clicked; the others wait for what they ask, a click only hides them.
+			TutorialControl.TutStep[] read = { TutorialControl.TutStep.Welcome, TutorialControl.TutStep.PlaceOtherProd, TutorialControl.TutStep.Cash, TutorialControl.TutStep.EverythingElse };
+			foreach (TutorialControl.TutWindow w in tc.tutwins) w.el.continueOnClick = Array.IndexOf(read, w.step) >= 0;
 			tc.tutOnce = new[] { TutStep(tc.gameObject, TutorialControl.TutStep.WorldMap), TutStep(tc.gameObject, TutorialControl.TutStep.HQ) };
 			foreach (TutorialControl.TutWindow w in tc.tutOnce) w.el.gameObject.SetActive(false);
 		}

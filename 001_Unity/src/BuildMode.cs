@@ -59,6 +59,7 @@ public class BuildMode : MonoBehaviour {
 		cancelShowWindow = false;
 		bp.callback = PlacementDone;
 		bp.SpawnBuilding(prefab, unit, SceneManager._i.buildingTooltipPool.GetSingleElement());
+		TutorialControl.Event("winopen_placeunit");
 	}
 
 	/// <summary>

@@ -60,7 +60,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TutorialStartsItsSteps()
+		public void TutorialRunsFromItsFirstStepToTheScenarioWindow()
 		{
 			Play.Start();
 			Play.Run("click btCarreer", "click 01_tutorial", "click btStart", "wait 5");
@@ -70,6 +70,17 @@ namespace Game.Tests
 			string next = Play.Run("click btBackground", "show");
 			Assert.Contains("First find the oil", next);
 			Assert.DoesNotContain("Welcome", next);
+
+			// The trader's test drill and pump are put down; a click on a step that asks for something hides it.
+			Assert.Contains("Place the test drill", Play.Run("click menu_buyunits", "click unit0/btBuy", "wait 0.1", "show"));
+			Assert.Contains("Let time run", Play.Run("click PlaceTestDrill/btBackground", "click prospect_min/eventTrigger", "click bt0", "show"));
+			Assert.Contains("Now buy a pump", Play.Run("click TimeControl/btBackground", "key Alpha2", "wait 10", "show"));
+			Assert.Contains("Place the pump", Play.Run("click menu_buyunits", "click unit0/btBuy", "wait 0.1", "show"));
+			Play.Run("click PlacePump/btBackground", "click pumpe_pferd/eventTrigger", "click bt0", "click PlaceOtherProd/btBackground");
+			Play.Run("click SafetyMaint/btBackground", "click menu_otheroverview", "click Cash/btBackground", "click Cash2/btBackground", "key Escape", "key Alpha2", "wait 20");
+			Play.Run("click menu_market", "click SellOil/btBackground", "click btExecute", "key Escape", "click Contracts/btBackground", "click menu_contracts", "click EverythingElse/btBackground");
+			Assert.False(TutorialControl.tutorialActive);
+			Assert.Contains("lblCaption \"Reach a balance of 5,000,000 credits\"", Play.Show());
 		}
 
 		[Fact]
