@@ -284,8 +284,8 @@ public class GamePlayer : NetworkBehaviour
 	}
 
 	/// <summary>
-	/// The local player goes to its first field once its start position is confirmed, and starts
-	/// playing with the others; when another player drops out, this one may be the last left.
+	/// The local player starts playing with the others; when another player drops out, this one may
+	/// be the last left.
 	/// </summary>
 	void OnStateChanged()
 	{
@@ -293,12 +293,7 @@ public class GamePlayer : NetworkBehaviour
 			GamestateChanged();
 		if(isLocalPlayer)
 		{
-			if(state == GameState.loadfield)
-			{
-				MCP.i.DeactivateFreegameStartmode();
-				MCP.i.SetCurrentCompany(MainComp.children[0], true);
-			}
-			else if(state == GameState.play)
+			if(state == GameState.play)
 			{
 				DormeZaNetworkManager.inst.StartPlayLocalGame();
 			}
@@ -414,9 +409,9 @@ public class GamePlayer : NetworkBehaviour
 	void CmdClaimStartpos(string region, int siteid)
 	{
 		bool ok = state == GameState.startpos && !GetSite(region, siteid).occupied;
-		CallRpcStartposResult(region, siteid, ok);
 		if(ok)
 			Networkstate = GameState.loadfield;
+		CallRpcStartposResult(region, siteid, ok);
 	}
 
 	[Command]
@@ -491,11 +486,21 @@ public class GamePlayer : NetworkBehaviour
 
 	#region client rpcs
 
+	/// <summary>
+	/// A confirmed start is taken on every copy; the local player then goes to its first field.
+	/// </summary>
 	[ClientRpc]
 	void RpcStartposResult(string region, int siteid, bool ok)
 	{
 		if(ok)
+		{
 			WindowMCP.inst.regwin.ConfirmOwnSite(region, siteid, PlayerName);
+			if(isLocalPlayer)
+			{
+				MCP.i.DeactivateFreegameStartmode();
+				MCP.i.SetCurrentCompany(MainComp.children[0], true);
+			}
+		}
 		else if(isLocalPlayer)
 			Dialog.Show("dialog_errorexecuting");
 	}

@@ -50,9 +50,7 @@ namespace Game.Tests
 			GamePlayer gp = bob.GetComponent<GamePlayer>();
 			gp.CallCmdGameLoaded();
 			Play.Run("click am_texas", "click btStartPos", "wait 5");
-			string wait = Play.Show();
-			Assert.Contains("lblStartPos \"Your start is in Texas. Still choosing: ", wait);
-			Assert.Contains("Bob\"", wait);
+			Assert.Contains("lblStartPos \"Your start is in Texas. Still choosing: Bob\"", Play.Show());
 			// Bob takes the next field and has loaded it.
 			gp.CallCmdClaimStartpos("am_texas", 1);
 			gp.CallCmdFirstSceneLoaded();
