@@ -44,6 +44,10 @@ public class BuildingPlacement : MonoBehaviour
     private Transform ctrans;
     [NonSerialized]
     private PlacedBuilding pb;
+    /// <summary>
+    /// The building being placed, while placementActive.
+    /// </summary>
+    public PlacedBuilding Placing { get { return pb; } }
 
     private Vector3 terrainPos;
     private Vector3 hitPoint;

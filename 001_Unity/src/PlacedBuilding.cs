@@ -444,7 +444,8 @@ public class PlacedBuilding : MonoBehaviour, IVisibleUnit
 
     void Update()
     {
-        if (BuildingPlacement.bp.placementActive)
+        // Only the building being placed turns it, so one press turns it once.
+        if (BuildingPlacement.bp.placementActive && BuildingPlacement.bp.Placing == this)
         {
             if (InputControl.ControllerButton("ControllerRotateBuilding"))
             {

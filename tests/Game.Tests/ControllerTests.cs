@@ -1,10 +1,12 @@
 using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace Game.Tests
 {
 	/// <summary>
-	/// Playing with a pad: the quick menu on the right trigger and the on-screen keyboard.
+	/// Playing with a pad: the quick menu on the right trigger, the on-screen keyboard, turning a unit
+	/// being placed.
 	/// </summary>
 	public class ControllerTests
 	{
@@ -30,6 +32,10 @@ namespace Game.Tests
 			string goals = Play.Run("key Joy1 Axis 7+", "wait 0.1", "show");
 			Assert.Contains("lblCaption \"Own 2 fields\"", goals);
 			Assert.DoesNotContain("radial_", goals);
+
+			// X turns the unit being placed once, by 90 degrees, with the field's obstacle standing too.
+			Play.Run("click menu_buyunits", "click unit1/btBuy", "wait 0.1", "key Joystick1Button2", "click drill_rig/eventTrigger");
+			Assert.Equal(90, Play.Game.CurrentCompany.units.Single().rotation);
 		}
 	}
 }
