@@ -179,7 +179,7 @@ namespace OilPlayer
 			misc.paperFun = Newspaper(misc.gameObject, "paperFun");
 			// The HUD's mission time left.
 			CompanyController cc = mcp.GetComponentInChildren<CompanyController>();
-			cc.missionTimeLeft = Text(cc.gameObject, "missionTimeLeft", "hud_missiontimeleft");
+			cc.missionTimeLeft = Text(cc.gameObject, "missionTimeLeft", "hud_missiontimeleft", 1);
 			Engine.LeaveUnset(mcp.GetComponentInChildren<SceneManager>(true), "hqscene", "cscene", "camControl");
 			GameOver();
 			foreach (Type t in new[] { typeof(CraftyConsole), typeof(LogoGenerator) })
@@ -262,7 +262,7 @@ namespace OilPlayer
 		{
 			CompanyListWindow fl = Keep(Root("CompanyListWindow", typeof(CompanyListWindow))).GetComponent<CompanyListWindow>();
 			fl.win = Child(fl.gameObject, "win");
-			fl.tCostPerUnit = Text(fl.win, "tCostPerUnit", "fieldlist_costperunit");
+			fl.tCostPerUnit = Text(fl.win, "tCostPerUnit", "fieldlist_costperunit", 1);
 		}
 
 		// The game over screen: its window with the headline, a row per target and game over
@@ -300,7 +300,7 @@ namespace OilPlayer
 			chat.unreadCount = Widget<UILabel>(chat.unreadParent, "unreadCount");
 			chat.btBig = Widget<UIButton>(chat.collapsed, "btBig");
 			NetworkRankControl rank = Widget<NetworkRankControl>(chat.gameObject, "rank");
-			rank.rankLong = Text(rank.gameObject, "rankLong", "network_rank");
+			rank.rankLong = Text(rank.gameObject, "rankLong", "network_rank", 2);
 			chat.btScoreboard = rank.btScoreboard = Widget<UIButton>(rank.gameObject, "btScoreboard");
 			Keep(Root("ScoreboardWindow", typeof(ScoreboardWindow))).GetComponent<ScoreboardWindow>().linePrefab = Resources.Load<ScoreboardLine>("ScoreboardLine");
 		}
@@ -400,7 +400,7 @@ namespace OilPlayer
 			// The licence offer, and the buttons for the chosen site (hidden while choosing a start).
 			rw.accessRegion = Child(rw.win, "accessRegion");
 			rw.btAccessRegion = Button(rw.accessRegion, "btAccessRegion");
-			rw.accessRegionCost = Text(rw.accessRegion, "accessRegionCost", "region_accesscost");
+			rw.accessRegionCost = Text(rw.accessRegion, "accessRegionCost", "region_accesscost", 1);
 			rw.thisSiteButtons = Child(rw.win, "thisSiteButtons");
 			rw.btSurvey = Button(rw.thisSiteButtons, "btSurvey");
 			rw.btBuy = Button(rw.thisSiteButtons, "btBuy");
@@ -408,7 +408,7 @@ namespace OilPlayer
 			// A network game's claimed start, and who still chooses.
 			rw.StartPosDone = Child(rw.win, "StartPosDone");
 			rw.StartPosDone.SetActive(false);
-			rw.StartPosTrans = Text(rw.StartPosDone, "lblStartPos", "region_startposclaimed");
+			rw.StartPosTrans = Text(rw.StartPosDone, "lblStartPos", "region_startposclaimed", 2);
 		}
 
 		// The 3D view of the HQ or a field: its camera control (tagged BackSceneControl, with the keys
@@ -498,7 +498,8 @@ namespace OilPlayer
 		{
 			MarketWindow mw = Keep(Root("MarketWindow", typeof(MarketWindow))).GetComponent<MarketWindow>();
 			mw.win = Child(mw.gameObject, "win");
-			mw.headline = Text(mw.win, "headline", "market_headline");
+			mw.headline = Text(mw.win, "headline", "market_headline", 1);
+			mw.logCapacity = Text(mw.win, "logCapacity", "market_logavail", 2);
 			mw.priceCurvePos = new UILabel[12];
 			for (int i = 0; i < mw.priceCurvePos.Length; i++) mw.priceCurvePos[i] = Widget<UILabel>(mw.win, "month" + i);
 			mw.drawEvery = 3;
@@ -508,9 +509,9 @@ namespace OilPlayer
 				new MarketWindow.TrendSetting { LangKey = "market_trend_wild", TrendAtOrBelow = 1f } };
 		}
 
-		// The contract lists with their row (a collider to click, five stars each way) and their
-		// planner (a bar per contract, a storage bar per week), and the contract view: its values in
-		// their order and the main button with its caption.
+		// The contract lists with their row (a collider to click, five stars each way, the tooltip's
+		// needed market opinion) and their planner (a bar per contract, a storage bar per week), and
+		// the contract view: its values in their order and the main button with its caption.
 		static void Contracts()
 		{
 			ContractListEntry row = Resources.Load<ContractListEntry>("ContractListEntry");
@@ -520,6 +521,7 @@ namespace OilPlayer
 				row.posStar = new GameObject[5];
 				row.negStar = new GameObject[5];
 				for (int i = 0; i < 5; i++) { row.posStar[i] = Child(row.gameObject, "posStar" + i); row.negStar[i] = Child(row.gameObject, "negStar" + i); }
+				row.ttMinmarketCheck = Text(row.gameObject, "ttMinmarketCheck", "contract_minmarketop", 1);
 			}
 			ContractPlannerEntry bar = Resources.Load<ContractPlannerEntry>("contract");
 			if (bar.description == null) bar.description = Text(bar.gameObject, "description", "contractplanner_entry");
@@ -572,8 +574,8 @@ namespace OilPlayer
 
 			CostAnalysisWindow ca = Keep(Root("CostAnalysisWindow", typeof(CostAnalysisWindow))).GetComponent<CostAnalysisWindow>();
 			ca.win = Child(ca.gameObject, "win");
-			ca.lblHeadline = Text(ca.win, "lblHeadline", "costanalysis_headline");
-			ca.lblProduction = Text(ca.win, "lblProduction", "costanalysis_production");
+			ca.lblHeadline = Text(ca.win, "lblHeadline", "costanalysis_headline", 1);
+			ca.lblProduction = Text(ca.win, "lblProduction", "costanalysis_production", 1);
 			ca.msType = Switch(ca.win, "msType", "costanalysis_yearly", "costanalysis_monthly");
 			ca.entries = Array.ConvertAll(FinancialReport.EXPENSEUSUAL, rg => Account<CostAnalysisEntry>(ca.win, rg));
 		}
@@ -600,11 +602,12 @@ namespace OilPlayer
 			return row;
 		}
 
-		// A label translated from its key.
-		static Translate Text(GameObject parent, string name, string key)
+		// A label translated from its key, with room for the parameters that the code sets by index.
+		static Translate Text(GameObject parent, string name, string key, int parameters = 0)
 		{
 			Translate t = Child(parent, name, typeof(UILabel), typeof(Translate)).GetComponent<Translate>();
 			t.langkey = key;
+			t.param = new string[parameters];
 			return t;
 		}
 

@@ -45,11 +45,10 @@ public class Translate : MonoBehaviour
 
     private string clang = string.Empty;
     /// <summary>
-    /// The array grows to hold the index.
+    /// The index must already exist in param, since the array is never grown here.
     /// </summary>
     public void UpdateSingleParam(int which, string val)
     {
-        if (param.Length <= which) System.Array.Resize(ref param, which + 1);
         param[which] = val;
         OnLocalize();
     }
