@@ -141,11 +141,15 @@ namespace OilPlayer
 			return sw.gameObject;
 		}
 
-		// The list of saves; the row with the name input shows in save mode.
+		// The list of saves (a save's row with its info line); the row with the name input shows in
+		// save mode.
 		static GameObject SaveLoad()
 		{
 			SaveLoadWindow sl = Root("SaveLoadWindow", typeof(SaveLoadWindow)).GetComponent<SaveLoadWindow>();
 			sl.win = Child(sl.gameObject, "win");
+			SaveGameEntry row = Resources.Load<SaveGameEntry>("SaveGameEntry");
+			if (row.tInfo == null) row.tInfo = Text(row.gameObject, "tInfo", "saveload_info");
+			sl.entryPrefab = row.gameObject;
 			sl.saveRow = Child(sl.win, "saveRow");
 			sl.inpName = Child(sl.saveRow, "inpName", typeof(UIInput), typeof(BoxCollider)).GetComponent<UIInput>();
 			// With a pad, the name is typed on the on-screen keyboard.

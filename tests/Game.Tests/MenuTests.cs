@@ -87,6 +87,8 @@ namespace Game.Tests
 			string list = Play.Run("click btLoad", "show");
 			Assert.Contains("lblCaption \"newer\"", list);
 			Assert.Contains("lblCaption \"older\"", list);
+			// a row's info: when saved, the company, the game's month and the wealth
+			Assert.Matches(@"tInfo ""Saved \S+ .+: .+, Jan 2014, wealth 5,000,000 credits""", list);
 			Play.Run("click SaveGame 001", "click btAction", "wait 2");
 			Assert.Equal("older", Play.Game.caption);
 			// saved before a field was chosen: back on the map to choose one
