@@ -361,12 +361,15 @@ namespace OilPlayer
 			wm.mapButton = buttons.ToArray();
 		}
 
-		// The build mode that the buy windows and the scenes share; the own units' list, the production
-		// overview's yield line and the unit trader, with its rows (one per offered unit).
+		// The build mode that the buy windows and the scenes share; the own units' list with its sort
+		// headers, the production overview's yield line and the unit trader, with its rows (one per
+		// offered unit).
 		static void UnitWindows()
 		{
 			Keep(Root("BuildMode", typeof(BuildMode)));
-			UnitScreen("UnitOverview", typeof(UnitOverview)).headline.langkey = "win_headline_ownunits";
+			UnitScreen uo = UnitScreen("UnitOverview", typeof(UnitOverview));
+			uo.headline.langkey = "win_headline_ownunits";
+			uo.sortHeadlines = Array.ConvertAll(new[] { "LabelType", "LabelCaption", "LabelCapacity", "LabelCost", "LabelDelivery", "LabelState" }, h => Button(uo.win, h));
 			ProductionOverview po = Keep(Root("ProductionOverview", typeof(ProductionOverview))).GetComponent<ProductionOverview>();
 			po.win = Child(po.gameObject, "win");
 			po.yieldInfo = Text(po.win, "yieldInfo", "productionoverview_yield");
@@ -513,9 +516,10 @@ namespace OilPlayer
 				new MarketWindow.TrendSetting { LangKey = "market_trend_wild", TrendAtOrBelow = 1f } };
 		}
 
-		// The contract lists with their row (a collider to click, five stars each way, the tooltip's
-		// needed market opinion) and their planner (a bar per contract, a storage bar per week), and
-		// the contract view: its values in their order and the main button with its caption.
+		// The contract lists with their sort headers and their row (a collider to click, five stars
+		// each way, the tooltip's needed market opinion) and their planner (a bar per contract, a
+		// storage bar per week), and the contract view: its values in their order and the main button
+		// with its caption.
 		static void Contracts()
 		{
 			ContractListEntry row = Resources.Load<ContractListEntry>("ContractListEntry");
@@ -534,6 +538,7 @@ namespace OilPlayer
 				ContractScreen cs = (ContractScreen)Keep(Root(t.Name, t)).GetComponent(t);
 				cs.win = Child(cs.gameObject, "win");
 				cs.contractPrefab = row.gameObject;
+				cs.sortHeadlines = Array.ConvertAll(new[] { "btLabelCLevel", "btLabelDailyAmount", "btLabelPrice", "btLabelDuration", "btLabelStart", "btLabelContractsum", "btLabelPrereq" }, h => Button(cs.win, h));
 				cs.planner = Widget<ContractScreenContractplanner>(cs.win, "planner");
 				cs.planner.weekEntry = Widget<GOPool>(cs.planner.gameObject, "weekEntry");
 				cs.planner.weekEntry.prefab = Resources.Load<ContractPlannerWeek>("week").gameObject;

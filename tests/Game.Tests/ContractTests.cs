@@ -20,6 +20,11 @@ namespace Game.Tests
 			string list = Play.Run("click menu_contracts", "show");
 			Assert.Contains("lblMinMarket \"Market opinion is high enough\"", list);
 			Assert.Contains("lblMinMarket \"Needs market opinion ", list);
+			// sorted by the clicked header, highest first, then the other way
+			Play.Run("click btLabelPrice");
+			Assert.Equal(offers.Select(c => c.PricePerUnit).OrderByDescending(p => p), Prices());
+			Play.Run("click btLabelPrice");
+			Assert.Equal(offers.Select(c => c.PricePerUnit).OrderBy(p => p), Prices());
 			// The offers the market opinion does not reach take no clicks.
 			int locked = offers.FindIndex(c => c.opthres > field.OpinionMarket);
 			Assert.StartsWith("no active object", OilPlayer.Host.Run("click oCLE " + (locked + 1)));
@@ -52,6 +57,11 @@ namespace Game.Tests
 			Play.Run("click bt1");
 			Assert.Empty(field.contracts);
 			Assert.Equal(balance - offer.PenaltyCancelBefore, Play.Game.HQ.AccountBalance, 1);
+		}
+
+		static float[] Prices()
+		{
+			return WindowMCP.inst.opencontracts.parentGrid.GetChildList().Select(t => t.GetComponent<ContractListEntry>().data.PricePerUnit).ToArray();
 		}
 	}
 }

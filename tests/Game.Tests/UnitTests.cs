@@ -103,6 +103,22 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void OwnUnitsAreSortedByTheClickedHeaderAndAgainTheOtherWay()
+		{
+			Play.Producing();
+			Play.Run("click menu_ownunits", "click LabelCaption");
+			string[] captions = Play.Game.CurrentCompany.units.Select(u => u.Caption).OrderBy(c => c).ToArray();
+			Assert.Equal(captions, Rows());
+			Play.Run("click LabelCaption");
+			Assert.Equal(captions.Reverse(), Rows());
+		}
+
+		static string[] Rows()
+		{
+			return WindowMCP.inst.unitOverview.parentGrid.GetChildList().Select(t => t.GetComponent<UnitListEntry>().Caption).ToArray();
+		}
+
+		[Fact]
 		public void ObstacleIsRemovedForAPrice()
 		{
 			Play.Career();
