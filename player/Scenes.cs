@@ -440,6 +440,10 @@ namespace OilPlayer
 			scc.cam = view.transform;
 			bp.cam = view.GetComponent<Camera>();
 			scc.moveLimit = scc.controllerMoveLimit = area;
+			// Its top speed across the ground (x, z) and the easing rate of its zoom (y), which stays
+			// between 30 and 200 from the pivot.
+			scc.maxSpeed = new Vector3(50f, 5f, 50f);
+			scc.zoomLimits = new SceneCamControl.Limit { min = -200f, max = -30f };
 			// The ground: a flat terrain around the origin on its own layer, where buildings may stand.
 			GameObject ground = Child(root, field ? "Terrain" : "HQTerrain", typeof(Terrain), typeof(TerrainCollider));
 			ground.tag = "Terrain";
