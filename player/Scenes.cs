@@ -184,7 +184,10 @@ namespace OilPlayer
 			// The HUD's mission time left.
 			CompanyController cc = mcp.GetComponentInChildren<CompanyController>();
 			cc.missionTimeLeft = Text(cc.gameObject, "missionTimeLeft", "hud_missiontimeleft", 1);
-			Engine.LeaveUnset(mcp.GetComponentInChildren<SceneManager>(true), "hqscene", "cscene", "camControl");
+			SceneManager sm = mcp.GetComponentInChildren<SceneManager>(true);
+			Engine.LeaveUnset(sm, "hqscene", "cscene", "camControl");
+			// The camera input: its camera comes with the scene shown.
+			Engine.LeaveUnset(sm.scci = Widget<SceneCamControllerInput>(sm.gameObject, "scci"), "scc");
 			GameOver();
 			foreach (Type t in new[] { typeof(CraftyConsole), typeof(LogoGenerator) })
 				Keep(Root(t.Name, t));
@@ -366,7 +369,8 @@ namespace OilPlayer
 		// offered unit).
 		static void UnitWindows()
 		{
-			Keep(Root("BuildMode", typeof(BuildMode)));
+			// Its placement comes with the scene shown.
+			Engine.LeaveUnset(Keep(Root("BuildMode", typeof(BuildMode))).GetComponent<BuildMode>(), "bp");
 			UnitScreen uo = UnitScreen("UnitOverview", typeof(UnitOverview));
 			uo.headline.langkey = "win_headline_ownunits";
 			uo.sortHeadlines = Array.ConvertAll(new[] { "LabelType", "LabelCaption", "LabelCapacity", "LabelCost", "LabelDelivery", "LabelState" }, h => Button(uo.win, h));

@@ -16,9 +16,9 @@ namespace Game.Tests
 			Play.Run("click menu_buyunits", "click unit1/btBuy", "wait 0.1", "click drill_rig/eventTrigger", "click bt0");
 			Vector3 rig = Host.Find("placementParent/drill_rig").transform.position;
 			Transform cam = SceneManager._i.camControl.transform;
-			// W and D pan north and east.
+			// W and D pan north and east; a right click probes the ground.
 			Vector3 start = cam.position;
-			Play.Run("key W", "key D", "wait 1");
+			Play.Run("key W", "key D", "wait 1", "key Mouse1", "wait 0.1");
 			Assert.True(cam.position.z > start.z + 1f && cam.position.x > start.x + 1f);
 			Assert.True(Vector3.Distance(cam.position, rig) > 50f);
 			Play.Run("click drill_rig/mapicon", "wait 2");
