@@ -40,6 +40,10 @@ namespace OilPlayer
 			Dialogs();
 			MainMenu mm = Root("MainMenu", typeof(MainMenu)).GetComponent<MainMenu>();
 			mm.pLoading = Loading();
+			// The review button in its row, which hides without Steam.
+			mm.win = Child(mm.gameObject, "win");
+			mm.ReviewParent = Child(mm.win, "ReviewParent");
+			mm.btReview = Widget<UIButton>(mm.ReviewParent, "btReview");
 			MainMenuScenario mms = Root("MainMenuScenario", typeof(MainMenuScenario)).GetComponent<MainMenuScenario>();
 			mms.win = Child(mms.gameObject, "win");
 			mms.choicePrefab = ScoreLabel(Resources.Load<ScenarioChoice>("ScenarioChoice"));

@@ -75,7 +75,9 @@ namespace Game.Tests
 		[Fact]
 		public void ContinueOnlyWithASaveLoadsTheNewestLoadListsThemDeleteAsks()
 		{
-			Assert.Contains("btContinue [button disabled]", Play.Start());
+			string menu = Play.Start();
+			Assert.Contains("btContinue [button disabled]", menu);
+			Assert.DoesNotContain("btReview", menu); // no Steam, no review
 			Play.Save("career01", "older", DateTime.Now.AddDays(-1));
 			string newer = Play.Save("tutorial", "newer", DateTime.Now);
 			Play.Start(restart: true);
