@@ -40,6 +40,10 @@ namespace OilPlayer
 			Dialogs();
 			MainMenu mm = Root("MainMenu", typeof(MainMenu)).GetComponent<MainMenu>();
 			mm.pLoading = Loading();
+			// The review button in its row, which hides without Steam.
+			mm.win = Child(mm.gameObject, "win");
+			mm.ReviewParent = Child(mm.win, "ReviewParent");
+			mm.btReview = Widget<UIButton>(mm.ReviewParent, "btReview");
 			MainMenuScenario mms = Root("MainMenuScenario", typeof(MainMenuScenario)).GetComponent<MainMenuScenario>();
 			mms.win = Child(mms.gameObject, "win");
 			mms.choicePrefab = ScoreLabel(Resources.Load<ScenarioChoice>("ScenarioChoice"));
@@ -141,11 +145,15 @@ namespace OilPlayer
 			return sw.gameObject;
 		}
 
-		// The list of saves; the row with the name input shows in save mode.
+		// The list of saves (a save's row with its info line); the row with the name input shows in
+		// save mode.
 		static GameObject SaveLoad()
 		{
 			SaveLoadWindow sl = Root("SaveLoadWindow", typeof(SaveLoadWindow)).GetComponent<SaveLoadWindow>();
 			sl.win = Child(sl.gameObject, "win");
+			SaveGameEntry row = Resources.Load<SaveGameEntry>("SaveGameEntry");
+			if (row.tInfo == null) row.tInfo = Text(row.gameObject, "tInfo", "saveload_info");
+			sl.entryPrefab = row.gameObject;
 			sl.saveRow = Child(sl.win, "saveRow");
 			sl.inpName = Child(sl.saveRow, "inpName", typeof(UIInput), typeof(BoxCollider)).GetComponent<UIInput>();
 			// With a pad, the name is typed on the on-screen keyboard.
@@ -190,7 +198,10 @@ namespace OilPlayer
 			msgs.orderMessages = Child(msgs.scrollView.gameObject, "orderMessages");
 			msgs.btFullHistory = Widget<UIButton>(hud, "btFullHistory");
 			Widget<PauseMenuBtController>(hud, "pauseMenu");
-			Engine.LeaveUnset(mcp.GetComponentInChildren<SceneManager>(true), "hqscene", "cscene", "camControl");
+			SceneManager sm = mcp.GetComponentInChildren<SceneManager>(true);
+			Engine.LeaveUnset(sm, "hqscene", "cscene", "camControl");
+			// The camera input: its camera comes with the scene shown.
+			Engine.LeaveUnset(sm.scci = Widget<SceneCamControllerInput>(sm.gameObject, "scci"), "scc");
 			GameOver().alwaysThere = hud;
 			foreach (Type t in new[] { typeof(CraftyConsole), typeof(LogoGenerator) })
 				Keep(Root(t.Name, t));
@@ -235,11 +246,11 @@ namespace OilPlayer
 			cc.btOpinionGov = Widget<UIButton>(hud, "btOpinionGov");
 			cc.btMaint = Widget<UIButton>(hud, "btMaint");
 			cc.btSafety = Widget<UIButton>(hud, "btSafety");
-			cc.missionTimeLeft = Text(hud, "missionTimeLeft", "hud_missiontimeleft");
+			cc.missionTimeLeft = Text(hud, "missionTimeLeft", "hud_missiontimeleft", 1);
 			cc.inopGrid = Widget<UIGrid>(hud, "inopGrid");
 			CompanyControllerCC bar = Widget<CompanyControllerCC>(hud, "companyBar");
-			bar.lblProduction = Text(bar.gameObject, "lblProduction", "hud_production");
-			bar.lblStorage = Text(bar.gameObject, "lblStorage", "hud_storage");
+			bar.lblProduction = Text(bar.gameObject, "lblProduction", "hud_production", 2);
+			bar.lblStorage = Text(bar.gameObject, "lblStorage", "hud_storage", 2);
 			Engine.LeaveUnset(bar, "btIncome", "pbStorage");
 			cc.commonData = new[] { bar };
 		}
@@ -308,7 +319,7 @@ namespace OilPlayer
 		{
 			CompanyListWindow fl = Keep(Root("CompanyListWindow", typeof(CompanyListWindow))).GetComponent<CompanyListWindow>();
 			fl.win = Child(fl.gameObject, "win");
-			fl.tCostPerUnit = Text(fl.win, "tCostPerUnit", "fieldlist_costperunit");
+			fl.tCostPerUnit = Text(fl.win, "tCostPerUnit", "fieldlist_costperunit", 1);
 		}
 
 		// The game over screen: its window with the headline, a row per target and game over
@@ -347,7 +358,7 @@ namespace OilPlayer
 			chat.unreadCount = Widget<UILabel>(chat.unreadParent, "unreadCount");
 			chat.btBig = Widget<UIButton>(chat.collapsed, "btBig");
 			NetworkRankControl rank = Widget<NetworkRankControl>(chat.gameObject, "rank");
-			rank.rankLong = Text(rank.gameObject, "rankLong", "network_rank");
+			rank.rankLong = Text(rank.gameObject, "rankLong", "network_rank", 2);
 			chat.btScoreboard = rank.btScoreboard = Widget<UIButton>(rank.gameObject, "btScoreboard");
 			Keep(Root("ScoreboardWindow", typeof(ScoreboardWindow))).GetComponent<ScoreboardWindow>().linePrefab = Resources.Load<ScoreboardLine>("ScoreboardLine");
 		}
@@ -407,12 +418,16 @@ namespace OilPlayer
 			wm.mapButton = buttons.ToArray();
 		}
 
-		// The build mode that the buy windows and the scenes share; the own units' list, the production
-		// overview's yield line and the unit trader, with its rows (one per offered unit).
+		// The build mode that the buy windows and the scenes share; the own units' list with its sort
+		// headers, the production overview's yield line and the unit trader, with its rows (one per
+		// offered unit).
 		static void UnitWindows()
 		{
-			Keep(Root("BuildMode", typeof(BuildMode)));
-			UnitScreen("UnitOverview", typeof(UnitOverview)).headline.langkey = "win_headline_ownunits";
+			// Its placement comes with the scene shown.
+			Engine.LeaveUnset(Keep(Root("BuildMode", typeof(BuildMode))).GetComponent<BuildMode>(), "bp");
+			UnitScreen uo = UnitScreen("UnitOverview", typeof(UnitOverview));
+			uo.headline.langkey = "win_headline_ownunits";
+			uo.sortHeadlines = Array.ConvertAll(new[] { "LabelType", "LabelCaption", "LabelCapacity", "LabelCost", "LabelDelivery", "LabelState" }, h => Button(uo.win, h));
 			ProductionOverview po = Keep(Root("ProductionOverview", typeof(ProductionOverview))).GetComponent<ProductionOverview>();
 			po.win = Child(po.gameObject, "win");
 			po.yieldInfo = Text(po.win, "yieldInfo", "productionoverview_yield");
@@ -450,7 +465,7 @@ namespace OilPlayer
 			// The licence offer, and the buttons for the chosen site (hidden while choosing a start).
 			rw.accessRegion = Child(rw.win, "accessRegion");
 			rw.btAccessRegion = Button(rw.accessRegion, "btAccessRegion");
-			rw.accessRegionCost = Text(rw.accessRegion, "accessRegionCost", "region_accesscost");
+			rw.accessRegionCost = Text(rw.accessRegion, "accessRegionCost", "region_accesscost", 1);
 			rw.thisSiteButtons = Child(rw.win, "thisSiteButtons");
 			rw.btSurvey = Button(rw.thisSiteButtons, "btSurvey");
 			rw.btBuy = Button(rw.thisSiteButtons, "btBuy");
@@ -458,7 +473,7 @@ namespace OilPlayer
 			// A network game's claimed start, and who still chooses.
 			rw.StartPosDone = Child(rw.win, "StartPosDone");
 			rw.StartPosDone.SetActive(false);
-			rw.StartPosTrans = Text(rw.StartPosDone, "lblStartPos", "region_startposclaimed");
+			rw.StartPosTrans = Text(rw.StartPosDone, "lblStartPos", "region_startposclaimed", 2);
 		}
 
 		// The 3D view of the HQ or a field: its camera control (tagged BackSceneControl, with the keys
@@ -483,6 +498,10 @@ namespace OilPlayer
 			scc.cam = view.transform;
 			bp.cam = view.GetComponent<Camera>();
 			scc.moveLimit = scc.controllerMoveLimit = area;
+			// Its top speed across the ground (x, z) and the easing rate of its zoom (y), which stays
+			// between 30 and 200 from the pivot.
+			scc.maxSpeed = new Vector3(50f, 5f, 50f);
+			scc.zoomLimits = new SceneCamControl.Limit { min = -200f, max = -30f };
 			// The ground: a flat terrain around the origin on its own layer, where buildings may stand.
 			GameObject ground = Child(root, field ? "Terrain" : "HQTerrain", typeof(Terrain), typeof(TerrainCollider));
 			ground.tag = "Terrain";
@@ -548,7 +567,8 @@ namespace OilPlayer
 		{
 			MarketWindow mw = Keep(Root("MarketWindow", typeof(MarketWindow))).GetComponent<MarketWindow>();
 			mw.win = Child(mw.gameObject, "win");
-			mw.headline = Text(mw.win, "headline", "market_headline");
+			mw.headline = Text(mw.win, "headline", "market_headline", 1);
+			mw.logCapacity = Text(mw.win, "logCapacity", "market_logavail", 2);
 			mw.priceCurvePos = new UILabel[12];
 			for (int i = 0; i < mw.priceCurvePos.Length; i++) mw.priceCurvePos[i] = Widget<UILabel>(mw.win, "month" + i);
 			mw.drawEvery = 3;
@@ -558,9 +578,10 @@ namespace OilPlayer
 				new MarketWindow.TrendSetting { LangKey = "market_trend_wild", TrendAtOrBelow = 1f } };
 		}
 
-		// The contract lists with their row (a collider to click, five stars each way) and their
-		// planner (a bar per contract, a storage bar per week), and the contract view: its values in
-		// their order and the main button with its caption.
+		// The contract lists with their sort headers and their row (a collider to click, five stars
+		// each way, the tooltip's needed market opinion) and their planner (a bar per contract, a
+		// storage bar per week), and the contract view: its values in their order and the main button
+		// with its caption.
 		static void Contracts()
 		{
 			ContractListEntry row = Resources.Load<ContractListEntry>("ContractListEntry");
@@ -570,6 +591,7 @@ namespace OilPlayer
 				row.posStar = new GameObject[5];
 				row.negStar = new GameObject[5];
 				for (int i = 0; i < 5; i++) { row.posStar[i] = Child(row.gameObject, "posStar" + i); row.negStar[i] = Child(row.gameObject, "negStar" + i); }
+				row.ttMinmarketCheck = Text(row.gameObject, "ttMinmarketCheck", "contract_minmarketop", 1);
 			}
 			ContractPlannerEntry bar = Resources.Load<ContractPlannerEntry>("contract");
 			if (bar.description == null) bar.description = Text(bar.gameObject, "description", "contractplanner_entry");
@@ -578,6 +600,7 @@ namespace OilPlayer
 				ContractScreen cs = (ContractScreen)Keep(Root(t.Name, t)).GetComponent(t);
 				cs.win = Child(cs.gameObject, "win");
 				cs.contractPrefab = row.gameObject;
+				cs.sortHeadlines = Array.ConvertAll(new[] { "btLabelCLevel", "btLabelDailyAmount", "btLabelPrice", "btLabelDuration", "btLabelStart", "btLabelContractsum", "btLabelPrereq" }, h => Button(cs.win, h));
 				cs.planner = Widget<ContractScreenContractplanner>(cs.win, "planner");
 				cs.planner.weekEntry = Widget<GOPool>(cs.planner.gameObject, "weekEntry");
 				cs.planner.weekEntry.prefab = Resources.Load<ContractPlannerWeek>("week").gameObject;
@@ -622,8 +645,8 @@ namespace OilPlayer
 
 			CostAnalysisWindow ca = Keep(Root("CostAnalysisWindow", typeof(CostAnalysisWindow))).GetComponent<CostAnalysisWindow>();
 			ca.win = Child(ca.gameObject, "win");
-			ca.lblHeadline = Text(ca.win, "lblHeadline", "costanalysis_headline");
-			ca.lblProduction = Text(ca.win, "lblProduction", "costanalysis_production");
+			ca.lblHeadline = Text(ca.win, "lblHeadline", "costanalysis_headline", 1);
+			ca.lblProduction = Text(ca.win, "lblProduction", "costanalysis_production", 1);
 			ca.msType = Switch(ca.win, "msType", "costanalysis_yearly", "costanalysis_monthly");
 			ca.entries = Array.ConvertAll(FinancialReport.EXPENSEUSUAL, rg => Account<CostAnalysisEntry>(ca.win, rg));
 		}
@@ -650,11 +673,12 @@ namespace OilPlayer
 			return row;
 		}
 
-		// A label translated from its key.
-		static Translate Text(GameObject parent, string name, string key)
+		// A label translated from its key, with room for the parameters that the code sets by index.
+		static Translate Text(GameObject parent, string name, string key, int parameters = 0)
 		{
 			Translate t = Child(parent, name, typeof(UILabel), typeof(Translate)).GetComponent<Translate>();
 			t.langkey = key;
+			t.param = new string[parameters];
 			return t;
 		}
 

@@ -87,7 +87,9 @@ namespace Game.Tests
 		[Fact]
 		public void ContinueOnlyWithASaveLoadsTheNewestLoadListsThemDeleteAsks()
 		{
-			Assert.Contains("btContinue [button disabled]", Play.Start());
+			string menu = Play.Start();
+			Assert.Contains("btContinue [button disabled]", menu);
+			Assert.DoesNotContain("btReview", menu); // no Steam, no review
 			Play.Save("career01", "older", DateTime.Now.AddDays(-1));
 			string newer = Play.Save("tutorial", "newer", DateTime.Now);
 			Play.Start(restart: true);
@@ -99,6 +101,8 @@ namespace Game.Tests
 			string list = Play.Run("click btLoad", "show");
 			Assert.Contains("lblCaption \"newer\"", list);
 			Assert.Contains("lblCaption \"older\"", list);
+			// a row's info: when saved, the company, the game's month and the wealth
+			Assert.Matches(@"tInfo ""Saved \S+ .+: .+, Jan 2014, wealth 5,000,000 credits""", list);
 			// a double click on the row loads it
 			Play.Run("click SaveGame 001", "click SaveGame 001", "wait 2");
 			Assert.Equal("older", Play.Game.caption);
