@@ -223,6 +223,9 @@ namespace OilPlayer
 			FieldList();
 			Keep(Settings());
 			Keep(SaveLoad());
+			// The windows whose widgets the engine fills in.
+			foreach (string f in new[] { "otherOverview", "unitview", "scenario", "sms", "sscore", "msghist", "achwin", "oilfieldinfo" })
+				Keep(Root(f, typeof(WindowMCP).GetField(f).FieldType));
 			// The HUD and the windows are under the UI root, which the free camera and the vehicle hide.
 			foreach (DontDestroy d in UnityEngine.Object.FindObjectsOfType<DontDestroy>())
 				if (Array.IndexOf(new[] { "UI Root", "Camera", "InputControl", "MCP", "LogoGenerator", "BuildMode" }, d.name) < 0)

@@ -87,7 +87,7 @@ public class SceneManager : MonoBehaviour {
 	}
 	
 	public static void UpdateHeatmapSettings(){
-		if(_i!=null)
+		if(_i!=null && _i.scci.scc!=null)
 			_i .scci.scc.bp.UpdateHeatmapSettings();
 	}
 	void PrepareLoadScene(){
