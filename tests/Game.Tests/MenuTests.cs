@@ -46,6 +46,11 @@ namespace Game.Tests
 			Assert.Equal(-500000f, Play.Game.scenario.CurrentScenario.AccountBankShutdown);
 			Assert.Contains("freegame_sctarget_survive", Play.Game.scenario.CurrentScenario.target.Select(t => t.langkey));
 			Assert.Contains("am_texas [button]", Play.Show());
+			// Every region of the world is on the map, with 90 sites in all; a far one opens with its six.
+			Assert.Equal(IndustryModel.Tool.GlobalTools.worldregions.OrderBy(r => r), Play.Game.scenario.worldmap.Keys.OrderBy(r => r));
+			Assert.Equal(90, Play.Game.scenario.worldmap.Values.Sum(r => r.sites.Length));
+			Assert.Matches("05 \\[button\\](.|\n)*capRegion \"Australia\"", Play.Run("click aus", "show"));
+			Play.Run("click RegionWindow/win/btClose");
 
 			Assert.Contains("btStartPos [button]", Play.Run("click am_texas", "show"));
 			Play.Run("click btStartPos", "wait 5");

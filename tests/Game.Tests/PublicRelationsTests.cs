@@ -1,3 +1,4 @@
+using System.Linq;
 using IndustryModel.Data;
 using Xunit;
 
@@ -12,7 +13,12 @@ namespace Game.Tests
 		public void PointsAreSplitOnTheCompany()
 		{
 			Play.Career();
-			Play.Build("pr_team");
+			// The team is bought as the player buys it: in the trader, under market opinion.
+			Play.Run("click menu_buyunits");
+			string trader = Play.Run(Enumerable.Repeat("click msProductionType/btNext", 8).Concat(new[] { "show" }).ToArray());
+			Assert.Matches("label \"Market opinion\"(.|\n)*value \"PR team\"(.|\n)*value \"10 PR points\"", trader);
+			Play.Run("click unit0/btBuy", "wait 0.1", "click pr_team/eventTrigger", "click bt0");
+			Play.Days(7);
 			MainCompany hq = Play.Game.HQ;
 			Assert.Contains("lblTotalPoints \"10\"", Play.Run("click menu_pr", "show"));
 

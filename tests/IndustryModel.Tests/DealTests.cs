@@ -95,6 +95,8 @@ namespace IndustryModel.Tests
 			Assert.Same(f, gusher.actualCompany);
 			Assert.Equal(reserve + gusher.actualEffect[0].value, f.site.CurrentReserve, 1);
 
+			// The storm hits one of the world's regions; on this seed the field's.
+			GlobalTools.RandGen.Seed = 1;
 			var storm = Fire(g, "ev_storm");
 			Assert.Equal(new[] { "am_texas" }, storm.actualArea);
 			Assert.Equal(1500f * (1 + storm.actualEffect[0].value / 100), f.RawProduction, 1);

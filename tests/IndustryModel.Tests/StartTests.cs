@@ -48,7 +48,7 @@ namespace IndustryModel.Tests
 			Assert.NotSame(g.scenario.Targets[0], g.HQ.targets[0]);
 			Assert.NotEqual("hq", g.HQ.name);
 			Assert.Equal(5000000, g.HQ.AccountBalance);
-			Assert.Equal(new[] { "am_texas", "eur_north" }, g.scenario.worldmap.Keys.OrderBy(k => k));
+			Assert.Equal(GlobalTools.worldregions.OrderBy(k => k), g.scenario.worldmap.Keys.OrderBy(k => k));
 			Assert.True(g.contractmarket.contracts.Count >= 8);
 			Assert.Contains(g.unitmarket.NewUnitMarket, u => u.UnitID == "coll_office");
 			Assert.True(g.unitmarket.UsedUnitMarket.Count >= 10);
@@ -72,6 +72,7 @@ namespace IndustryModel.Tests
 
 			g = Play.Start("tutorial", null);
 			Assert.True(g.IsTutorial);
+			Assert.Equal(GlobalTools.worldregions.Length, g.scenario.worldmap.Count);
 			Assert.Same(g.HQ.children.Single(), g.CurrentCompany);
 			Assert.Equal("Dry Creek", g.CurrentCompany.name);
 			Assert.Equal(4, g.CurrentCompany.units.Count);
