@@ -51,6 +51,9 @@ namespace Game.Tests
 			Assert.Equal(90, Play.Game.scenario.worldmap.Values.Sum(r => r.sites.Length));
 			Assert.Matches("05 \\[button\\](.|\n)*capRegion \"Australia\"", Play.Run("click aus", "show"));
 			Play.Run("click RegionWindow/win/btClose");
+			// Settings saved on the map, before any field's scene is shown.
+			Assert.DoesNotContain("btOk", Play.Run("key Escape", "click 05Settings/bt", "click btOk", "show"));
+			Play.Run("key Escape");
 
 			Assert.Contains("btStartPos [button]", Play.Run("click am_texas", "show"));
 			Play.Run("click btStartPos", "wait 5");
