@@ -456,7 +456,8 @@ namespace OilPlayer
 		{
 			RegionWindow rw = Keep(Root("RegionWindow", typeof(RegionWindow))).GetComponent<RegionWindow>();
 			rw.win = Child(rw.gameObject, "win");
-			rw.btSite = new RegionButton[System.Linq.Enumerable.Max(IndustryModel.Setup.BaseGameData.inst.regdef.Values, r => r.site.Length)];
+			// A button per site: a region has six.
+			rw.btSite = new RegionButton[6];
 			for (int i = 0; i < rw.btSite.Length; i++)
 			{
 				rw.btSite[i] = Child(rw.win, i.ToString("D2"), typeof(UIButton), typeof(RegionButton)).GetComponent<RegionButton>();
