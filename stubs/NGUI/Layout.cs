@@ -1,7 +1,7 @@
 // Stand-in for NGUI (Tasharen Entertainment's UI asset): UIGrid, UITable and UIScrollView. Nothing is
 // laid out or scrolled on screen here: the containers keep their children where they are. GetChildList
 // gives a grid's active children in its sort order; a grid's Reposition (at Start, and at the Update
-// after repositionNow is set) places nothing.
+// after repositionNow is set) puts them in that order among its children, as they would stand on screen.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -45,7 +45,11 @@ public class UIGrid : MonoBehaviour
 		return list;
 	}
 
-	public virtual void Reposition() { mReposition = false; }
+	public virtual void Reposition()
+	{
+		mReposition = false;
+		foreach (Transform c in GetChildList()) c.SetSiblingIndex(transform.childCount);
+	}
 
 	// Sorted with ties in child order (List.Sort is not stable).
 	static void StableSort(List<Transform> list, Comparison<Transform> cmp)

@@ -21,10 +21,8 @@ namespace Game.Tests
 			Assert.Contains("lblMinMarket \"Market opinion is high enough\"", list);
 			Assert.Contains("lblMinMarket \"Needs market opinion ", list);
 			// sorted by the clicked header, highest first, then the other way
-			Play.Run("click btLabelPrice");
-			Assert.Equal(offers.Select(c => c.PricePerUnit).OrderByDescending(p => p), Prices());
-			Play.Run("click btLabelPrice");
-			Assert.Equal(offers.Select(c => c.PricePerUnit).OrderBy(p => p), Prices());
+			Assert.Equal(offers.Select(c => c.PricePerUnit).OrderByDescending(p => p), Prices(Play.Run("click btLabelPrice", "show")));
+			Assert.Equal(offers.Select(c => c.PricePerUnit).OrderBy(p => p), Prices(Play.Run("click btLabelPrice", "show")));
 			// The offers the market opinion does not reach take no clicks.
 			int locked = offers.FindIndex(c => c.opthres > field.OpinionMarket);
 			Assert.StartsWith("no active object", OilPlayer.Host.Run("click oCLE " + (locked + 1)));
@@ -59,9 +57,10 @@ namespace Game.Tests
 			Assert.Equal(balance - offer.PenaltyCancelBefore, Play.Game.HQ.AccountBalance, 1);
 		}
 
-		static float[] Prices()
+		// The offers' prices in the order the list shows its rows (oCLE N is the Nth offer).
+		static float[] Prices(string show)
 		{
-			return WindowMCP.inst.opencontracts.parentGrid.GetChildList().Select(t => t.GetComponent<ContractListEntry>().data.PricePerUnit).ToArray();
+			return Regex.Matches(show, @"^ *oCLE (\d+)$", RegexOptions.Multiline).Select(m => Play.Game.contractmarket.contracts[int.Parse(m.Groups[1].Value) - 1].PricePerUnit).ToArray();
 		}
 	}
 }

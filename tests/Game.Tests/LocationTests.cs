@@ -18,6 +18,8 @@ namespace Game.Tests
 			Play.Run("click menu_viewhq", "wait 5");
 			Assert.Same(hq, Play.Game.CurrentCompany);
 			Assert.True(SceneManager._i.hqscene.gameObject.activeSelf);
+			// The HQ's trader sells offices that serve every field.
+			Assert.Contains("value \"+10 % pumping in all fields\"", Play.Run("click menu_buyunits", "show"));
 			// With one field, the field button goes straight to it.
 			Play.Run("click menu_viewfield", "wait 5");
 			Assert.Same(dryCreek, Play.Game.CurrentCompany);

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.RegularExpressions;
 using IndustryModel.Data;
 using IndustryModel.Unit;
 using OilPlayer;
@@ -108,16 +109,15 @@ namespace Game.Tests
 		public void OwnUnitsAreSortedByTheClickedHeaderAndAgainTheOtherWay()
 		{
 			Play.Producing();
-			Play.Run("click menu_ownunits", "click LabelCaption");
 			string[] captions = Play.Game.CurrentCompany.units.Select(u => u.Caption).OrderBy(c => c).ToArray();
-			Assert.Equal(captions, Rows());
-			Play.Run("click LabelCaption");
-			Assert.Equal(captions.Reverse(), Rows());
+			Assert.Equal(captions, Rows(Play.Run("click menu_ownunits", "click LabelCaption", "show")));
+			Assert.Equal(captions.Reverse(), Rows(Play.Run("click LabelCaption", "show")));
 		}
 
-		static string[] Rows()
+		// The units' captions in the order the list shows its rows.
+		static string[] Rows(string show)
 		{
-			return WindowMCP.inst.unitOverview.parentGrid.GetChildList().Select(t => t.GetComponent<UnitListEntry>().Caption).ToArray();
+			return Regex.Matches(show, "^ *lblCaption \"(.*)\"$", RegexOptions.Multiline).Select(m => m.Groups[1].Value).ToArray();
 		}
 
 		[Fact]
