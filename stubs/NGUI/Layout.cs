@@ -1,5 +1,5 @@
 // Stand-in for NGUI (Tasharen Entertainment's UI asset): UIGrid, UITable and UIScrollView. Nothing is
-// laid out or scrolled on screen here: the containers keep their children where they are. GetChildList
+// laid out or scrolled on screen here: tables and scroll views keep their children as they are. GetChildList
 // gives a grid's active children in its sort order; a grid's Reposition (at Start, and at the Update
 // after repositionNow is set) puts them in that order among its children, as they would stand on screen.
 using System;
