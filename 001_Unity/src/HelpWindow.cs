@@ -115,7 +115,7 @@ public class HelpWindow : BaseWindow {
     /// </summary>
     public void Init()
     {
-        hrlist = new List<HelpResultEntry>();
+        if (hrlist == null) hrlist = new List<HelpResultEntry>();
         dlist = new List<DirEntry>();
         hs = BaseGameData.inst.help;
         List<HelpEntry> hel = new List<HelpEntry>();
@@ -203,6 +203,7 @@ public class HelpWindow : BaseWindow {
 
     public void ShowSearchResult()
     {
+        cEntry = null;
         searchParent.gameObject.SetActive(true);
         dirParent.SetActive(false);
         viewParent.SetActive(false);
@@ -245,8 +246,9 @@ public class HelpWindow : BaseWindow {
 	public void ShowHelp(string id) {        
 		// An empty or unknown id falls back to the directory, but only when the window is not
 		// already open.
-		if (!string.IsNullOrEmpty(id) && hs.repo.TryGetValue(id, out cEntry)) {
-			ShowHelp(cEntry);
+		HelpEntry he;
+		if (!string.IsNullOrEmpty(id) && hs.repo.TryGetValue(id, out he)) {
+			ShowHelp(he);
 		} else {
             Debug.LogWarning("Didn't find helpid " + id);
             if (!IsVisible) ShowDirectory();

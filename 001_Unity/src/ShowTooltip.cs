@@ -33,6 +33,7 @@ public class ShowTooltip : MonoBehaviour
         }
         else
         {
+            isShowing = false;
             UICraftyTooltip.HideTooltip();
         }
     }

@@ -130,7 +130,7 @@ public class UnitInfoBar : MonoBehaviour {
 		// Maint and safety are stored as negative costs; flipping the sign here lets the tooltip
 		// show positive amounts, e.g. -40 becomes 40.
 		float rv = data.Maint[IndustryModel.Tool.Resource.maint] * -1f;
-		AddStandardCalcEntries(ude, cc, IndustryModel.Tool.Resource.constructionTime, rv,
+		AddStandardCalcEntries(ude, cc, IndustryModel.Tool.Resource.maint, rv,
 			rv + (rv * rmod), "basemaint", rmod, false);
 		ude.UpdateTooltip(IndustryModel.Loca.Get("tooltip_unit_maint"));
 	}
@@ -142,7 +142,7 @@ public class UnitInfoBar : MonoBehaviour {
 			rmod = IndustryModel.GameControl.CurrentScenario.worldmap[(cc.site as IndustryModel.Data.Site).Region].SafetyPerc / 100f - 1f;
 		}
 		float rv = data.Property[IndustryModel.Tool.Resource.safety] * -1f;
-		AddStandardCalcEntries(ude, cc, IndustryModel.Tool.Resource.constructionTime, rv,
+		AddStandardCalcEntries(ude, cc, IndustryModel.Tool.Resource.safety, rv,
 			rv + (rv * rmod), "basesafety", rmod, false);
 		ude.UpdateTooltip(IndustryModel.Loca.Get("tooltip_unit_safety"));
 	}

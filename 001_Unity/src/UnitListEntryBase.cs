@@ -30,9 +30,9 @@ public class UnitListEntryBase : MonoBehaviour {
 		su = which;
 		cc = comp;
 
-		// Cost and Upkeep are both read from the same TotalCost call with the company's average
-		// salary.
-		Cost = su.TotalCost(cc.AverageEffectiveSalary, true);
+		// Cost is the purchase price; Upkeep the monthly cost of material and staff at the company's
+		// average salary.
+		Cost = su.EffectivePrice(cc);
 		Upkeep = su.TotalCost(cc.AverageEffectiveSalary, true);
 		IndustryModel.Tool.ResourceValue rv = su.MainProductionValue;
 		MainRes = rv.type;

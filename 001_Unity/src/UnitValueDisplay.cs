@@ -32,6 +32,9 @@ public class UnitValueDisplay : MonoBehaviour
 			sprite1.gameObject.SetActive(true);
 			sprite1.spriteName = "res_" + rv;
 		}
+		
+		if(sprite2 != null)
+			sprite2.gameObject.SetActive(false);
 	}
 
 	//Manual caption
@@ -84,10 +87,11 @@ public class UnitValueDisplay : MonoBehaviour
 		
 		//Set Image
 		if(sprite1 != null)
+		{
+			sprite1.gameObject.SetActive(true);
 			sprite1.spriteName = "res_" + r1;
+		}
 		
-		// The first sprite is renamed but not reactivated here, so it stays hidden if an earlier
-		// text-only call disabled it.
 		if(sprite2 != null)
 		{
 			sprite2.gameObject.SetActive(true);

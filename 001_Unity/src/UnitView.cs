@@ -224,6 +224,11 @@ public class UnitView : CompanyWindow {
 	}
 	
 	public void ShowBuyableUnit(SingleUnit su) {
+		// Clean up before
+		if(data!=null) {
+			data.OnDataUpdate -= UpdateChangingData;
+		}
+		
 		// Handle new data
 		data=su;
 		UpdateBaseData();

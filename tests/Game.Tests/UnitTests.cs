@@ -86,6 +86,8 @@ namespace Game.Tests
 			string machines = Play.Run("click msUnitType/btPrev", "show");
 			Assert.Contains("label \"Machines\"", machines);
 			Assert.Contains("lblCaption \"Drill rig\"", machines);
+			// The cost column gives what the unit cost to buy, not its upkeep of 27,000 a month.
+			Assert.Contains("lblCost \"900,000\"", machines);
 
 			string view = Play.Run("click btDetails", "show");
 			Assert.Contains("lblHeadline \"DRILL RIG BY CRUDE TOOLS\"", view);
