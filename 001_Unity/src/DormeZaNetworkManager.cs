@@ -186,10 +186,9 @@ public void KickPlayer(LobbyPlayer lp)
 	 {
   		  if(MCP.LoadingMainmenu == true)
   			   return;
-		  // This check does not return, so the loop below can call NetworkedGameover a second
-		  // time.
 		  if(players.Count == 1 && players[0] == MyPlayer) {
 			   MyPlayer.MainComp.NetworkedGameover(true);
+			   return;
 		  }
 
 		  // someone else left?

@@ -97,6 +97,10 @@ public class IngameMainMenuController : MonoBehaviour
 
 		foreach (MenuButton mb in bts)
 		{
+			if (mb.bt == null)
+			{
+				continue;
+			}
 			UIWidget w = mb.bt.tweenTarget.GetComponent<UIWidget> ();
 			if (w != null)
 			{

@@ -36,9 +36,9 @@ public class OEStatsController : StatsController
 		oilExtractedAchievements.Add (10000, "oilex_1");
 		oilExtractedAchievements.Add (100000, "oilex_2");
 		oilExtractedAchievements.Add (500000, "oilex_3");
-		oilExtractedAchievements.Add (10000000, "oilex_4");
-		oilExtractedAchievements.Add (100000000, "oilex_5");
-		oilExtractedAchievements.Add (500000000, "oilex_6");
+		oilExtractedAchievements.Add (1000000, "oilex_4");
+		oilExtractedAchievements.Add (10000000, "oilex_5");
+		oilExtractedAchievements.Add (50000000, "oilex_6");
 	}
 
 

@@ -43,7 +43,7 @@ public class ScenarioChoice : MonoBehaviour
 	void OnEnable()
 	{
 		OnLocalize();
-		if (lblScore != null)
+		if (lblScore != null && lblScore.langkey != "schoice_noscore")
 		{
 			// The label's original key is saved so it can be restored after "schoice_noscore" has
 			// replaced it.
@@ -74,7 +74,15 @@ public class ScenarioChoice : MonoBehaviour
 		}
 		if (lblDifficulty != null)
 		{
-			lblDifficulty.text = Loca.Get("mainmenu_scen_diff_medium");
+			// The image number gives the difficulty as for the tooltip below: 2 medium, 3 hard,
+			// other numbers easy; non-numeric names show medium.
+			int diffcode;
+			string diffkey = "mainmenu_scen_diff_medium";
+			if (int.TryParse(_scen.Image, out diffcode) && diffcode != 2)
+			{
+				diffkey = diffcode == 3 ? "mainmenu_scen_diff_hard" : "mainmenu_scen_diff_easy";
+			}
+			lblDifficulty.text = Loca.Get(diffkey);
 		}
 		// A stored score is shown with the original score key; scenarios never played show the
 		// no-score text.

@@ -27,7 +27,8 @@ public class ShowSteamInput : MonoBehaviour
     void Update()
     {
         // While the Steam input is open, this only polls for the entered text, at most 20
-        // characters, and then writes it back into the field.
+        // characters, and then writes it back into the field and takes its focus, so the dialog
+        // does not open again.
         if (visible)
         {
             string val = string.Empty;
@@ -35,6 +36,7 @@ public class ShowSteamInput : MonoBehaviour
             {
                 visible = false;
                 watcher.value = val; ;
+                watcher.isSelected = false;
             }
             return;
         }

@@ -10,7 +10,7 @@ public class StatsImplSteam : AbstractStatsImplementation
 	private bool eventsRegistered=false;
 	protected Callback<UserStatsStored_t> m_UserStatsStored;
 	protected Callback<UserAchievementStored_t> m_UserAchievementStored;
-	protected CallResult<UserStatsReceived_t> UserStatsReceived;
+	protected Callback<UserStatsReceived_t> UserStatsReceived;
 
 	public StatsImplSteam()
 	{
@@ -24,7 +24,7 @@ public class StatsImplSteam : AbstractStatsImplementation
 			{
 				m_UserStatsStored = Callback<UserStatsStored_t>.Create(OnUserStatsStored);
 				m_UserAchievementStored = Callback<UserAchievementStored_t>.Create(OnUserAchievementStored);
-				UserStatsReceived = CallResult<UserStatsReceived_t>.Create(OnUserStatsReceived);
+				UserStatsReceived = Callback<UserStatsReceived_t>.Create(OnUserStatsReceived);
 
 				eventsRegistered = true;
 			}
@@ -145,7 +145,7 @@ public class StatsImplSteam : AbstractStatsImplementation
 	// Purpose: We have stats data from Steam. It is authoritative, so update
 	// our data with those results now.
 	//-----------------------------------------------------------------------------
-	void OnUserStatsReceived (UserStatsReceived_t pCallback, bool bIOFailure) {
+	void OnUserStatsReceived (UserStatsReceived_t pCallback) {
 		Debug.Log( "STATS userstatsreceived: value.GameID: " + pCallback.m_nGameID + "; Steamworks.SteamInterface.AppID: " + SteamWorks.AppID);
 		Debug.Log("STATS userstatsreceived: value.Result: " + pCallback.m_eResult);
 		if ((ulong)pCallback.m_nGameID == SteamWorks.AppID)

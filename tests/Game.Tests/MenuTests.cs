@@ -20,6 +20,8 @@ namespace Game.Tests
 			string tiles = Play.Run("click btCarreer", "show");
 			Assert.Contains("01_tutorial [button]", tiles);
 			Assert.Contains("lblName \"Texas Tea\"", tiles);
+			// the tutorial's image number makes it easy
+			Assert.Matches("01_tutorial \\[button\\](.|\n)*lblDifficulty \"Difficulty: easy\"(.|\n)*02_career01", tiles);
 			Assert.Contains("btStart [button disabled]", tiles);
 			Assert.Contains("btStart [button]", Play.Run("click 02_career01", "show"));
 			Play.Run("click btStart", "wait 2");
