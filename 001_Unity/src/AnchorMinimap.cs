@@ -20,6 +20,16 @@ public class AnchorMinimap : MonoBehaviour {
 		if (widget == null)
 			widget = GetComponent<UIWidget>();
 		inst = this;
+		// A resize that the disabling stopped runs again.
+		if (resactive)
+		{
+			resactive = false;
+			HandleResizeDelayed();
+		}
+	}
+	void OnDisable()
+	{
+		UICamera.onScreenResize -= HandleResizeDelayed;
 	}
 	void HandleResizeDelayed()
 	{

@@ -130,7 +130,7 @@ public class BuildingPlacement : MonoBehaviour
                 try
                 {
                     PlacedBuilding pb = placedBuildings[i];
-                    if (pb.gameObject == null)
+                    if (pb == null)
                     {
                         // The entry is removed, so the next element now sits at index i. The
                         // continue skips the increment so that element is not passed over.
@@ -151,9 +151,9 @@ public class BuildingPlacement : MonoBehaviour
                     // the next index.
                     try
                     {
-                        if (pb != null)
+                        if (placedBuildings[i] != null)
                         {
-                            GlobalTools.LogError("ReconnectTT: Error " + ex.Message + " reconnecting Tooltips with placedBuilding " + pb + ", name = " + pb.name + "\n" + ex.StackTrace);
+                            GlobalTools.LogError("ReconnectTT: Error " + ex.Message + " reconnecting Tooltips with placedBuilding " + placedBuildings[i] + ", name = " + placedBuildings[i].name + "\n" + ex.StackTrace);
                         }
                         else
                         {
@@ -440,7 +440,7 @@ public class BuildingPlacement : MonoBehaviour
                     // delta is the offset from the object's pivot to the centre of its rotated
                     // bounds. This lets a candidate position be checked without moving the object
                     // there.
-                    boundsrot[rot].delta = ctrans.position - boundsrot[rot].boundsrot.center;       // we should be able to calculate position based on rotated center and delta to center later
+                    boundsrot[rot].delta = boundsrot[rot].boundsrot.center - ctrans.position;       // we should be able to calculate position based on rotated center and delta to center later
                 }
                 obstacleBounds[varObstacles[celement].caption] = boundsrot;
             }
@@ -529,7 +529,7 @@ public class BuildingPlacement : MonoBehaviour
                     {
                         boundsrot[rot].boundsrot.Encapsulate(boxcols[i].bounds);
                     }
-                    boundsrot[rot].delta = ctrans.position - boundsrot[rot].boundsrot.center;       // we should be able to calculate position based on rotated center and delta to center later
+                    boundsrot[rot].delta = boundsrot[rot].boundsrot.center - ctrans.position;       // we should be able to calculate position based on rotated center and delta to center later
                 }
                 obstacleBounds[varObstacles[celement].caption] = boundsrot;
             }
@@ -600,6 +600,8 @@ public class BuildingPlacement : MonoBehaviour
         // A fixed 1024 by 1024 texture is used. With an area 200 units wide, column 512 samples at
         // min.x + 100.
         int res = 1024;
+        if (HeatMap != null)
+            Destroy(HeatMap);
         HeatMap = new Texture2D(res, res, TextureFormat.ARGB32, false);
         float xp, zp, val;
         Color32 px;
@@ -698,7 +700,7 @@ public class BuildingPlacement : MonoBehaviour
         {
             log.AppendLine("Building " + pb.name + " is NOT valid!");
         }
-        return haveError;
+        return !haveError;
     }
 
     public void SanitycheckBuildings(List<SingleUnit> buildings, bool breakOnFailure = false)
@@ -711,9 +713,8 @@ public class BuildingPlacement : MonoBehaviour
         {
             if (su.placedModel != null && su.placedModel is PlacedBuilding)
             {
-                // Once gotErrors is true, the || stops AutoPlaceBuilding from running for the
-                // remaining buildings.
-                gotErrors = gotErrors || (!AutoPlaceBuilding(su, retries, log, breakOnFailure));
+                // AutoPlaceBuilding runs for every building, also after an error.
+                gotErrors = (!AutoPlaceBuilding(su, retries, log, breakOnFailure)) || gotErrors;
             }
             else
             {
@@ -972,7 +973,9 @@ public class BuildingPlacement : MonoBehaviour
             }
             Vector3 exactPos = ctrans.position;
             pb.UpdatePosition(exactPos, ccs, true);
-            placedBuildings.Add(pb);
+            // A moved building is listed already.
+            if (!placedBuildings.Contains(pb))
+                placedBuildings.Add(pb);
             placementActive = false;
             if (HeatMapParent != null) { HeatMapParent.SetActive(false); }
             // Placement state is cleared before the callback runs, so the callback can start a new

@@ -109,8 +109,8 @@ public class CarAI : MonoBehaviour {
 				transform.position = _solver.getPointOnPath(percpos);
 				lookaheadPerc = lookAheadDistance / _solver.length;
 				// Faces a point lookAheadDistance further along in the travel direction. The
-				// Min(1) clamp stops it past the path's end.
-				transform.LookAt(_solver.getPointOnPath(Mathf.Min(1.0f, percpos+((dir)*lookaheadPerc))));
+				// clamp to 0..1 stops it past either end of the path.
+				transform.LookAt(_solver.getPointOnPath(Mathf.Clamp01(percpos+((dir)*lookaheadPerc))));
 			}
 
 			DebugUpdate = false;
@@ -161,7 +161,7 @@ public class CarAI : MonoBehaviour {
 		{
 			transform.position = _solver.getPointOnPath(percpos);
 			lookaheadPerc = lookAheadDistance / _solver.length;
-			transform.LookAt(_solver.getPointOnPath(Mathf.Min(1.0f, percpos+((dir)*lookaheadPerc))));
+			transform.LookAt(_solver.getPointOnPath(Mathf.Clamp01(percpos+((dir)*lookaheadPerc))));
 		}
 	}
 

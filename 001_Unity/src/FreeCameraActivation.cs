@@ -15,6 +15,9 @@ public class FreeCameraActivation : MonoBehaviour
 				ui.SetActive(true);
 				SceneManager._i.camControl.bp.gameObject.SetActive(true);
 				Destroy(dacam);
+				// Mouse look in the free camera may have locked and hidden the cursor.
+				Cursor.lockState = CursorLockMode.None;
+				Cursor.visible = true;
 				cammodeactive = false;
 
 			}

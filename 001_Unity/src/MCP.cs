@@ -396,8 +396,9 @@ public class MCP: MonoBehaviour
 					CraftyConsole.Log("QualityAutoAdjust: Reduced Quality to "+PersistentDataController.video.quality);
 				}
 				PersistentDataController.ApplyQualityLevel();
-			 	// Logo is regenerated after the quality change, so a current company must be set.
-			 	logogen.UpdateCompanyLogo(GameControl.inst.game.CurrentCompany.logo);
+			 	// Logo is regenerated after the quality change, when a current company is set.
+			 	if(GameControl.inst.game.CurrentCompany != null)
+			 		logogen.UpdateCompanyLogo(GameControl.inst.game.CurrentCompany.logo);
 			}
 		}
 	}

@@ -353,7 +353,7 @@ public class PlacedBuilding : MonoBehaviour, IVisibleUnit
 			bounds.Encapsulate(boxCols[i].bounds);
 		}
 		// Keeps the object-to-bounds offset so the combined bounds move with the new position.
-		Vector3 delta = transform.position - bounds.center;
+		Vector3 delta = bounds.center - transform.position;
 		bounds.center = pos + delta;
 		return CheckPlacementValidBounds(valid, blocked, bounds);
 	}

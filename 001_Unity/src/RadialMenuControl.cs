@@ -139,8 +139,8 @@ public class RadialMenuControl : MonoBehaviour
 					WindowMCP.inst.ShowWindow(cbutton.function);
 				}
 				baseObj.SetActive(false);
-				// The cursor lock set when opening is not undone here.
 				Cursor.visible = true;
+				Cursor.lockState = CursorLockMode.None;
 				maincam.useMouse = true;
 			}
 		}

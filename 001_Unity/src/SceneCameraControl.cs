@@ -32,13 +32,15 @@ public class SceneCameraControl : MonoBehaviour {
 		if(left!=null)EventDelegate.Add(left.onClick, CamClick);
 		if(right!=null)EventDelegate.Add(right.onClick, CamClick);
 		ModifyCam(1);
+		SetCamera();
 	}
 	/// <summary>
-	/// Steps by delta with wraparound. If every camera has ComplexCam and memory is low, this loop
-	/// never ends.
+	/// Steps by delta with wraparound. If every camera has ComplexCam and memory is low, it stops
+	/// after one round on the last camera tried.
 	/// </summary>
 	void ModifyCam(int delta){
 		//disable Complex Cam if vram is to small
+		int tries = cams.Length;
 		do {
 			ccam +=delta;
 			if(delta>0){
@@ -57,7 +59,7 @@ public class SceneCameraControl : MonoBehaviour {
 				// we can handle everything
 				break;
 			}
-		} while(true); //break the loop
+		} while(--tries>0); //break the loop
 	}
 	void CamClick(){
 		// The left button steps backward; any other caller steps forward.

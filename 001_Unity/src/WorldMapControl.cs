@@ -133,6 +133,7 @@ public class WorldMapControl : MonoBehaviour
     if (!InputControl.ControllerActive)
     {
       scroll = Input.mouseScrollDelta;
+      Cursor.lockState = CursorLockMode.None;
       foreach (UICamera uic in UICamera.list)
       uic.useMouse = true;
     }

@@ -38,6 +38,15 @@ namespace Game.Tests
 				Assert.NotNull(Host.Find("menu_viewmap"));
 				Assert.NotNull(Host.Find("BuildingPlacement"));
 			}
+
+			// The free camera's model carries its flight control: a right click turns on mouse look,
+			// which locks and hides the cursor; leaving the free camera gives the cursor back to the UI.
+			Resources.Load<GameObject>("FreeCamera").AddComponent<FreeFlightCameraControl>();
+			Play.Run("key Hash", "key Mouse1");
+			Assert.False(Cursor.visible);
+			Play.Run("key Hash", "wait 0.1");
+			Assert.True(Cursor.visible);
+			Assert.Equal(CursorLockMode.None, Cursor.lockState);
 		}
 	}
 }

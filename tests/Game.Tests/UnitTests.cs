@@ -3,6 +3,7 @@ using System.Text.RegularExpressions;
 using IndustryModel.Data;
 using IndustryModel.Unit;
 using OilPlayer;
+using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
@@ -118,6 +119,21 @@ namespace Game.Tests
 		static string[] Rows(string show)
 		{
 			return Regex.Matches(show, "^ *lblCaption \"(.*)\"$", RegexOptions.Multiline).Select(m => m.Groups[1].Value).ToArray();
+		}
+
+		[Fact]
+		public void ObstacleStandsOnTheGroundWhereItsCollidersAre()
+		{
+			// Obstacle models whose colliders sit 500 east of their pivot, as far as the ground reaches
+			// from the middle: a new field puts its obstacle where the ground under its colliders is free.
+			Play.Start();
+			foreach (string art in new[] { "Obstacles/obstacle_big", "Obstacles/obstacle_small" })
+				Resources.Load<GameObject>(art).GetComponent<PlacedBuilding>().colliderParent.AddComponent<BoxCollider>().center = new Vector3(500f, 0f, 0f);
+			Play.Run("click btCarreer", "click 02_career01", "click btStart", "wait 2", "click am_texas", "click btStartPos", "wait 5");
+			CompanySite.Obstacle o = Play.Game.CurrentCompany.site.obstacles.Single();
+			PlacedBuilding model = Host.Find("placementParent/" + o.type + " #01").GetComponent<PlacedBuilding>();
+			Vector3 under = model.colliderParent.GetComponent<BoxCollider>().bounds.center;
+			Assert.True(Physics.Raycast(new Ray(under + Vector3.up * 15f, Vector3.down), 30f, BuildingPlacement.bp.validTerrain));
 		}
 
 		[Fact]
