@@ -7,8 +7,8 @@ namespace IndustryModel {
 
 		//Konstruktor wird von T4 Template aufgerufen
 		public AssemblyBuildDate(string txt) {
-			// This records DateTime.Now at the moment this attribute instance is constructed.
-			storeddate = DateTime.Now.Ticks;
+			// The template passes the build time as ticks.
+			storeddate = long.Parse(txt);
 		}
 
 		public DateTime date {

@@ -95,10 +95,12 @@ namespace IndustryModel {
 			writerxml.Indentation = 1;
 			writerxml.IndentChar = '\t';
 
-			serializer.Serialize(writerxml, this.game);
-
-			// Closing flushes the XML and closes the underlying stream.
-			writerxml.Close();
+			try {
+				serializer.Serialize(writerxml, this.game);
+			} finally {
+				// Closing flushes the XML and closes the underlying stream.
+				writerxml.Close();
+			}
 
 
 		}

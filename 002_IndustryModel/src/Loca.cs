@@ -80,14 +80,16 @@ namespace IndustryModel
             if (!ciRepo.ContainsKey(whichlang))
             {
                 ciRepo[whichlang] = CultureInfo.CreateSpecificCulture(whichlang );
-                if (Contains("datesep"))
-                    ciRepo[whichlang].DateTimeFormat.DateSeparator = Get("datesep");
+                Dictionary<string, Entry> D;
+                languageRepo.TryGetValue(whichlang, out D);
+                if (null != D && D.ContainsKey("datesep"))
+                    ciRepo[whichlang].DateTimeFormat.DateSeparator = D["datesep"].text;
                 else
-                    GlobalTools.LogWarning("GetCulture: " + lang + ".datesep unknown");
-                if (Contains("timesep"))
-                    ciRepo[whichlang].DateTimeFormat.TimeSeparator = Get("timesep");
+                    GlobalTools.LogWarning("GetCulture: " + whichlang + ".datesep unknown");
+                if (null != D && D.ContainsKey("timesep"))
+                    ciRepo[whichlang].DateTimeFormat.TimeSeparator = D["timesep"].text;
                 else
-                    GlobalTools.LogWarning("GetCulture: " + lang + ".timesep unknown");
+                    GlobalTools.LogWarning("GetCulture: " + whichlang + ".timesep unknown");
             }
             return ciRepo[whichlang];
         }
@@ -209,11 +211,16 @@ namespace IndustryModel
             xw.Formatting = Formatting.Indented;
             xw.Indentation = 1;
             xw.IndentChar = '\t';
-            xw.WriteStartDocument(true);
-            SaveLoca(xw, uselang, true, primarylang);
-            xw.WriteEndDocument();
-
-            xw.Close();
+            try
+            {
+                xw.WriteStartDocument(true);
+                SaveLoca(xw, uselang, true, primarylang);
+                xw.WriteEndDocument();
+            }
+            finally
+            {
+                xw.Close();
+            }
         }
         
         /// <summary>
@@ -227,29 +234,35 @@ namespace IndustryModel
             xw.Formatting = Formatting.Indented;
             xw.Indentation = 1;
             xw.IndentChar = '\t';
-            xw.WriteStartDocument(true);
-            // write root, header
-            xw.WriteStartElement(dataNodeName);
-            xw.WriteStartElement("alltexts");
-            // step through default language
-            var primarylang = "de";
-            foreach (var kvp in languageRepo[primarylang])
+            try
             {
-                kvp.Value.SaveKeyBegin(xw, primarylang);
-                foreach (var otherlang in languageRepo.Keys)
+                xw.WriteStartDocument(true);
+                // write root, header
+                xw.WriteStartElement(dataNodeName);
+                xw.WriteStartElement("alltexts");
+                // step through default language
+                var primarylang = "de";
+                foreach (var kvp in languageRepo[primarylang])
                 {
-                    if (otherlang == primarylang)
-                        continue;
-                    Entry e;
-                    if (languageRepo[otherlang].TryGetValue(kvp.Key, out e)) // if exists save localized language
-                        e.SaveLangkey(xw, otherlang);
+                    kvp.Value.SaveKeyBegin(xw, primarylang);
+                    foreach (var otherlang in languageRepo.Keys)
+                    {
+                        if (otherlang == primarylang)
+                            continue;
+                        Entry e;
+                        if (languageRepo[otherlang].TryGetValue(kvp.Key, out e)) // if exists save localized language
+                            e.SaveLangkey(xw, otherlang);
+                    }
+                    kvp.Value.SaveKeyEnd(xw, primarylang);
                 }
-                kvp.Value.SaveKeyEnd(xw, primarylang);
+                xw.WriteEndElement();
+                xw.WriteEndElement();
+                xw.WriteEndDocument();
             }
-            xw.WriteEndElement();
-            xw.WriteEndElement();
-            xw.WriteEndDocument();
-            xw.Close();
+            finally
+            {
+                xw.Close();
+            }
         }
 
         /// <summary>
@@ -336,7 +349,17 @@ namespace IndustryModel
             else if (languageRepo.ContainsKey("ref") && languageRepo["ref"].ContainsKey(input))      // fallback: reference fallback
             {
                 if (null != p && p.Length > 0)
-                    return String.Format(languageRepo["ref"][input].text, p);
+                {
+                    try
+                    {
+                        return String.Format(languageRepo["ref"][input].text, p);
+                    }
+                    catch (FormatException ex)
+                    {
+                        GlobalTools.LogError("Failed to format string " + languageRepo["ref"][input].text + " with " + String.Join(",", p) + ": " + ex.Message);
+                        return languageRepo["ref"][input].text; // fallback
+                    }
+                }
                 else return languageRepo["ref"][input].text;
             }
             else

@@ -148,7 +148,6 @@ namespace IndustryModel {
 			// fast forward simulation by [prefill] days
 			for (int i = prefill; i >= 0; i--) {
 				UpdateMarket (DateTime.Now, false, true);
-				AddSimpleReport ();
 			}
 			RaiseMarketUpdate ();
 

@@ -34,5 +34,17 @@ namespace Game.Tests
 			Assert.Contains("lblStorage \"IN STORAGE: " + GlobalTools.nf(stored - amount) + " BBL\"", sold);
 			Assert.Contains("inpMain [input \"0\"]", sold);
 		}
+
+		[Fact]
+		public void TheFreeGamesCurveShowsAPriceForEachDay()
+		{
+			Play.Start();
+			Play.Run("click btStart", "click btCreate", "wait 1", "click am_texas", "click btStartPos", "wait 5", "click menu_market");
+			// The curve's year of prices made before the start: one a day, none kept twice.
+			var history = Play.Game.mc["oil"].history;
+			Assert.Equal(365, history.Count);
+			for (int i = 1; i < history.Count; i++)
+				Assert.NotEqual(history[i - 1], history[i]);
+		}
 	}
 }

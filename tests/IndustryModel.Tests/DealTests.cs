@@ -81,9 +81,11 @@ namespace IndustryModel.Tests
 			var f = Play.Field;
 			Play.Build(f, "drill_rig", "pumpe_pferd", "tank_truck", "verb_sepa");
 
-			// the rolled value stays with the event, not in the base data
-			Fire(g, "ev_subsidy");
+			// the rolled value stays with the event, not in the base data, and is what the HQ gets
+			double balance = g.HQ.AccountBalance;
+			var subsidy = Fire(g, "ev_subsidy");
 			Assert.Equal(0f, BaseGameData.inst.eventlist["ev_subsidy"].effects[0].value);
+			Assert.Equal(balance + subsidy.actualEffect[0].value, g.HQ.AccountBalance, 1);
 
 			var reserve = f.site.CurrentReserve;
 			var gusher = Fire(g, "ev_gusher");

@@ -457,7 +457,7 @@ namespace IndustryModel.Data
                 s.OnLoaded();
                 // Keeps NextUnitID above every loaded ID so that new units never reuse one. Units
                 // with ID -1 are numbered only afterwards, so they get IDs past all existing ones.
-                if (s.UniqueID > NextUnitID)
+                if (s.UniqueID >= NextUnitID)
                 {
                     NextUnitID = s.UniqueID + 1;
                 }

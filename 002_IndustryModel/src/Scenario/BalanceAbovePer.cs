@@ -34,10 +34,12 @@ namespace IndustryModel.Scenario
         public override void SaveData(string i1, string i2, string i3, DateTime dt, string i4)
         {
             base.SaveData(i1, i2, i3, dt, i4);
-            // If parsing fails, TryParse sets the field to 0, and a step of 0 then makes Calculate
-            // divide by zero.
             float.TryParse(i2, out value);
-            float.TryParse(i3, out step);
+            // A step that cannot be parsed keeps the previous one, so Calculate never divides by
+            // a step of 0 from a blank entry.
+            float newstep;
+            if (float.TryParse(i3, out newstep))
+                step = newstep;
         }
 
         /// <summary>

@@ -23,9 +23,10 @@ namespace IndustryModel.Scenario
 		// Methods
 		public override void SaveData(string in1, string in2, DateTime indate, string inres) 
 		{
-			// On a parse failure TryParse writes 0 into value, so a blank or bad entry makes the
-			// goal met at once.
-			Single.TryParse(in1, out value);
+			// A blank or bad entry keeps the previous count, so the goal is not met at once.
+			float newvalue;
+			if (Single.TryParse(in1, out newvalue))
+				value = newvalue;
 		}
 		
 		public override void LoadData(out string in1, out string in2, out DateTime indate, out string inres)

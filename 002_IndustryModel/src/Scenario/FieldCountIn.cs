@@ -22,9 +22,11 @@ namespace IndustryModel.Scenario
         // Saveable Setup of values
         public override void SaveData(string in1, string in2, DateTime indate, string inres)
         {
-            // Input that fails to parse makes the required count 0, so the target completes on its
-            // next check.
-            float.TryParse(in1, out value);
+            // Input that fails to parse keeps the previous count, so the target does not complete
+            // on its next check.
+            float newvalue;
+            if (float.TryParse(in1, out newvalue))
+                value = newvalue;
             regionid = in2;
         }
 

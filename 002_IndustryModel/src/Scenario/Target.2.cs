@@ -44,8 +44,10 @@ namespace IndustryModel.Scenario
         }
         public override void SaveData(string i1, string i2, string i3, DateTime dt, string i4) {
             base.SaveData(i1, i2, i3, dt, i4);
-            // A step that cannot be parsed is set to 0, and Calculate then divides by zero.
-            float.TryParse(i3, out step);
+            // A step that cannot be parsed keeps the previous one.
+            float newstep;
+            if (float.TryParse(i3, out newstep))
+                step = newstep;
             value = dt;
         }
 
@@ -205,7 +207,10 @@ namespace IndustryModel.Scenario
         }
         public override void SaveData(string i1, string i2, string i3, DateTime dt, string i4) {
             base.SaveData(i1, i2, i3, dt, i4);
-            float.TryParse(i2, out step);
+            // A step that cannot be parsed keeps the previous one.
+            float newstep;
+            if (float.TryParse(i2, out newstep))
+                step = newstep;
             value = dt;
         }
 
@@ -213,8 +218,7 @@ namespace IndustryModel.Scenario
         {
             if (ctime < value)
                 return 0;
-            // Example: 75 days past value, step 30, score 4 gives 75/30*4 = 10. A step of 0
-            // divides by zero.
+            // Example: 75 days past value, step 30, score 4 gives 75/30*4 = 10.
             return (int)Math.Round((ctime - value).Days / step * score);
         }
 

@@ -38,7 +38,10 @@ namespace IndustryModel.Scenario
 
 		public override void SaveData(string in1, string in2, DateTime indate, string inres) 
 		{
-			Single.TryParse(in1, out valuegt);	
+			// A blank or bad entry keeps the previous balance, so the goal is not met at once.
+			float newvalue;
+			if (Single.TryParse(in1, out newvalue))
+				valuegt = newvalue;
 		}
 		public override void LoadData (out string in1, out string in2, out DateTime indate, out string inres)
 		{
@@ -262,7 +265,9 @@ namespace IndustryModel.Scenario
 			{
 				res = Resource.credits;	
 			}
-			Single.TryParse(in2, out value);
+			float newvalue;
+			if (Single.TryParse(in2, out newvalue))
+				value = newvalue;
 		}
 		
 		public override void LoadData (out string in1, out string in2, out DateTime indate, out string inres)
@@ -423,7 +428,10 @@ namespace IndustryModel.Scenario
 		{
 			base.SaveData (i1, i2, i3, dt, i4);
 			Single.TryParse(i2, out value);
-			Single.TryParse(i3, out step);
+			// A step that cannot be parsed keeps the previous one.
+			float newstep;
+			if (Single.TryParse(i3, out newstep))
+				step = newstep;
 			try 
 			{
 				// Case-sensitive, unlike ResourceValueGT, and a bad name falls back to opinion.
@@ -454,10 +462,10 @@ namespace IndustryModel.Scenario
 			{
 				val = c.GetSum(res, true, true, false, true);	
 			}
-			// Below the threshold the score is 0, but above it the whole value is divided by step,
-			// not the surplus: value 100, step 10, score 5, val 120 gives 60.
+			// Below the threshold the score is 0, and above it only the surplus is divided by step:
+			// value 100, step 10, score 5, val 120 gives 10.
 			if (val < value) return 0;
-			return (int)Math.Round((val / step) * score);
+			return (int)Math.Round(((val - value) / step) * score);
 		}
 	}
 	
@@ -479,7 +487,9 @@ namespace IndustryModel.Scenario
 		// Methods
 		public override void SaveData(string in1, string in2, DateTime indate, string inres) 
 		{
-			Single.TryParse(in1, out value);
+			float newvalue;
+			if (Single.TryParse(in1, out newvalue))
+				value = newvalue;
 		}
 		
 		public override void LoadData(out string in1, out string in2, out DateTime indate, out string inres)
@@ -569,7 +579,10 @@ namespace IndustryModel.Scenario
 		{
 			base.SaveData (i1, i2, i3, dt, i4);
 			Single.TryParse(i2, out value);
-			Single.TryParse(i3, out step);
+			// A step that cannot be parsed keeps the previous one.
+			float newstep;
+			if (Single.TryParse(i3, out newstep))
+				step = newstep;
 		}
 		
 		public override string Caption 

@@ -3,6 +3,7 @@ using IndustryModel.Scenario;
 using IndustryModel.Tool;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using System.Xml;
@@ -148,6 +149,7 @@ namespace IndustryModel.Setup
             AccountBankShutdown = XmlTools.tryGetChildFloat(x, "bankshutdown", -1000000);
             AccountBankTimeout = XmlTools.tryGetChildInt(x, "banktimeout", 180);
             StyleScore = XmlTools.tryGetChildInt(x, "stylescore", 999999);
+            SortOrder = XmlTools.tryGetChildInt(x, "sortorder", 0);
             // The load default here is 0, while the constructor sets 0.5.
             FixedTendency = XmlTools.tryGetChildFloat(x, "FixedTendency", 0);
             long ticks = XmlTools.tryGetChildLong(x, "FixedUntil", 0);
@@ -270,12 +272,13 @@ namespace IndustryModel.Setup
             wr.WriteElementString("image", Image);
             wr.WriteElementString("gamefile", GameFile);
             wr.WriteElementString("scene", Scene);
-            wr.WriteElementString("bankwarning", AccountBankWarning.ToString());
-            wr.WriteElementString("bankshutdown", AccountBankShutdown.ToString());
+            wr.WriteElementString("bankwarning", AccountBankWarning.ToString(CultureInfo.InvariantCulture));
+            wr.WriteElementString("bankshutdown", AccountBankShutdown.ToString(CultureInfo.InvariantCulture));
             wr.WriteElementString("banktimeout", AccountBankTimeout.ToString());
             wr.WriteElementString("stylescore", StyleScore.ToString());
+            wr.WriteElementString("sortorder", SortOrder.ToString());
             if (DepletingReserve) wr.WriteElementString("depletingreserve", "true");
-            wr.WriteElementString("FixedTendency", FixedTendency.ToString());
+            wr.WriteElementString("FixedTendency", FixedTendency.ToString(CultureInfo.InvariantCulture));
             wr.WriteElementString("FixedUntil", FixedUntil.Ticks.ToString());
             PriceThres.Save(wr, "PriceThres");
 

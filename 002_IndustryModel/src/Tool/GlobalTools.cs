@@ -261,7 +261,7 @@ namespace IndustryModel.Tool
         public static double FallbackFloatReader(XmlReader reader) {
             if (floatSer == null)
                 floatSer = new XmlSerializer(typeof(float));
-            return (double) floatSer.Deserialize(reader);
+            return (double)(float) floatSer.Deserialize(reader);
         }
     }
 }
