@@ -49,8 +49,8 @@ namespace IndustryModel.Tool
         public void Save(XmlWriter wr, string name)
         {
             wr.WriteStartElement(name);
-            wr.WriteAttributeString("min", min.ToString());
-            wr.WriteAttributeString("max", max.ToString());
+            wr.WriteAttributeString("min", min.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            wr.WriteAttributeString("max", max.ToString(System.Globalization.CultureInfo.InvariantCulture));
             if (step != 0)
             {
                 wr.WriteAttributeString("step", step.ToString());
