@@ -325,6 +325,13 @@ public class CompanyController : MonoBehaviour {
 		EventDelegate.Add(btSafety.onClick, HeaderBarClick);
 	}
 	
+	void OnDestroy() {
+		// The company outlives the scene's controller, so it must not keep calling it.
+		if ( cc != null ) {
+			cc.OnDataUpdate -= UpdateDisplay;
+		}
+	}
+	
 	void HeaderBarClick() {
 		WindowMCP window = WindowMCP.inst;
 		if ( UIButton.current == btOpinionPub || UIButton.current == btOpinionMarket || UIButton.current == btOpinionGov) {

@@ -91,7 +91,8 @@ public class CompanyControllerCC : MonoBehaviour {
 		lblStorage.UpdateSingleParam(0,IndustryModel.Tool.GlobalTools.nf(cc.CommodityStorage,"N0"));
 		if ( pbStorage != null) {
 			//This is primarily intended to work with cargo truck semitrailers and their resource values
-			pbStorage.Value = (float) (cc.CommodityStorage / cc.GetSum( IndustryModel.Tool.Resource.TRUCK, true, true, false, true));
+			float trucks = cc.GetSum( IndustryModel.Tool.Resource.TRUCK, true, true, false, true);
+			pbStorage.Value = trucks > 0 ? (float) (cc.CommodityStorage / trucks) : 0f;
 		}
 	}
 	

@@ -110,8 +110,8 @@ public class ContractScreenContractplanner : MonoBehaviour
       lane = LowestLane(ContractPlannerEntry.GetPosFromContract(clist[i]));
       cpe.SetContract(clist[i],lane);
       cpe.OnExpire = OnExpireContract;
-      // Adds the right edge to the lane's extent, so the contract's own start pixel also counts.
-      lanepos[lane] += cpe.RightEdge;
+      // The lane is taken up to the contract's right edge, which already counts its start.
+      lanepos[lane] = cpe.RightEdge;
       ceVisible.Add(cpe);
     }
     if (AddContract != null)

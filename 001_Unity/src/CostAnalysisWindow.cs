@@ -266,7 +266,8 @@ public class CostAnalysisWindow : CompanyWindow
         msDate.elementsData = list2;
         if (reselectcurrent)
         {
-            msDate.ValueString = GlobalTools.dtf(currentTime, "MMMM yyyy");
+            // The chosen month stays selected while the list holds it, else the current month.
+            msDate.ValueString = GlobalTools.dtf(list2.Contains(new DateTime(ctime.Year, ctime.Month, 1)) ? ctime : currentTime, "MMMM yyyy");
         }
     }
 

@@ -120,10 +120,14 @@ public class MarketWindow : CompanyWindow {
     }
         
     public override void Show() {
+        // A Hide with the mini panel open kept both handlers; they are dropped here so each is
+        // added once.
+        if (!IsVisible && cc != null) cc.OnDataUpdate -= UpdateData;
         base.Show();
         this.UpdateData();
 
         if (m != null) {
+            m.OnMarketUpdate -= UpdateMarketInfo;
             m.OnMarketUpdate += UpdateMarketInfo;
             // Selling starts at half of the storage, rounded down. With 7 units in storage the
             // amount is 3.
@@ -145,11 +149,11 @@ public class MarketWindow : CompanyWindow {
 
     /// <summary>
     /// Maps a point's x index back to a date: the newest point is LastUpdate, and each step back is
-    /// one day earlier. With 30 history entries, x = 28 gives LastUpdate minus 2 days.
+    /// one day earlier. With 30 history entries, x = 27 gives LastUpdate minus 2 days.
     /// </summary>
     private string tooltipText(string sname, Vector2 data) {
         DateTime d = m.LastUpdate;
-        TimeSpan ts = new TimeSpan(Mathf.RoundToInt(m.history.Count - data.x), 0, 0, 0);
+        TimeSpan ts = new TimeSpan(Mathf.RoundToInt(m.history.Count - 1 - data.x), 0, 0, 0);
         d = d.Subtract(ts);
         string pstr = string.Format("{0}: {1:F2}", d.ToShortDateString(), data.y);
         return pstr;

@@ -85,9 +85,8 @@ public class ProductionOverview : CompanyWindow {
 	{
 		InitArrays();
 		base.SetCompany (newcomp);
-		// Collection is only present when pdCollection was assigned; otherwise this indexer
-		// throws.
-		if (r2p[Resource.collection] is ProductionPumpDisplay) {
+		// Collection is only present when pdCollection was assigned.
+		if (r2p.ContainsKey(Resource.collection) && r2p[Resource.collection] is ProductionPumpDisplay) {
 			(r2p[Resource.collection] as ProductionPumpDisplay).SetCompany(cc);
 		}
 	}

@@ -60,7 +60,7 @@ public class ProductionPumpDisplay : ProductionDisplay
 		// Let the pumps update their display
 		foreach (var sp in pumps)
 		{
-			sp.SetLoad(cap / load);
+			sp.SetLoad(load / cap);
 		}
 	}
 	#endregion

@@ -89,8 +89,8 @@ public class TradeAccountCurves: MonoBehaviour {
     /// <param name="ndata">current point value</param>
     /// <returns>tooltip string</returns>
     private string GetTooltipText(string seriesName, Vector2 ndata) {
-        // ndata.x is month
-        string month = Loca.GetCulture().DateTimeFormat.GetMonthName(Mathf.RoundToInt(ndata.x));
+        // ndata.x is month - 1
+        string month = Loca.GetCulture().DateTimeFormat.GetMonthName(Mathf.RoundToInt(ndata.x)+1);
         return string.Format("{0} {1}: {2}",seriesName,month, GlobalTools.nf(ndata.y));
     }
     
@@ -156,10 +156,10 @@ public class TradeAccountCurves: MonoBehaviour {
         var result = new List<Vector2>(lastentry);
         for(int i=0; i<values.Count; i++) {
             var v = values[i];
-            // Points use x = month 1..12 even though the axes are set to 0..11.
-            income.Add(new Vector2(i+1, v[0]));
-            expense.Add(new Vector2(i+1, v[1]));
-            result.Add(new Vector2(i+1, v[2]));
+            // Points use x = month - 1, 0..11, as the axes do.
+            income.Add(new Vector2(i, v[0]));
+            expense.Add(new Vector2(i, v[1]));
+            result.Add(new Vector2(i, v[2]));
         }
 
         // assign data
@@ -286,7 +286,7 @@ public class TradeAccounts: CompanyWindow {
                 curve.Year = showyear;
                 // Can't see graph? Display accounts instead.
                 if(showGraph && cc.HasReportsForYear(val)<2) {
-                    SwitchView();
+                    msView.Value = 0;
                 }
                 UpdateScreen();
                 // Fix invalid entries

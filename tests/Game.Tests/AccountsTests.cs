@@ -34,6 +34,10 @@ namespace Game.Tests
 			Assert.Equal(12, curve.incomeData.pointValues.Count);
 			Assert.Equal(hq.GetMonthlyReport(2014, 1).GetGroupSum(FinancialReport.ALLINCOME), curve.incomeData.pointValues[0].y);
 			Assert.Equal(hq.GetMonthlyReport(2014, 2).GetGroupSum(FinancialReport.ALLEXPENSE), curve.expenseData.pointValues[1].y);
+			// January sits on the axis' first month, December on its last.
+			Assert.Equal(curve.graph.xAxisMinValue, curve.incomeData.pointValues[0].x);
+			Assert.Equal(curve.graph.xAxisMaxValue, curve.incomeData.pointValues[11].x);
+			Assert.StartsWith("Income January:", curve.graph.theTooltip.getTooltipText("Income", curve.incomeData.pointValues[0]));
 
 			string year = Play.Run("click menu_costanalysis", "show");
 			Assert.Contains("lblHeadline \"Cost analysis 2014\"", year);
@@ -44,6 +48,13 @@ namespace Game.Tests
 			Assert.Contains("lblHeadline \"Cost analysis January 2014\"", month);
 			Assert.Contains("lblCost \"" + GlobalTools.nf(jan.GetGroupSum(FinancialReport.EXPENSEUSUAL)) + "\"", month);
 			Assert.Contains("posValue \"" + GlobalTools.nf(jan.GetGroupSum(new[] { ReportGroup.transport })) + "\"", month);
+
+			// The graph is still chosen, but a year with one report is too few for it: the ledger shows.
+			Play.Game.tc.CurrentTime = new System.DateTime(2014, 12, 31, 22, 0, 0);
+			Play.Days(2);
+			string next = Play.Run("click menu_tradeaccounts", "show");
+			Assert.Contains("lblCaption \"Trade accounts 2015\"", next);
+			Assert.True(!curve.gameObject.activeSelf && WindowMCP.inst.tc.detail.activeSelf);
 		}
 	}
 }

@@ -55,6 +55,19 @@ namespace Game.Tests
 			Play.Run("click bt1");
 			Assert.Empty(field.contracts);
 			Assert.Equal(balance - offer.PenaltyCancelBefore, Play.Game.HQ.AccountBalance, 1);
+
+			// The planner lays the contracts by price, highest first: six long running ones and a short
+			// one take the seven lanes, and the two that follow the short one keep to its lane.
+			System.DateTime today = Play.Game.tc.CurrentTime.Date;
+			// start in days, days, price
+			var planned = new System.Collections.Generic.List<int[]> { new[] { 0, 10, 90 }, new[] { 41, 10, 50 }, new[] { 81, 10, 10 } };
+			for (int i = 0; i < 6; i++) planned.Add(new[] { 0, 200, 100 });
+			foreach (int[] d in planned)
+				field.contracts.Add(new Contract { start = today.AddDays(d[0]), durationDays = d[1], endDate = today.AddDays(d[0] + d[1]), pricePerUnit = d[2] });
+			Play.Run("click btLabelPrice");
+			ContractPlannerEntry[] bars = WindowMCP.inst.activecontracts.planner.GetComponentsInChildren<ContractPlannerEntry>();
+			Assert.Equal(9, bars.Length);
+			Assert.Equal(7, bars.Select(b => b.transform.localPosition.y).Distinct().Count());
 		}
 
 		// The offers' prices in the order the list shows its rows (oCLE N is the Nth offer).
