@@ -34,7 +34,7 @@ public class EventMessageBase : MonoBehaviour {
 	protected virtual void Show() {
 		window.SetActive(true);
 		if (TimeController.inst != null) {
-			wasPaused = TimeController.inst.Paused;
+			if (!_visible) wasPaused = TimeController.inst.Paused;
 			TimeController.inst.Paused = true;
 		}
 		_visible = true;

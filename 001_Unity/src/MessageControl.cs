@@ -44,6 +44,7 @@ public class MessageControl : MonoBehaviour
     Message cmsg;
     int cqueueid;
     GameEvent currentEvent;
+    Queue<GameEvent> shownEvents = new Queue<GameEvent>();
 
     public MessageQueue GQ
     {
@@ -396,7 +397,7 @@ public class MessageControl : MonoBehaviour
     {
         return m.area == Message.Area.bank ||
         (m.area == Message.Area.contract && m.priority > 1) ||
-        m.area == Message.Area.safety || m.priority > 3 ||
+        m.area == Message.Area.safety || (m.area == Message.Area.general && m.priority > 3) ||
         m.area == Message.Area.achievement ||
         m.area == Message.Area.gevent ||
         ((m.area == Message.Area.machine || m.area == Message.Area.building) && m.priority > 3 && PersistentDataController.general.apBreakdownAcc) ||
@@ -454,7 +455,6 @@ public class MessageControl : MonoBehaviour
         {
             TimeController.inst.Paused = true;
             DisplayHighPriorityMessage(m.langkey, m.data as object[], "boy_06", "red", sndDlgSafety);
-            PlaySound(sndDlgSafety);
         }
         if (m.area == Message.Area.storage && m.priority > 3 && PersistentDataController.general.apStorage)
         {
@@ -542,7 +542,7 @@ public class MessageControl : MonoBehaviour
     /// </summary>
     public static void ShowHPMessage(SimpleCallback cb)
     {
-        if (!WindowMCP.ScreenLocked && !BuildMode.BuildingModeActive && HighPriorityQueue.Count == 0)
+        if (!WindowMCP.ScreenLocked && !EventMessageBig.Visible && !BuildMode.BuildingModeActive && HighPriorityQueue.Count == 0)
         {
             cb();
         }
@@ -635,8 +635,11 @@ public class MessageControl : MonoBehaviour
             {
                 bigmessage = Loca.Get(currentEvent.be.description);
             }
+            GameEvent ev = currentEvent;
             ShowHPMessage(delegate ()
             {
+                currentEvent = ev;
+                shownEvents.Enqueue(ev);
                 try
                 {
                     string effecttext;
@@ -669,14 +672,15 @@ public class MessageControl : MonoBehaviour
     }
 
     /// <summary>
-    /// Uses currentEvent, which is overwritten by each later gevent message, so the callback acts
-    /// on the most recent event.
+    /// Takes the oldest shown event, as popups close in the order they were shown; the next queued
+    /// popup is already shown when this runs.
     /// </summary>
     void HandleMsgBigCallback(int res)
     {
+        GameEvent ev = shownEvents.Dequeue();
         if (!NetworkTools.IsNetworkGame)
         {
-            currentEvent.ExecuteEvent(GameControl.inst.game);
+            ev.ExecuteEvent(GameControl.inst.game);
         }
     }
 

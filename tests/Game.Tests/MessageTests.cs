@@ -32,6 +32,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void StorageFullWithItsPopupOffStaysInTheFeed()
+		{
+			Play.Producing();
+			Play.Game.econt.eventChance = 0f;
+			Company field = Play.Game.CurrentCompany;
+			field.forceCommodityStorage(19990);
+			Play.Run("key Alpha1");
+			while (!field.messages.queue.Exists(m => m.langkey == "msg_storagefull")) Play.Run("wait 0.1");
+			Assert.Contains("text \"Your storage is full. New oil is lost.\"", Play.Show());
+		}
+
+		[Fact]
 		public void EventPopupRunsItsEventWhenItCloses()
 		{
 			Play.Career();
@@ -41,9 +53,18 @@ namespace Game.Tests
 			Assert.Contains("headline \"Oil subsidy\"", popup);
 			Assert.Contains("effects \"Everywhere:\\n- Gain ", popup);
 			Assert.Equal(before, Play.Game.HQ.AccountBalance);
+			// Events that come while it is open wait behind it, each popup running its own event.
+			double reserve = Play.Game.HQ.children[0].site.CurrentReserve;
+			Play.Game.econt.CreateEvent(Play.Game.tc.CurrentTime, "ev_gusher");
+			Play.Game.econt.CreateEvent(Play.Game.tc.CurrentTime, "ev_storm");
+			Assert.Contains("headline \"Oil subsidy\"", Play.Show());
 			Play.Run("click EventMessageBig/window/btClose");
 			Assert.DoesNotContain("Oil subsidy", Play.Show());
 			Assert.InRange(Play.Game.HQ.AccountBalance - before, 200000, 500000);
+			Assert.Contains("headline \"Gusher\"", Play.Show());
+			Assert.Contains("headline \"Storm\"", Play.Run("click EventMessageBig/window/btClose", "show"));
+			Play.Run("click EventMessageBig/window/btClose");
+			Assert.InRange(Play.Game.HQ.children[0].site.CurrentReserve - reserve, 50000, 150000);
 		}
 
 		[Fact]
