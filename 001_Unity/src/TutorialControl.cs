@@ -73,6 +73,7 @@ public class TutorialControl : MonoBehaviour {
     public void HideTutorial(bool complete = false) {
         if (complete) {
             tutorialButton.SetActive(false);
+            if (cc != null) cc.OnDataUpdate -= CheckStorage;
         }
         foreach (var t in tutwins) {
             if (t.el != null) t.el.Hide();
@@ -196,9 +197,11 @@ public class TutorialControl : MonoBehaviour {
 
     /// <summary>
     /// The subscription stays in place until the company holds at least 300 in storage; then it
-    /// removes itself and moves forward.
+    /// removes itself and moves forward. Showing the step again replaces it, and the tutorial's
+    /// end removes it.
     /// </summary>
     void TutstepTrackStorage() {
+        if (cc != null) cc.OnDataUpdate -= CheckStorage;
         cc = GameControl.inst.game.CurrentCompany;
         cc.OnDataUpdate += CheckStorage;
     }
@@ -251,9 +254,8 @@ public class TutorialControl : MonoBehaviour {
         var e = tutdic[ct];
 
         if(e.gameObject.activeSelf) {
+            // ShowCurrentStep then shows the same step again.
             e.Hide();
-            // Going back one step means that ShowCurrentStep toggles the same step back on.
-            currentStep = Mathf.Max(currentStep-1, 0);
         }
         ShowCurrentStep();
     }
@@ -324,10 +326,9 @@ public class TutorialControl : MonoBehaviour {
         }
     }
     void HandleEventOnce(string cap) {
-        // The first four characters are cut off unconditionally, so "winopen_hq" becomes "pen_hq"
-        // and matches nothing. Only 4-character prefixes such as "msg_" reach "hq" or "worldmap".
-        if (cap.Length > 4) {
-            string caps = cap.Substring(4);
+        // Only window-open events name a window, e.g. "winopen_hq" gives "hq".
+        if (cap.StartsWith("winopen_")) {
+            string caps = cap.Substring(8);
             if (caps == "hq") CheckOnce(TutStep.HQ);
             if (caps == "worldmap") CheckOnce(TutStep.WorldMap);
         }

@@ -79,6 +79,8 @@ namespace Game.Tests
 			string next = Play.Run("click btBackground", "show");
 			Assert.Contains("First find the oil", next);
 			Assert.DoesNotContain("Welcome", next);
+			// Show-again on a shown step keeps that step.
+			Assert.Contains("First find the oil", Play.Run("click btShowAgain", "show"));
 
 			// The trader's test drill and pump are put down; a click on a step that asks for something hides it.
 			Assert.Contains("Place the test drill", Play.Run("click menu_buyunits", "click unit0/btBuy", "wait 0.1", "show"));
@@ -86,10 +88,14 @@ namespace Game.Tests
 			Assert.Contains("Now buy a pump", Play.Run("click TimeControl/btBackground", "key Alpha2", "wait 10", "show"));
 			Assert.Contains("Place the pump", Play.Run("click menu_buyunits", "click unit0/btBuy", "wait 0.1", "show"));
 			Play.Run("click PlacePump/btBackground", "click pumpe_pferd/eventTrigger", "click bt0", "click PlaceOtherProd/btBackground");
-			Play.Run("click SafetyMaint/btBackground", "click menu_otheroverview", "click Cash/btBackground", "click Cash2/btBackground", "key Escape", "key Alpha2", "wait 20");
+			// The storage step shown again still moves on just once, at 300 barrels.
+			Play.Run("click SafetyMaint/btBackground", "click menu_otheroverview", "click Cash/btBackground", "click Cash2/btBackground", "click btShowAgain", "click Cash2/btBackground", "key Escape", "key Alpha2", "wait 20");
+			Assert.Contains("Open the world market.", Play.Show());
 			Play.Run("click menu_market", "click SellOil/btBackground", "click btExecute", "key Escape", "click Contracts/btBackground", "click menu_contracts", "click EverythingElse/btBackground");
 			Assert.False(TutorialControl.tutorialActive);
 			Assert.Contains("lblCaption \"Reach a balance of 5,000,000 credits\"", Play.Show());
+			// The world map's hint shows the first time it opens.
+			Assert.Contains("The world map: buy licences", Play.Run("click menu_viewmap", "show"));
 		}
 
 		[Fact]
