@@ -24,9 +24,9 @@ public class PauseWindow : BaseWindow {
 		base.Show ();
 		// Button 0 is Continue, disabled at game over or during the tutorial.
 		if (bts != null && bts.Length > 0) {
-			// In a network game this reads GameOverControl.inst even when it is null.
+			// In a network game it is set even without a game over controller.
 			if (GameOverControl.inst != null || NetworkTools.IsNetworkGame)
-				bts[0].isEnabled = !(GameOverControl.inst.gameover || TutorialControl.tutorialActive);
+				bts[0].isEnabled = !((GameOverControl.inst != null && GameOverControl.inst.gameover) || TutorialControl.tutorialActive);
 		}
 		if (bts != null && bts.Length > 1) {
 			// Button 1 is Quit, unavailable in network games.

@@ -93,7 +93,8 @@ public class TimeController : MonoBehaviour {
 		allSpeeds[1] = normalSpeeds[slow];
 		allSpeeds[2] = fastSpeeds[fast];
 		Debug.Log("Applying speeds "+allSpeeds[1]+"/"+allSpeeds[2]);
-		if (tc != null)
+		// Speed 0 keeps the old factor, as in SetSpeed.
+		if (tc != null && allSpeeds[cspeed] != 0)
 			tc.Factor = allSpeeds[cspeed];
 	}
 	
