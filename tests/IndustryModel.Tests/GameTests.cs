@@ -37,6 +37,11 @@ namespace IndustryModel.Tests
 			int expect = 100 + (int)Math.Round((hq.AccountBalance - 5000000) / 100000)
 				+ (int)Math.Round((new DateTime(2017, 1, 1) - now).Days / 30f * 5);
 			Assert.Equal(expect, g.scenario.CalculateScore(hq, now, ScoreCalcType.gameoverwon));
+			// a score per step above a threshold counts the steps of the surplus only
+			var per = new ResourceValueGTPer(1, Resource.opinionMarket, hq.OpinionMarket - 0.1f, 0.05f);
+			g.scenario.CurrentScenario.score.Add(per);
+			Assert.Equal(expect + 2, g.scenario.CalculateScore(hq, now, ScoreCalcType.gameoverwon));
+			g.scenario.CurrentScenario.score.Remove(per);
 
 			// bank shutdown: a purchase that takes the balance past the shutdown line
 			g = Play.Start();
