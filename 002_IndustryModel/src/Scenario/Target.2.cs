@@ -26,7 +26,7 @@ namespace IndustryModel.Scenario
     public class TargetMetBeforePer : TargetMetScore
     {
         public DateTime value = new DateTime(2014, 1, 1);
-        public float step = 0f;
+        public float step = 30f;
 
         public TargetMetBeforePer(int scoreval, int targetid, DateTime before, float scorestep) : base(scoreval, targetid) {
             value = before;
