@@ -74,15 +74,7 @@ public class ScenarioChoice : MonoBehaviour
 		}
 		if (lblDifficulty != null)
 		{
-			// The image number gives the difficulty as for the tooltip below: 2 medium, 3 hard,
-			// other numbers easy; non-numeric names show medium.
-			int diffcode;
-			string diffkey = "mainmenu_scen_diff_medium";
-			if (int.TryParse(_scen.Image, out diffcode) && diffcode != 2)
-			{
-				diffkey = diffcode == 3 ? "mainmenu_scen_diff_hard" : "mainmenu_scen_diff_easy";
-			}
-			lblDifficulty.text = Loca.Get(diffkey);
+			lblDifficulty.text = Loca.Get("mainmenu_scen_diff_medium");
 		}
 		// A stored score is shown with the original score key; scenarios never played show the
 		// no-score text.
@@ -118,7 +110,7 @@ public class ScenarioChoice : MonoBehaviour
 
 		int medcode;
 		// A numeric image name is read as difficulty: 2 medium, 3 hard, anything else easy;
-		// non-numeric names leave stars and tooltip untouched.
+		// non-numeric names leave stars, tooltip and the medium label untouched.
 		if (int.TryParse(_scen.Image, out medcode))
 		{
 			if (tt != null)
@@ -135,6 +127,8 @@ public class ScenarioChoice : MonoBehaviour
 				}
 				tt.showText = "[b]" + _scen.Caption + "[/b]\n" + Loca.Get(diff) + "\n" + _scen.LongDescription;
 			}
+			if (lblDifficulty != null)
+				lblDifficulty.text = Loca.Get(medcode == 2 ? "mainmenu_scen_diff_medium" : medcode == 3 ? "mainmenu_scen_diff_hard" : "mainmenu_scen_diff_easy");
 			spStar2.spriteName = medcode >= 2 ? "star_filled" : "star_empty";
 			spStar3.spriteName = medcode >= 3 ? "star_filled" : "star_empty";
 		}

@@ -349,17 +349,7 @@ namespace IndustryModel
             else if (languageRepo.ContainsKey("ref") && languageRepo["ref"].ContainsKey(input))      // fallback: reference fallback
             {
                 if (null != p && p.Length > 0)
-                {
-                    try
-                    {
-                        return String.Format(languageRepo["ref"][input].text, p);
-                    }
-                    catch (FormatException ex)
-                    {
-                        GlobalTools.LogError("Failed to format string " + languageRepo["ref"][input].text + " with " + String.Join(",", p) + ": " + ex.Message);
-                        return languageRepo["ref"][input].text; // fallback
-                    }
-                }
+                    return String.Format(languageRepo["ref"][input].text, p);
                 else return languageRepo["ref"][input].text;
             }
             else

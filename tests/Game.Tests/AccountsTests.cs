@@ -1,3 +1,4 @@
+using System;
 using IndustryModel;
 using IndustryModel.Data;
 using IndustryModel.Report;
@@ -50,7 +51,7 @@ namespace Game.Tests
 			Assert.Contains("posValue \"" + GlobalTools.nf(jan.GetGroupSum(new[] { ReportGroup.transport })) + "\"", month);
 
 			// The graph is still chosen, but a year with one report is too few for it: the ledger shows.
-			Play.Game.tc.CurrentTime = new System.DateTime(2014, 12, 31, 22, 0, 0);
+			Play.Game.tc.CurrentTime = new DateTime(2014, 12, 31, 22, 0, 0);
 			Play.Days(2);
 			string next = Play.Run("click menu_tradeaccounts", "show");
 			Assert.Contains("lblCaption \"Trade accounts 2015\"", next);

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using IndustryModel.Data;
@@ -58,9 +60,9 @@ namespace Game.Tests
 
 			// The planner lays the contracts by price, highest first: six long running ones and a short
 			// one take the seven lanes, and the two that follow the short one keep to its lane.
-			System.DateTime today = Play.Game.tc.CurrentTime.Date;
+			DateTime today = Play.Game.tc.CurrentTime.Date;
 			// start in days, days, price
-			var planned = new System.Collections.Generic.List<int[]> { new[] { 0, 10, 90 }, new[] { 41, 10, 50 }, new[] { 81, 10, 10 } };
+			var planned = new List<int[]> { new[] { 0, 10, 90 }, new[] { 41, 10, 50 }, new[] { 81, 10, 10 } };
 			for (int i = 0; i < 6; i++) planned.Add(new[] { 0, 200, 100 });
 			foreach (int[] d in planned)
 				field.contracts.Add(new Contract { start = today.AddDays(d[0]), durationDays = d[1], endDate = today.AddDays(d[0] + d[1]), pricePerUnit = d[2] });
